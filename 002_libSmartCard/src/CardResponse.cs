@@ -37,6 +37,14 @@ namespace libSmartCard
         }
 
         /// <summary>
+        /// The same with the status word written as a number such as 0x9000.
+        /// </summary>
+        public CardResponse(byte instruction, int sw, byte[] bData, String Function)
+            : this(instruction, unchecked((short)sw), bData, Function)
+        {
+        }
+
+        /// <summary>
         /// Marks the response as failed and stores the error text that Info returns.
         /// </summary>
         public CardResponse(byte instruction, short sw, byte[] bData, String Error, String Function)

@@ -429,7 +429,7 @@ public class SmartCard_QUANEVIO2 : SmartCard_ISO7816
         return new CardResponse(C, 0x2A, R.StatusWord, R.Response, "SKCrypt failed !", "SKCrypt");
     }
 
-    public CardResponse SignData(byte[] bData, bool bAsDecrypt)
+    public override CardResponse SignData(byte[] bData, bool bAsDecrypt)
     {
         if (!Connected)
             throw SmartCardException.NotConnected("SKCrypt()");

@@ -20,7 +20,7 @@ namespace libSmartCard.Types {
             return bRet.ToArray();
         }
 
-        public ACL(byte[] bytes) {
+        public ACL(params byte[] bytes) {
             myBytes = bytes;
         }
 

@@ -23,7 +23,11 @@ namespace libSmartCard.Types
         [System.ComponentModel.Description("Operational Activated")]
         OperationalActivated = 5,
         [System.ComponentModel.Description("Termination State")]
-        TerminationState = 0x0C
+        TerminationState = 0x0C,
+        [System.ComponentModel.Description("Operational Activated")]
+        Activated = OperationalActivated,
+        [System.ComponentModel.Description("Initialisation State")]
+        Initialisation = IinitialisationState
     }
 
     /// <summary>
@@ -59,7 +63,9 @@ namespace libSmartCard.Types
         [System.ComponentModel.Description("EF_Rule File")]
         EF_Rule = 0x0B,
         [System.ComponentModel.Description("EF_SE File")]
-        EF_SE = 0x0C
+        EF_SE = 0x0C,
+        [System.ComponentModel.Description("EF_KeyD File")]
+        EFKeyDF = EF_KeyD
     }
 
     /// <summary>
@@ -102,7 +108,8 @@ namespace libSmartCard.Types
         LinearVariableTLV = 0x05,
         ZyklischFixed = 0x06,
         ZyklischFixedTLV = 0x07,
-        LinearVariableLocal = 0x14
+        LinearVariableLocal = 0x14,
+        StructuredVariableLength = LinearVariable
     }
 
     public enum ConditionType
@@ -384,7 +391,15 @@ namespace libSmartCard.Utility
         NotInitialized = 4,
         RuleDisabled = 5,
         NoRules = 6,
-        UnknownError = 7
+        UnknownError = 7,
+        // Spellings of the PIN handling screens; BLACKLISTED, SIMILAR and UNKNOWN are not returned by any rule yet.
+        SUCCESS = Ok,
+        TOSHORT = ToShort,
+        KEYBOARDSEQUENCE = RuledOut,
+        GENERALERROR = UnknownError,
+        UNKNOWN = 10,
+        BLACKLISTED = 8,
+        SIMILAR = 9
     }
 
     /// <summary>
@@ -393,7 +408,8 @@ namespace libSmartCard.Utility
     public enum PinRuleType
     {
         RegEx = 0,
-        Methode = 1
+        Methode = 1,
+        AlwaysOk = 2
     }
 
 

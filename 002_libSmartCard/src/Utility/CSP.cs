@@ -11,6 +11,8 @@ namespace libSmartCard.Utility
     /// </summary>
     public class CSP
     {
+        private static readonly Random random = new Random();
+
         /// <summary>
         /// Resets a Microsoft Account Portrait Card Art to it's initial state.
         /// </summary>
@@ -604,7 +606,7 @@ namespace libSmartCard.Utility
                 {
                     // Random.Next has an exclusive upper bound, so the fallback only produces the
                     // characters '0' to '8'.
-                    retVal[i * 2] = (byte)System.Random.Shared.Next(48, 57);
+                    retVal[i * 2] = (byte)random.Next(48, 57);
                 }
                 return retVal;
             }

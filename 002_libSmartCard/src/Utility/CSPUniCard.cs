@@ -5,7 +5,6 @@ namespace libSmartCard.Utility
     using System.Linq;
     using System.Text;
     using libPCSC;
-    using ASN1;
     using System.Security.Cryptography;
     using System.IO;
     using System.Security.Cryptography.X509Certificates;

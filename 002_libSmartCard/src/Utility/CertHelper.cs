@@ -1,7 +1,6 @@
 using System.Collections.Concurrent;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
-using static libSmartCard.SmartCards.SmartCard;
 
 namespace libSmartCard.Utility
 {

@@ -1,11 +1,8 @@
-using ATR_Analysis;
-using ATR_Analysis.CardData;
 using System;
 using static libSmartCard.SmartCards.QUANEVIO;
 using static libSmartCard.SmartCards.QUANEVIO.QUANEVIO2;
 using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography;
-using static libSmartCard.SmartCards.SmartCard;
 using System.Linq;
 using libSmartCard.SmartCards;
 
@@ -164,10 +161,12 @@ namespace libSmartCard.Utility
 
         public string KeyDFile
         {
+            get { return keydFile; }
             set { keydFile = value; }
         }
         public string CertificateFile
         {
+            get { return certFile; }
             set { certFile = value; }
         }
 
@@ -180,6 +179,7 @@ namespace libSmartCard.Utility
         // record based
         public string CertificateRecord
         {
+            get { return certificateRecord; }
             set { certificateRecord = value; }
         }
         public byte CertificateRecordByte
@@ -189,12 +189,14 @@ namespace libSmartCard.Utility
 
         public bool CertDeletable
         {
+            get { return certDeletable; }
             set { certDeletable = value; }
         }
 
         #region Record oriented QUANEVIO 3
         public bool RecordOriented
         {
+            get { return recordOriented; }
             set { recordOriented = value; }
         }
         #endregion
@@ -202,6 +204,7 @@ namespace libSmartCard.Utility
         #region QUANEVIO 4
         public string Aid
         {
+            get { return aid; }
             set { aid = value; }
         }
         #endregion
@@ -268,6 +271,7 @@ namespace libSmartCard.Utility
 
         public string PublicKeyRecord
         {
+            get { return publicKeyRecord; }
             set { publicKeyRecord = value; }
         }
         public byte PublicKeyRecordByte
@@ -281,6 +285,7 @@ namespace libSmartCard.Utility
         }
         public string PrivateKeyRecordOffset
         {
+            get { return privateKeyRecordOffset; }
             set { privateKeyRecordOffset = value; }
         }
 
@@ -299,6 +304,7 @@ namespace libSmartCard.Utility
         /// </summary>
         public int KeysizeinBitsECC
         {
+            get { return keysizeinBitsECC; }
             set
             {
                 if (value == 384)
@@ -315,6 +321,7 @@ namespace libSmartCard.Utility
         /// </summary>
         public int KeysizeinBitsRSA
         {
+            get { return keysizeinBitsRSA; }
             set
             {
                 if (value == 3072)
@@ -334,14 +341,14 @@ namespace libSmartCard.Utility
         public bool OnlyCertificate
         {
             // True when the key looks like RSA but its key file was marked empty.
-            get { return IsRSA && KeyfileEmpty; }
+            get { return isRSA && KeyfileEmpty; }
         }
-        public bool CanECC
+        public bool canECC
         {
             // ECC is allowed for SetCOS Default, NetKey Basic or a QUANEVIO 3 card.
             get { return Info.Name.Contains("SetCOS Default") || Info.Name.Contains("NetKey Basic") || Cos == QUANEVIO_Version.Version_3; ; }
         }
-        public bool IsRSA
+        public bool isRSA
         {
             // A valid private key file or any public key file makes the key count as RSA.
             get { return PrivateKeyFileValid || !string.IsNullOrEmpty(PublicKeyFile); }

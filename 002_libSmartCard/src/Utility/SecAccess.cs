@@ -24,7 +24,7 @@ namespace libSmartCard.Utility
 		public short getSecretID()
 		{
 			byte [] b = {bKeyIndex, bAppID};
-			return BitConverter.ToInt16(b);
+			return BitConverter.ToInt16(b, 0);
 		}
 		
 		public SecretID(byte AppID, byte KeyIndex)

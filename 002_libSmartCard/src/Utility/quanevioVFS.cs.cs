@@ -145,7 +145,7 @@ namespace libSmartCard.Utility
                                 if (fRet.EntryVersion == 1)
                                 {
                                     //FileSize
-                                    fRet.FileSize = BitConverter.ToInt32(new byte[4] { bList[pos], bList[pos + 1], bList[pos + 2], bList[pos + 3] });
+                                    fRet.FileSize = BitConverter.ToInt32(new byte[4] { bList[pos], bList[pos + 1], bList[pos + 2], bList[pos + 3] }, 0);
                                     // FileSize uses BitConverter, so it follows the host byte
                                     // order, which is little-endian on usual .NET platforms.
                                     pos += 4;
@@ -350,7 +350,7 @@ namespace libSmartCard.Utility
                                 if (fRet.EntryVersion == 1)
                                 {
                                     //FileSize
-                                    fRet.FileSize = BitConverter.ToInt32(new byte[4] { bList[pos], bList[pos + 1], bList[pos + 2], bList[pos + 3] });
+                                    fRet.FileSize = BitConverter.ToInt32(new byte[4] { bList[pos], bList[pos + 1], bList[pos + 2], bList[pos + 3] }, 0);
                                     pos += 4;
 
                                     //Flags
@@ -546,7 +546,7 @@ namespace libSmartCard.Utility
                                 if (fRet.EntryVersion == 1)
                                 {
                                     //FileSize
-                                    fRet.FileSize = BitConverter.ToInt32(new byte[4] { bList[pos], bList[pos + 1], bList[pos + 2], bList[pos + 3] });
+                                    fRet.FileSize = BitConverter.ToInt32(new byte[4] { bList[pos], bList[pos + 1], bList[pos + 2], bList[pos + 3] }, 0);
                                     pos += 4;
 
                                     //Flags
@@ -912,7 +912,7 @@ namespace libSmartCard.Utility
             /// empty, the card is not connected, the name already exists in the directory (compared
             /// case-insensitively), or ListFiles fails.
             /// </summary>
-            public static FileEntry createFile(SmartCard myCard, string sDirName, string sFileName, FileAccessRigths ac, bool bInvisible, MiniDriverContainerInfo cInfo, int size)
+            public static FileEntry createFile(SmartCard myCard, string sDirName, string sFileName, FileAccessRigths ac, bool bInvisible, MiniDriverContainerInfo cInfo = null, int size = 0)
             {
                 if (sDirName == "" && sFileName == "")
                 {
@@ -1212,7 +1212,7 @@ namespace libSmartCard.Utility
             /// index. It stops at whichever list is shorter. Unused slots of the 46-element array
             /// stay null. It returns null on any failure.
             /// </summary>
-            public static Types.MiniDriverContainerInfo[] readContainerInfo(SmartCard myCard)
+            public static MiniDriverContainerInfo[] readContainerInfo(SmartCard myCard)
             {
                 try
                 {

@@ -1,0 +1,21 @@
+namespace libPCSC;
+
+using System;
+
+/// <summary>A PC/SC call failed; Message holds the function and the PC/SC error text.</summary>
+public class pcscException : Exception
+{
+    /// <summary>The PC/SC return code (0 when raised without one).</summary>
+    public uint ErrorCode { get; }
+
+    /// <summary>Error with a plain message.</summary>
+    public pcscException(string message) : base(message)
+    {
+    }
+
+    /// <summary>Error of a PC/SC function with its return code.</summary>
+    public pcscException(string function, uint errorCode) : base(function + ": " + pcscWrapper.ErrorText(errorCode))
+    {
+        ErrorCode = errorCode;
+    }
+}
