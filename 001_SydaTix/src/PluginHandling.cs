@@ -140,7 +140,7 @@ namespace SydaTix
             // Under Mono the file sits in the config folder next to the program. Elsewhere it sits
             // in the per-user application data path.
             if (Helper.IsRunningOnMono())
-                ConfigFilePath = Application.StartupPath + "\\config\\plugin_config.xml";
+                ConfigFilePath = ConfigFolder + VersionInformation.Separator + "plugin_config.xml";
             else
                 ConfigFilePath = Application.UserAppDataPath + VersionInformation.Separator + "plugin_config.xml";
             #endregion

@@ -159,7 +159,13 @@ namespace libSmartCard
 
         #region identity and applications
 
-        public override string getCardNumber() => getCardNumber(new byte[] { 0x2F, 0x02 });
+        private string cardNumber;
+
+        /// <summary>
+        /// Read once and kept: callers ask for it between their own SELECT and a write
+        /// (CSPUniCard.ResetTSECMapFile), so it must not move the current file again.
+        /// </summary>
+        public override string getCardNumber() => cardNumber ??= getCardNumber(new byte[] { 0x2F, 0x02 });
 
         /// <summary>
         /// The value of the first TLV of EF.GDO (under the MF) as hex; "Unknown Number" on failure.

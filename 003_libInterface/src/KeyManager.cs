@@ -4,9 +4,7 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
 using System.Security.Cryptography;
-using System.Security.Cryptography.Pkcs;
 using System.Security.Cryptography.X509Certificates;
-using System.Formats.Asn1;
 using System.Text;
 using System.IO;
 using System.Diagnostics;
@@ -43,54 +41,32 @@ namespace libInterface
             // a failed read.
             if (!Cert.HasPrivateKey) 
                 return default(ECCKeyData);
-            bool bKeyExchange = false;
-            // An ECDH-only certificate has no ECDsa private key, so the ECDH key is tried next.
-            // bKeyExchange records which one was found.
+            // net48 reads no ECDH private key from a certificate, so an ECDH-only certificate
+            // counts as unreadable below.
             AsymmetricAlgorithm ECCKey = Cert.GetECDsaPrivateKey();
-            if (ECCKey == null)
-            {
-                ECCKey = Cert.GetECDiffieHellmanPrivateKey();
-                if (ECCKey != null)
-                    bKeyExchange = true;
-            }
-            byte[] publicKey = ECCKey.ExportSubjectPublicKeyInfo();
+            // The SubjectPublicKeyInfo is the certificate's own: the fifth SEQUENCE of the TBS
+            // part (after signature, issuer, validity and subject).
+            byte[] publicKey = new TLVObject(Cert.RawData).getSubObjects()[0].getSubObjects(0x30)[4].TLV;
 
             byte[] keyData = null;           
-            // A key can refuse plaintext PKCS#8 export. The exception is swallowed so the
-            // encrypted export below is tried as a fallback.
+            // A key can refuse plaintext PKCS#8 export (net48 has no encrypted export to fall
+            // back on); the exception is swallowed and the key counts as unreadable.
             try
             {
-                keyData = ECCKey.ExportPkcs8PrivateKey();
+                keyData = ((ECDsaCng)ECCKey).Key.Export(CngKeyBlobFormat.Pkcs8PrivateBlob);
             }
             catch (Exception)
             {
 
             }
-            if (keyData == null)
-            {
-                try
-                {
-                    // This encrypted export uses the same password that DecryptAndDecode uses
-                    // below, so both steps must get the same string.
-                    keyData = ECCKey.ExportEncryptedPkcs8PrivateKey(password, new PbeParameters(PbeEncryptionAlgorithm.Aes256Cbc, HashAlgorithmName.SHA256, 100000));
-                }
-                catch (Exception)
-                {
-
-                }
-            }
 
             if (keyData == null)
                 return default(ECCKeyData);
 
-            int iRead = 0;
-            // When the decode consumes nothing, iRead stays 0 and the key counts as unreadable.
-            // The caller sees this as keySizeInBits == 0 in the default struct.
-            var pkInfo = Pkcs8PrivateKeyInfo.DecryptAndDecode(password.ToCharArray(), keyData, out iRead);
-            if (iRead == 0)
-                return default(ECCKeyData);
+            // The PKCS#8 PrivateKeyInfo holds the EC key in its OCTET STRING.
+            var pkInfo = new TLVObject(keyData).getSubObject(0x04).Value;
             ECCKeyData eccExport = new ECCKeyData { 
-                privateKey = DecodePrivateKey(pkInfo.PrivateKeyBytes.ToArray()),
+                privateKey = DecodePrivateKey(pkInfo),
                 publicKey = publicKey,
                 keySizeInBits = ECCKey.KeySize
             };
@@ -103,14 +79,11 @@ namespace libInterface
         private static byte[] DecodePrivateKey(byte[] encodedPrivateKey)
         {
             // The PKCS#8 inner blob for EC is an RFC 5915 ECPrivateKey: SEQUENCE { INTEGER
-            // version, OCTET STRING privateKey, [0] parameters, [1] publicKey }. Only the first
-            // two fields are read, so the optional tagged fields after them are ignored.
-            var reader = new AsnReader(encodedPrivateKey, AsnEncodingRules.DER);
-            reader = reader.ReadSequence();
-            reader.ReadInteger();
+            // version, OCTET STRING privateKey, [0] parameters, [1] publicKey }. Only the OCTET
+            // STRING is read, so the optional tagged fields after it are ignored.
             // This is the raw private scalar with no tag or length. For a 256-bit curve it is 32
             // bytes.
-            byte[] privateKey = reader.ReadOctetString();
+            byte[] privateKey = new TLVObject(encodedPrivateKey).getSubObject(0x04).Value;
             return privateKey;
         }
 
@@ -732,9 +705,12 @@ namespace libInterface
                 // limit which curve is used.
                 ecdsa.KeySize = 256;
                 ecdsa.GenerateKey(ECCAlgo);
-                byte[] cspKeyPair = ecdsa.ExportECPrivateKey();
+                // net48 exports the private scalar and the point, not their DER forms; the
+                // SubjectPublicKeyInfo is built from the point.
+                ECParameters ecp = ecdsa.ExportParameters(true);
+                byte[] cspKeyPair = ecp.D;
 
-                byte[] PublicKey = ecdsa.ExportSubjectPublicKeyInfo();
+                byte[] PublicKey = TLVObject.generateTLVObject(0x30, SBConvert.Combine(TLVObject.generateTLVObject(0x30, SBConvert.Combine(CryptoConfig.EncodeOID("1.2.840.10045.2.1"), CryptoConfig.EncodeOID(ECCAlgo.Oid.Value))), TLVObject.generateTLVObject(0x03, SBConvert.Combine(new byte[] { 0x00, 0x04 }, ecp.Q.X, ecp.Q.Y))));
                 PublicKey = decodePublicKey(PublicKey, kTarget, ECCAlgo);
 
                 ECCBundle myKeyPair = new ECCBundle(cspKeyPair, PublicKey);

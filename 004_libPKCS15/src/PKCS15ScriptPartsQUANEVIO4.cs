@@ -156,14 +156,14 @@ public class PKCS15ScriptPartsQUANEVIO4
 
                 // Find out if there is a 05 Offset to use -----------------------------------
                 var tmpArr = ((string)dr["certificate"]).Split("-".ToCharArray());
-                libPKCS15.classes.PKCS15KeyInfo pki;
+                global::libPKCS15.classes.PKCS15KeyInfo pki;
                 if (tmpArr.Length > 1)
                 {
-                    pki = new libPKCS15.classes.PKCS15KeyInfo(true, myCard);
+                    pki = new global::libPKCS15.classes.PKCS15KeyInfo(true, myCard);
                 }
                 else
                 {
-                    pki = new libPKCS15.classes.PKCS15KeyInfo(myCard);
+                    pki = new global::libPKCS15.classes.PKCS15KeyInfo(myCard);
                 }
 
                 pki.Application = "PKCS15";
@@ -258,7 +258,7 @@ public class PKCS15ScriptPartsQUANEVIO4
     /// </summary>
     public static byte[] CreateKeyInfo(string PathToConfig, libSmartCard.SmartCard myCard)
     {
-        var arrKeyInfo = new List<libPKCS15.classes.PKCS15KeyInfo>();
+        var arrKeyInfo = new List<global::libPKCS15.classes.PKCS15KeyInfo>();
 
         try
         {
@@ -273,14 +273,14 @@ public class PKCS15ScriptPartsQUANEVIO4
             {
                 // Find out if there is a 05 Offset to use -----------------------------------
                 var tmpArr = ((string)dr["private"]).Split("-".ToCharArray());
-                libPKCS15.classes.PKCS15KeyInfo pki;
+                global::libPKCS15.classes.PKCS15KeyInfo pki;
                 if (tmpArr.Length > 1)
                 {
-                    pki = new libPKCS15.classes.PKCS15KeyInfo(true, myCard);
+                    pki = new global::libPKCS15.classes.PKCS15KeyInfo(true, myCard);
                 }
                 else
                 {
-                    pki = new libPKCS15.classes.PKCS15KeyInfo(myCard);
+                    pki = new global::libPKCS15.classes.PKCS15KeyInfo(myCard);
                 }
 
                 pki.Application = "PKCS15";

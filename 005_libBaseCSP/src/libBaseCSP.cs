@@ -16,7 +16,7 @@ public class libBaseCSP : PlugInPin
 
 	public override System.Type getType() { return typeof(libBaseCSP); }
 
-	public libBaseCSP() : base("SmartCard BaseCSP", "Management der Karte für den BaseCSP.", "basecsp.rtf", "pInactive", 910, "Access.png", new mL(Languages.German)) {}
+	public libBaseCSP() : base("SmartCard BaseCSP", "Management der Karte für den BaseCSP.", "basecsp.rtf", "pInactive", 910, "Access.png", new mlBase(Languages.German)) {}
 
 	public override bool Initialize(SmartCard s, VersionInformation ver)
 	{
@@ -58,7 +58,7 @@ public class libBaseCSP : PlugInPin
 				throwUserControlChanged(this, new UserControlChangedArgs(ucCSPConfig));
 				break;
 			default:
-				var ucContainerHandling = new ucContainerHandling(LNG.Language, this);
+				var ucContainerHandling = new ucContainerHandling(LNG, this);
 				ucContainerHandling.LoadData((ContainerInfo)t.Tag, myCard, t.Name);
 				throwUserControlChanged(this, new UserControlChangedArgs(ucContainerHandling));
 				break;

@@ -24,7 +24,7 @@ namespace libBaseCSP4
         MiniDriverContainerInfo[] myContainer = new MiniDriverContainerInfo[46];
         List<FileEntry> myFileEntries = new List<FileEntry>();
 
-        public libBaseCSP4() : base("SmartCard BaseCSP 4", "Management der Karte für den BaseCSP.", "basecsp4.rtf", "pInactive", 910, "Access.png", new mL(Languages.Deutsch))
+        public libBaseCSP4() : base("SmartCard BaseCSP 4", "Management der Karte für den BaseCSP.", "basecsp4.rtf", "pInactive", 910, "Access.png", new mlBase(Languages.Deutsch))
         {
         }
 
@@ -109,7 +109,7 @@ namespace libBaseCSP4
                     break;
                 // Any other direct child must carry a ContainerInfo in Tag, or the cast throws.
                 default:
-                    ucContainerHandling ucCI = new ucContainerHandling(LNG.Language, this);
+                    ucContainerHandling ucCI = new ucContainerHandling(LNG, this);
                     ucCI.LoadData((ContainerInfo)t.Tag, myCard, t.Name);
                     throwUserControlChanged(this, new UserControlChangedArgs(ucCI));
                     break;
@@ -162,40 +162,6 @@ namespace libBaseCSP4
         {
             return false;
         }
-
-    }
-
-    public class CertStore
-    {
-        public static bool AddCertToPrivateStore(X509Certificate2 Cert, string GUID, int KeySpec)
-        {
-            return AddCertToStore(Cert, GUID, KeySpec, StoreLocation.CurrentUser, StoreName.My);
-        }
-
-        public static bool AddCertToMachineStore(X509Certificate2 Cert, string GUID, int KeySpec)
-        {
-            return AddCertToStore(Cert, GUID, KeySpec, StoreLocation.LocalMachine, StoreName.My);
-        }
-
-        /// <summary>
-        /// Returns false only for a null certificate. Other failures surface as exceptions from
-        /// Open or Add. Writing to LocalMachine normally needs administrator rights.
-        /// </summary>
-        public static bool AddCertToStore(X509Certificate2 myX509Cert, string GUID, int KeySpec, StoreLocation location, StoreName name)
-        {
-            if (myX509Cert == null)
-                return false;
-
-            X509Store myStore = new X509Store(name, location);
-            if (myStore == null)
-                return false;
-            myStore.Open(OpenFlags.ReadWrite);
-            myStore.Add(myX509Cert);
-            myStore.Close();
-
-            return true;
-        }
-
 
     }
 }

@@ -439,7 +439,7 @@ namespace libBaseCSP4
             // ilMain
             // 
             this.ilMain.ColorDepth = System.Windows.Forms.ColorDepth.Depth32Bit;
-            this.ilMain.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("ilMain.ImageStream")));
+            this.ilMain.Images.AddRange(new System.Drawing.Image[] { new System.Drawing.Bitmap(16, 16), new System.Drawing.Bitmap(16, 16) });
             this.ilMain.TransparentColor = System.Drawing.Color.Transparent;
             this.ilMain.Images.SetKeyName(0, "empty.png");
             this.ilMain.Images.SetKeyName(1, "Yes v3.png");

@@ -118,5 +118,9 @@ namespace VirtualCard
         public int Retries, MaxRetries;
         /// <summary>Id of the PIN that resets this one (PUK), 0 = none.</summary>
         public byte ResetBy;
+        /// <summary>0: the PIN is set; 6985: NullPIN, 62C1: transport PIN (a change sets it).</summary>
+        public ushort State;
+        /// <summary>The terminal sends the value as ISO format-2 PIN block (the HBA); Value keeps the ASCII digits.</summary>
+        public bool Format2;
     }
 }

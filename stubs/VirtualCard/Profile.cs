@@ -3,6 +3,7 @@
 //   <card name=".." atr="hex" memory="bytes">
 //     <info p1="06">hex</info>                         answer of 80 AA 06 (version info)
 //     <mf> <df fid=".." aid="hex"> .. </df>             DFs nest; <pin id="01" value="hex" retries="3" resetby="02"/> in any DF
+//         (+ state="6985" NullPIN / "62C1" transport PIN, format="2" for format-2 PIN blocks)
 //       <ef fid=".." sfi=".." size="..">hex</ef>        transparent EF (content padded with 00 to size)
 //       <ef fid=".." structure="linear-variable|linear-fixed" reclen=".." maxrec="..">
 //         <record>hex</record>  <app aid="hex" label="text" path="hex"/>   (an EF.DIR record 61 {4F, 50, 51})
@@ -66,6 +67,8 @@ namespace VirtualCard
                         Retries = Num(p, "retries", 3),
                         MaxRetries = Num(p, "retries", 3),
                         ResetBy = Num(p, "resetby"),
+                        State = (ushort)Num16(p, "state"),
+                        Format2 = (string)p.Attribute("format") == "2",
                     });
                 return f;
             }

@@ -91,7 +91,10 @@ namespace libSmartCard.UI {
         }
 
         private void rtbCR_TextChanged( object sender, EventArgs e ) {
+            // formatBox sets Text again, so the handler is detached meanwhile (Mono raises TextChanged for it).
+            rtbCR.TextChanged -= rtbCR_TextChanged;
             formatBox();
+            rtbCR.TextChanged += rtbCR_TextChanged;
             // formatBox replaces the whole text, so the caret is moved back to the end.
             rtbCR.SelectionStart = rtbCR.Text.Length;
             rtbCR.SelectionLength = 0;

@@ -24,6 +24,8 @@ namespace libSmartCard.UI {
         public PasswordEnter( string sPrompt ) {
             InitializeComponent();
             lInfo.Text = sPrompt;
+            // A long prompt widens the form.
+            this.ClientSize = new Size(Math.Max(this.ClientSize.Width, lInfo.PreferredWidth + 30), this.ClientSize.Height);
             this.Text = UIlanguage.get("pwdTitle");
             bCancel.Text = UIlanguage.get("gnCancel");
         }

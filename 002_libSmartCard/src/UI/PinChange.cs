@@ -31,18 +31,21 @@ namespace libSmartCard.UI {
         public PinChange( string sText ) {
             InitializeComponent();
             lPinInfo.Text = sText;
+            // A long prompt widens the form.
+            this.ClientSize = new Size(Math.Max(this.ClientSize.Width, lPinInfo.PreferredWidth + 30), this.ClientSize.Height);
             this.Text = UIlanguage.get("uiPinChange");
             bCancel.Text = UIlanguage.get("gnCancel");
             lRepeat.Text = UIlanguage.get("pcRepeat");
         }
 
         private void bOK_Click( object sender, EventArgs e ) {
+            // The form stays open until both entries match.
             if( tbPin.Text != tbPin2.Text ) {
                 MessageBox.Show(UIlanguage.get("pcNoMatch"), this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
-                this.DialogResult = DialogResult.None;
                 return;
             }
             myPin = Encoding.ASCII.GetBytes(tbPin.Text);
+            this.DialogResult = DialogResult.OK;
         }
 
         private void tbPin_KeyPress( object sender, KeyPressEventArgs e ) {
@@ -85,7 +88,6 @@ namespace libSmartCard.UI {
             this.panel1.Name = "panel1";
             this.panel1.Size = new Size(290, 32);
             this.bOK.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
-            this.bOK.DialogResult = DialogResult.OK;
             this.bOK.Location = new Point(80, 4);
             this.bOK.Name = "bOK";
             this.bOK.Size = new Size(100, 25);

@@ -243,6 +243,7 @@ namespace libSmartCard.Utility
 
         public string PintoUse
         {
+            get { return pintouse; }
             set { pintouse = value; }
         }
         public string Application
@@ -251,6 +252,7 @@ namespace libSmartCard.Utility
         }
         public string Name
         {
+            get { return name; }
             set { name = value; }
         }
         public string Id

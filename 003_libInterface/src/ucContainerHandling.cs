@@ -8,25 +8,25 @@ using libSmartCard.UI;
 using System.Security.Cryptography.X509Certificates;
 using libInterface;
 
-namespace libBaseCSP4 {
+namespace libInterface {
     public partial class ucContainerHandling : UserControl {
         private SmartCard myCard;
         private ContainerInfo myInfo;
         private X509Certificate2 myX509Cert = null;
-        private libBaseCSP4 parent;
+        private PlugInPin parent;
         private string NodeName;
     
-        private mlBase LNG = new mlBase(Languages.Deutsch);
+        private mL LNG;
 
         /// <summary>
         /// Builds the panel for one plugin instance; the toolbar texts are set from the chosen
         /// language, but LoadData must run before any button is used, because every handler reads
         /// the card and container fields.
         /// </summary>
-        public ucContainerHandling(Languages Language, libBaseCSP4 PlugIn) {
+        public ucContainerHandling(mL Language, PlugInPin PlugIn) {
             InitializeComponent();
             this.parent = PlugIn;
-            LNG.Language = Language;
+            LNG = Language;
      
             bDelete.Text            = LNG.get("bDelete");
             bCert.Text              = LNG.get("bCert");
@@ -76,7 +76,7 @@ namespace libBaseCSP4 {
         public void ReloadInternalData() {
             // Builds a new view on every call and docks it into panel1, so the displayed values
             // reflect the current myInfo and myX509Cert.
-            ucParamsView keys = new ucParamsView(LNG.get("ContainerInfo"), new mlBase(Languages.Deutsch));
+            ucParamsView keys = new ucParamsView(LNG.get("ContainerInfo"), LNG);
          
             /* Fill the Content of the Keys */
             keys.addKey("GUID", myInfo.GuidAsString);

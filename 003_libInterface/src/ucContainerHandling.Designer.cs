@@ -1,4 +1,4 @@
-namespace libBaseCSP4 {
+namespace libInterface {
     partial class ucContainerHandling {
         /// <summary> 
         /// Required designer variable.

@@ -4,13 +4,13 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 
-namespace libBaseCSP4
+namespace libInterface
 {
     public partial class frmReset : Form
     {
         /// <summary>
-        /// Each reset option mirrors one checkbox; the designer disables all three, so callers get
-        /// the designer defaults (map files true, cache false).
+        /// Each reset option mirrors one checkbox; the designer disables all four, so callers get
+        /// the designer defaults (map files true, cache and card apps false).
         /// </summary>
         public bool ResetCMAP
         {
@@ -23,6 +23,10 @@ namespace libBaseCSP4
         public bool ResetCACHE
         {
             get { return cbCache.Checked; }
+        }
+        public bool ResetCARDAPPS
+        {
+            get { return cbCardApps.Checked; }
         }
 
 

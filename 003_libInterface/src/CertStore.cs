@@ -1,7 +1,7 @@
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 
-namespace libBaseCSP;
+namespace libInterface;
 
 public class CertStore
 {

@@ -1,5 +1,5 @@
 #nullable disable
-namespace libBaseCSP4
+namespace libInterface
 {
     partial class frmReset
     {
@@ -23,6 +23,7 @@ namespace libBaseCSP4
             this.cbCMapFile = new System.Windows.Forms.CheckBox();
             this.cbTsecMapfile = new System.Windows.Forms.CheckBox();
             this.cbCache = new System.Windows.Forms.CheckBox();
+            this.cbCardApps = new System.Windows.Forms.CheckBox();
             this.pictureBox1 = new System.Windows.Forms.PictureBox();
             this.cbFiles = new System.Windows.Forms.CheckedListBox();
             this.label1 = new System.Windows.Forms.Label();
@@ -106,6 +107,18 @@ namespace libBaseCSP4
             this.cbCache.Text = "CSP Cache - File leeren";
             this.cbCache.UseVisualStyleBackColor = true;
             // 
+            // cbCardApps
+            // 
+            this.cbCardApps.AutoSize = true;
+            this.cbCardApps.Enabled = false;
+            this.cbCardApps.Location = new System.Drawing.Point(46, 107);
+            this.cbCardApps.Margin = new System.Windows.Forms.Padding(4, 3, 4, 3);
+            this.cbCardApps.Name = "cbCardApps";
+            this.cbCardApps.Size = new System.Drawing.Size(147, 19);
+            this.cbCardApps.TabIndex = 4;
+            this.cbCardApps.Text = "CSP Cardapps - File zurücksetzen";
+            this.cbCardApps.UseVisualStyleBackColor = true;
+            // 
             // pictureBox1
             // 
             this.pictureBox1.Image = ((System.Drawing.Image)(resources.GetObject("pictureBox1.Image")));
@@ -148,6 +161,7 @@ namespace libBaseCSP4
             this.Controls.Add(this.cbFiles);
             this.Controls.Add(this.pictureBox1);
             this.Controls.Add(this.cbCache);
+            this.Controls.Add(this.cbCardApps);
             this.Controls.Add(this.cbTsecMapfile);
             this.Controls.Add(this.cbCMapFile);
             this.Controls.Add(this.panel1);
@@ -168,6 +182,7 @@ namespace libBaseCSP4
         private System.Windows.Forms.CheckBox cbCMapFile;
         private System.Windows.Forms.CheckBox cbTsecMapfile;
         private System.Windows.Forms.CheckBox cbCache;
+        private System.Windows.Forms.CheckBox cbCardApps;
         private System.Windows.Forms.PictureBox pictureBox1;
         private System.Windows.Forms.CheckedListBox cbFiles;
         private System.Windows.Forms.Label label1;
