@@ -1,14 +1,106 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
-using libPCSC;
+using System.Windows.Forms;
+using libInterface;
+using libSmartCard;
+using libSmartCard.UI;
 using libSmartCard.Utility;
 using Xunit;
 
 namespace Security.Tests;
 
-/// <summary>Base CSP plug-ins (005, 006): the map-file and container rules they rest on.</summary>
+/// <summary>Base CSP plug-ins (005, 006): their views on the stand-in card, and the map-file and container
+/// rules they rest on.</summary>
+[Collection("StandInCard")]
 public class BaseCspTests
 {
+    // Base CSP 4 (QUANEVIO 4 IDLM): each view of the plug-in, shown on selecting its node, lists what the
+    // card's mini-driver files hold (46 container slots, two of them used; the five VFS file entries).
+    [Theory]
+    [InlineData("MapFile", typeof(libBaseCSP4.ucMapFileView), 46)]
+    [InlineData("TSECFile", typeof(libBaseCSP4.ucTSECFileView), 46)]
+    [InlineData("FileSystem", typeof(libBaseCSP4.ucFileSystem), 5)]
+    [InlineData("CSPConfig", typeof(libBaseCSP4.ucCSPConfig), -1)]
+    public void BaseCsp4Views(string node, Type view, int rows)
+    {
+        using var standIn = new StandInCard("quanevio4-idlm.xml");
+        SmartCard card = new CardFactory(false).getCard(standIn.Reader);
+        var plugIn = new libBaseCSP4.libBaseCSP4();
+        var cardNode = new TreeNode();
+        plugIn.Init(cardNode, null);
+        UserControl shown = null;
+        plugIn.UserControlChanged += (s, e) => shown = e.Control;
+        Assert.True(plugIn.Initialize(card, new VersionInformation { Applications = new List<Applications>(card.ListApplications()), Versiontype = VersionType.CardManager }));
+
+        Assert.True(plugIn.NodeSelected(cardNode.Nodes[0].Nodes[node]));
+        Assert.IsType(view, shown);
+        if (rows >= 0)
+        {
+            // placed on a form as in the program, so that the bound file list gets its rows
+            using var form = new Form();
+            form.Controls.Add(shown);
+            form.CreateControl();
+            Assert.Equal(rows, shown.Controls.OfType<DataGridView>().Single().Rows.Count);
+        }
+    }
+
+    // The default flag: setting container 1 as default clears it on container 0 (CMAP on the card's VFS,
+    // 006), and on the MSCP card a new container is activated, made default and invalidated again (005).
+    [Fact]
+    public void DefaultContainer()
+    {
+        using (var standIn = new StandInCard("quanevio4-idlm.xml"))
+        {
+            SmartCard card = new CardFactory(false).getCard(standIn.Reader);
+            quanevioVFS.AIDCSP = CSP.AIDCSP11;
+            Assert.True(CSPUniCard.setDefaultContainer(1, card));
+            MiniDriverContainerInfo[] c = quanevioVFS.readContainerInfo(card);
+            Assert.Equal(new byte[] { 1, 3 }, new[] { c[0].myCMAP.Flags, c[1].myCMAP.Flags });
+        }
+        using (var standIn = new StandInCard("idkey-1.0.xml"))
+        {
+            SmartCard card = new CardFactory(false).getCard(standIn.Reader);
+            ContainerInfo k = ContainerInfo.readContainerInfo(card)[0];
+            Assert.False(k.Valid);
+            Assert.Equal(0, CSP.activateContainer(k.TSECIndex, card, (short)k.KeySize, k.SignatureKey));
+            k = ContainerInfo.readContainerInfo(card)[0];
+            Assert.True(k.Valid && k.Default);
+            Assert.True(CSP.invalidateContainer(k.Id, card));
+            Assert.False(ContainerInfo.readContainerInfo(card)[0].Valid);
+        }
+    }
+
+    // KeyManager's import path: the RSA key and certificate of a PKCS#12 file (BaseCsp/import.p12, password
+    // 1234) go into the first TCKey container of the MSCP card: the certificate over its certificate file,
+    // new private and public key files, the key's description record. A certificate without its key is
+    // not importable.
+    [Fact]
+    public void ImportP12IntoContainer()
+    {
+        using var standIn = new StandInCard("idkey-1.0.xml");
+        SmartCard card = new CardFactory(false).getCard(standIn.Reader);
+        ContainerInfo c = ContainerInfo.readContainerInfo(card)[0];
+        var k = new KeyInfo(false)
+        {
+            Aid = c.AIDAsString, Id = c.KeyID.ToString("X2"), CertificateFile = c.FileIDCertAsString, CertDeletable = true,
+            PrivateKeyFile = c.FileIDPrivate.ToString("X4"), PublicKeyFile = c.FileIDPublic.ToString("X4"), KeyDFile = c.FileIDKeyD.ToString("X4"),
+        };
+        string dir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BaseCsp");
+        var p12 = new X509Certificate2(Path.Combine(dir, "import.p12"), "1234", X509KeyStorageFlags.Exportable);
+        Assert.False(k.Importable(new X509Certificate2(Path.Combine(dir, "import.cer"))));
+
+        Assert.True(card.Login(0, Encoding.ASCII.GetBytes("123456")).Success);
+        Assert.True(new KeyManager(card, Languages.German).importP12(k, p12, "1234"));
+        Assert.Equal(p12.Thumbprint, CertificateManager.LoadCert(card, k.Aid, k.CertificateFile).Thumbprint);
+        byte[] modulus = ((RSA)p12.PublicKey.Key).ExportParameters(false).Modulus;
+        Assert.Contains(BitConverter.ToString(modulus), BitConverter.ToString(KeyManager.ReadPublicKeyData(card, k)));
+    }
+
     static CMAPEntry Entry(string name, byte flags)
     {
         var e = new CMAPEntry();

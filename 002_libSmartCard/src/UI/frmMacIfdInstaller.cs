@@ -114,9 +114,9 @@ public class frmMacIfdInstaller : Form
         else
         {
             var xmlDocument = new XmlDocument();
-            xmlDocument.Load("C:\\temp\\usb.xml");
+            if (File.Exists("C:\\temp\\usb.xml")) xmlDocument.Load("C:\\temp\\usb.xml");
             // Off macOS, a fixed XML file and the fixed text 'SD_QUANEVIO' stand in for the profiler
-            // output and the volume label.
+            // output and the volume label; without the file no drive is listed.
             var xmlNode = xmlDocument.SelectSingleNode("//*[text()[contains(.,'SD_QUANEVIO')]]");
             try
             {
@@ -464,6 +464,8 @@ public class frmMacIfdInstaller : Form
         Drive.Name = "Drive";
         Drive.ReadOnly = true;
         ilStatus.ImageStream = (ImageListStreamer)resources.GetObject("ilStatus.ImageStream");
+        // The status art is missing: six blank placeholders under the keys below.
+        if (ilStatus.Images.Count == 0) for (var i = 0; i < 6; i++) ilStatus.Images.Add(new Bitmap(16, 16));
         ilStatus.TransparentColor = Color.Transparent;
         ilStatus.Images.SetKeyName(0, "sdok");
         ilStatus.Images.SetKeyName(1, "cdrom");

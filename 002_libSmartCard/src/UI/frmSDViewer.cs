@@ -323,6 +323,8 @@ namespace libSmartCard.UI
             // ilStatus
             // 
             ilStatus.ImageStream = (System.Windows.Forms.ImageListStreamer)resources.GetObject("ilStatus.ImageStream");
+            // The status art is missing: six blank placeholders under the keys below.
+            if (ilStatus.Images.Count == 0) for (int i = 0; i < 6; i++) ilStatus.Images.Add(new System.Drawing.Bitmap(16, 16));
             ilStatus.TransparentColor = System.Drawing.Color.Transparent;
             ilStatus.Images.SetKeyName(0, "sdok");
             ilStatus.Images.SetKeyName(1, "cdrom");
