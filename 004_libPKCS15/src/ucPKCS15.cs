@@ -42,6 +42,7 @@ namespace libPKCS15
                     i.Tag = new string[] { "DF15", f.FileIDAsString };
                     lvContent.Items.Add(i);
                 }
+            fitColumns();
         }
 
         /// <summary>
@@ -83,6 +84,7 @@ namespace libPKCS15
                 i.Tag = pathToFile(fileId, row);
                 lvContent.Items.Add(i);
             }
+            fitColumns();
         }
 
         void setColumns(params string[] names)
@@ -91,6 +93,15 @@ namespace libPKCS15
             lvContent.Columns.Clear();
             foreach (string n in names)
                 lvContent.Columns.Add(n, 120);
+        }
+
+        /// <summary>
+        /// Widens each column to its caption and its longest entry.
+        /// </summary>
+        void fitColumns()
+        {
+            foreach (ColumnHeader c in lvContent.Columns)
+                c.Width = -2;
         }
 
         /// <summary>
