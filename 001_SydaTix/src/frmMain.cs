@@ -37,6 +37,8 @@ namespace SydaTix
         TreeNode cardNode;
         TreeNode lastSelected;
         List<ToolStripItem> pluginItems = new List<ToolStripItem>();
+        /// <summary>The status line that a timed notification gives way to again.</summary>
+        string status = "";
 
         public frmMain()
         {
@@ -242,7 +244,11 @@ namespace SydaTix
         {
             ISmartPlugIn p = plugins.getPlugInByName(name);
             if (p == null || card == null) return;
+            // The plug-in's nodes go away: select the card node first, and read the applications
+            // again, since a reload means the card changed.
+            tvCard.SelectedNode = cardNode;
             p.DeActivate();
+            ver.Applications = new List<Applications>(card.ListApplications());
             p.Init(cardNode, pnlPlugin);
             p.Initialize(card, ver);
             p.Language = lang;
@@ -339,7 +345,8 @@ namespace SydaTix
         }
 
         /// <summary>
-        /// Shows a message in the status bar; with a timeout it goes away after that many ms.
+        /// Shows a message in the status bar; with a timeout it gives way to the last message
+        /// without one after that many ms.
         /// </summary>
         private void Notify(string text, int timeout = 0)
         {
@@ -351,13 +358,13 @@ namespace SydaTix
                 tNotify.Interval = timeout;
                 tNotify.Start();
             }
+            else
+                status = text;
         }
 
         private void tNotify_Tick(object sender, EventArgs e)
         {
-            tNotify.Stop();
-            lNotify.Image = null;
-            lNotify.Text = "";
+            Notify(status);
         }
     }
 }
