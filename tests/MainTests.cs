@@ -17,7 +17,7 @@ namespace Security.Tests;
 /// checks run in that domain too (the static methods below) and read the window on its UI thread.
 /// </summary>
 [Collection("StandInCard")]
-public class MainTests
+public partial class MainTests
 {
     static readonly mlCardManager ml = new mlCardManager(Languages.German);
 

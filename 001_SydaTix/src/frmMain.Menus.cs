@@ -71,9 +71,8 @@ namespace SydaTix
 
         private void bExtended_Click(object sender, EventArgs e)
         {
-            // The plug-ins take ExtendedView when they build their controls: build them again.
-            if (ver != null)
-                ver.ExtendedView = bExtended.Checked;
+            // The plug-ins take ExtendedView when they build their controls: build them again,
+            // ConnectReader takes the flag.
             if (card != null)
                 ConnectReader(card.Reader);
         }

@@ -50,6 +50,7 @@ namespace SydaTix
         private void frmMain_Load(object sender, EventArgs e)
         {
             ml = new mlCardManager(lang);
+            BuildMenus();
             UIlanguage.set(lang);
             MessageBoxes.setLanguage(lang);
             this.Text = UIlanguage.get("AppName");
@@ -149,8 +150,8 @@ namespace SydaTix
                 ver.QuanevioMajorVersion = card.getMajorVersion();
                 ver.QuanevioMinorVersion = card.getMinorVersion();
                 ver.PathToConfig = Path.GetDirectoryName(typeof(frmMain).Assembly.Location) + VersionInformation.Separator + "config" + VersionInformation.Separator;
-                ver.UsePinPad = false;
-                ver.ExtendedView = false;
+                ver.UsePinPad = menu_PinPad.Checked;
+                ver.ExtendedView = bExtended.Checked;
                 ver.Language = lang;
                 ver.Versiontype = VersionType.CardManager;
 
@@ -189,7 +190,7 @@ namespace SydaTix
         private void LoadPlugIns()
         {
             if (plugins == null) return;
-            foreach (ISmartPlugIn p in plugins.getPlugIns())
+            foreach (ISmartPlugIn p in RankedPlugIns())
             {
                 if (!plugins.isActivated(p)) continue;
                 try
