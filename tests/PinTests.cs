@@ -274,25 +274,23 @@ public class PinTests
                 while (DateTime.Now < end && !done)
                 {
                     Thread.Sleep(100);
-                    foreach (var f in Application.OpenForms.Cast<Form>().ToArray())
+                    try
                     {
-                        if (!seen.Add(f))
-                            continue;
-                        string answer = (f is PasswordEnter || f is PinChange || f is CRKeyEnter || f is CRKeyChange) && next < answers.Length ? answers[next++] : null;
-                        f.Invoke((Action)(() =>
+                        foreach (var f in Application.OpenForms.Cast<Form>().ToArray())
                         {
-                            if (answer == null)
-                            {
-                                f.Close();
-                                return;
-                            }
-                            var boxes = All(f).Where(c => c is TextBoxBase).OrderBy(c => c.TabIndex).ToArray();
-                            var lines = answer.Split('\n');
-                            for (int i = 0; i < boxes.Length && i < lines.Length; i++)
-                                boxes[i].Text = lines[i];
-                            ((Button)f.AcceptButton).Enabled = true;
-                            f.AcceptButton.PerformClick();
-                        }));
+                            if (seen.Contains(f) || !f.IsHandleCreated || !f.Visible)
+                                continue;
+                            bool dialog = f is PasswordEnter || f is PinChange || f is CRKeyEnter || f is CRKeyChange;
+                            string answer = dialog && next < answers.Length ? answers[next] : null;
+                            f.Invoke((Action)(() => Fill(f, answer)));
+                            seen.Add(f);
+                            if (answer != null)
+                                next++;
+                        }
+                    }
+                    catch (Exception)
+                    {
+                        // a form that closed or is not ready yet: looked at again in the next round
                     }
                 }
             });
@@ -300,6 +298,23 @@ public class PinTests
             click();
             done = true;
             t.Join();
+        }
+
+        /// <summary>Fills the text boxes with the lines of answer and presses OK; no answer closes the form.</summary>
+        private static void Fill(Form f, string answer)
+        {
+            if (answer == null)
+            {
+                f.Close();
+                return;
+            }
+            var boxes = All(f).Where(c => c is TextBoxBase).OrderBy(c => c.TabIndex).ToArray();
+            var lines = answer.Split('\n');
+            for (int i = 0; i < boxes.Length && i < lines.Length; i++)
+                boxes[i].Text = lines[i];
+            var ok = (Button)f.AcceptButton ?? All(f).OfType<Button>().First(b => b.DialogResult == DialogResult.OK);
+            ok.Enabled = true;
+            ok.PerformClick();
         }
 
         public void Dispose()

@@ -41,7 +41,7 @@ public sealed class StandInCard : IDisposable
                 RedirectStandardOutput = true,
             }
         };
-        card.OutputDataReceived += (s, e) => { if (e.Data != null) File.AppendAllText("/tmp/h6/card.log", e.Data + "\n"); if (e.Data != null && e.Data.StartsWith("ATR")) ready.Set(); };
+        card.OutputDataReceived += (s, e) => { if (e.Data != null && e.Data.StartsWith("ATR")) ready.Set(); };
         card.Start();
         card.BeginOutputReadLine();
         if (!ready.Wait(20000))
