@@ -15,6 +15,7 @@ namespace libInterface
         public ucPlugInPage(string title, string text)
         {
             Label lText = new Label();
+            lText.UseMnemonic = false;
             lText.Text = text;
             lText.Dock = DockStyle.Fill;
             lText.Padding = new Padding(6);
