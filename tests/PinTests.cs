@@ -200,12 +200,9 @@ public class PinTests
         {
             standIn = new StandInCard(profile, 35964);
             Card = new CardFactory(false).getCard(standIn.Reader);
-            string root = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(root, "Security.slnx")))
-                root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
             var ver = new VersionInformation
             {
-                PathToConfig = Path.Combine(root, "001_SydaTix", "config") + VersionInformation.Separator,
+                PathToConfig = Path.Combine(StandInCard.Root, "001_SydaTix", "config") + VersionInformation.Separator,
                 Applications = Card.ListApplications().ToList(),
                 QuanevioMajorVersion = Card.getMajorVersion(),
                 QuanevioMinorVersion = Card.getMinorVersion(),

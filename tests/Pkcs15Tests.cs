@@ -127,12 +127,9 @@ public class Pkcs15Tests
         {
             standIn = new StandInCard(profile);
             Card = new CardFactory(false).getCard(standIn.Reader);
-            string root = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(root, "Security.slnx")))
-                root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
             ver = new VersionInformation
             {
-                PathToConfig = Path.Combine(root, "001_SydaTix", "config") + VersionInformation.Separator,
+                PathToConfig = Path.Combine(StandInCard.Root, "001_SydaTix", "config") + VersionInformation.Separator,
                 QuanevioMajorVersion = Card.getMajorVersion(),
                 Language = Languages.English,
             };

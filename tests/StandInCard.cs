@@ -17,14 +17,24 @@ public sealed class StandInCard : IDisposable
     /// <summary>The vpcd reader that holds the card.</summary>
     public string Reader { get; }
 
+    /// <summary>The repository's root folder (the one holding Security.slnx).</summary>
+    public static string Root
+    {
+        get
+        {
+            string root = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "Security.slnx")))
+                root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
+            return root;
+        }
+    }
+
     /// <param name="profile">file name in stubs/cards/, e.g. "quanevio4-idlm.xml"</param>
     /// <param name="port">35963 for "Virtual PCD 00 00", 35964 for "Virtual PCD 00 01"</param>
     public StandInCard(string profile, int port = 35963)
     {
         Reader = port == 35964 ? Reader1 : Reader0;
-        string root = AppDomain.CurrentDomain.BaseDirectory;
-        while (!File.Exists(Path.Combine(root, "Security.slnx")))
-            root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
+        string root = Root;
         if (Run("pgrep", "-x pcscd") != 0)
         {
             Run("pcscd", "");
