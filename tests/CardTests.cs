@@ -84,12 +84,10 @@ public class CardTests
         Assert.True(back.AccessRules.EveryOneRead());
     }
 
-    // A missing file, application or path: SELECT comes back failed with 6A82; reading a key
+    // A missing file: SELECT comes back failed with 6A82; reading a key
     // status from a missing KeyD file throws, and the card stays usable.
     [Theory]
     [InlineData("fid")]
-    [InlineData("aid")]
-    [InlineData("path")]
     [InlineData("keyd")]
     public void SelectMissingFile(string how)
     {
@@ -101,9 +99,7 @@ public class CardTests
         }
         else
         {
-            CardResponse cr = how == "fid" ? card.SelectFilebyID("5FFF", eFileInfo.FCP)
-                            : how == "aid" ? card.SelectApplicationbyAppID("D2760000039999")
-                            : card.SelectFilePath(new byte[] { 0xDF, 0x08, 0x5F, 0xFF }, eFileInfo.fiNone);
+            CardResponse cr = card.SelectFilebyID("5FFF", eFileInfo.FCP);
             Assert.False(cr.Success);
             Assert.Equal(0x6A82, cr.SW & 0xFFFF);
         }

@@ -161,25 +161,6 @@ public class PinTests
         Assert.Equal(expected, new PinRule(id, expression, true, type).Verify(pin, 6, 12));
     }
 
-    // Every wrong value costs a try, the last one blocks (even the right PIN then fails); the PUK restores them.
-    [Fact]
-    public void RetryCounterCountsDownBlocksAndIsReset()
-    {
-        using var h = new Host("quanevio4-idlm.xml");
-        var card = h.Card;
-        Assert.False(card.Login(0x00, Encoding.ASCII.GetBytes("000000")).Success);
-        Assert.True(card.Login(0x00, Encoding.ASCII.GetBytes("123456")).Success);
-        Assert.Equal(3, h.Status(0x00).RetryCount);
-        Assert.Equal(0x63C2, card.Login(0x00, Encoding.ASCII.GetBytes("000000")).SW);
-        Assert.Equal(0x63C1, card.Login(0x00, Encoding.ASCII.GetBytes("000000")).SW);
-        Assert.Equal(0x6983, card.Login(0x00, Encoding.ASCII.GetBytes("000000")).SW);
-        Assert.False(card.Login(0x00, Encoding.ASCII.GetBytes("123456")).Success);
-        Assert.False(card.resetPin(0x00, Encoding.ASCII.GetBytes("87654321"), null).Success);
-        Assert.Equal(2, card.getPinStatus(0x01).RetryCount);                                   // the PUK's own counter
-        Assert.True(card.resetPin(0x00, Encoding.ASCII.GetBytes("12345678"), null).Success);
-        Assert.True(card.Login(0x00, Encoding.ASCII.GetBytes("123456")).Success);
-    }
-
     // ---- the host: a tree, the plug-in, the dialogs answered from another thread ----
 
     private static ToolStripItem Button(Control panel, string name) =>

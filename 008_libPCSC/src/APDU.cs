@@ -1,7 +1,7 @@
-namespace libPCSC;
-
 using System;
 using System.Collections.Generic;
+
+namespace libPCSC;
 
 /// <summary>ISO 7816-4 command APDU; COMMAND is the encoded form passed to pcscWrapper.Transmit.</summary>
 public class APDU

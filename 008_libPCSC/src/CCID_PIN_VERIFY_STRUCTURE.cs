@@ -1,6 +1,6 @@
-namespace libPCSC;
-
 using System.Runtime.InteropServices;
+
+namespace libPCSC;
 
 /// <summary>PC/SC v2 part 10 PIN_VERIFY_STRUCTURE (packed, little-endian words).</summary>
 [StructLayout(LayoutKind.Sequential, Pack = 1)]

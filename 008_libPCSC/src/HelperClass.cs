@@ -1,9 +1,9 @@
-namespace libPCSC;
-
 using System;
 using System.Diagnostics;
 using System.Globalization;
 using System.Text;
+
+namespace libPCSC;
 
 /// <summary>Static conversion and platform helpers shared by the card libraries.</summary>
 public static class HelperClass

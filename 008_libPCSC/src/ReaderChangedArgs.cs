@@ -1,6 +1,6 @@
-namespace libPCSC;
-
 using System;
+
+namespace libPCSC;
 
 /// <summary>A card was inserted into (CardRemoved false) or removed from (true) a reader.</summary>
 public class ReaderChangedArgs : EventArgs

@@ -1,8 +1,8 @@
-namespace libPCSC;
-
 using System;
 using System.Collections.Generic;
 using System.Linq;
+
+namespace libPCSC;
 
 /// <summary>BER-TLV object: parses the first TLV of a buffer and builds TLV encodings.</summary>
 public class TLVObject

@@ -1,17 +1,12 @@
-namespace libPCSC;
-
 using System;
+
+namespace libPCSC;
 
 /// <summary>A PC/SC call failed; Message holds the function and the PC/SC error text.</summary>
 public class pcscException : Exception
 {
-    /// <summary>The PC/SC return code (0 when raised without one).</summary>
+    /// <summary>The PC/SC return code.</summary>
     public uint ErrorCode { get; }
-
-    /// <summary>Error with a plain message.</summary>
-    public pcscException(string message) : base(message)
-    {
-    }
 
     /// <summary>Error of a PC/SC function with its return code.</summary>
     public pcscException(string function, uint errorCode) : base(function + ": " + pcscWrapper.ErrorText(errorCode))

@@ -1,8 +1,8 @@
-namespace libPCSC;
-
 using System;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
+
+namespace libPCSC;
 
 /// <summary>Severity of a log line.</summary>
 public enum LogLevel

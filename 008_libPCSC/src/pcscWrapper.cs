@@ -1,5 +1,3 @@
-namespace libPCSC;
-
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -7,6 +5,8 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
+
+namespace libPCSC;
 
 /// <summary>
 /// PC/SC access through winscard.dll (libpcsclite.so.1 on Linux by libPCSC.dll.config). Handles, DWORDs and
@@ -37,17 +37,11 @@ public class pcscWrapper
     public const uint SCARD_STATE_EMPTY = 0x0010;
     /// <summary>Reader state bit: a card is present.</summary>
     public const uint SCARD_STATE_PRESENT = 0x0020;
-    /// <summary>Reader state bit: card used exclusively by another application.</summary>
-    public const uint SCARD_STATE_EXCLUSIVE = 0x0080;
     /// <summary>Reader state bit: card in use (shared).</summary>
     public const uint SCARD_STATE_INUSE = 0x0100;
-    /// <summary>Reader state bit: card does not answer (no ATR).</summary>
-    public const uint SCARD_STATE_MUTE = 0x0200;
 
     /// <summary>Success.</summary>
     public const uint SCARD_S_SUCCESS = 0;
-    /// <summary>The call was cancelled by SCardCancel.</summary>
-    public const uint SCARD_E_CANCELLED = 0x80100002;
     /// <summary>Timeout.</summary>
     public const uint SCARD_E_TIMEOUT = 0x8010000A;
     /// <summary>No card in the reader.</summary>
@@ -117,8 +111,6 @@ public class pcscWrapper
         public static extern nint SCardEndTransaction(nuint hCard, nuint dwDisposition);
         [DllImport("winscard.dll", CharSet = CharSet.Ansi)]
         public static extern nint SCardGetStatusChange(nuint hContext, nuint dwTimeout, [In, Out] SCARD_READERSTATE[] rgReaderStates, nuint cReaders);
-        [DllImport("winscard.dll")]
-        public static extern nint SCardCancel(nuint hContext);
     }
 
     private static uint code(nint rv) => unchecked((uint)(long)rv);
@@ -173,10 +165,6 @@ public class pcscWrapper
         public byte[] ATR { get; }
         /// <summary>A card is in the reader.</summary>
         public bool CardPresent => (State & SCARD_STATE_PRESENT) != 0;
-        /// <summary>Another application holds the card exclusively.</summary>
-        public bool Exclusive => (State & SCARD_STATE_EXCLUSIVE) != 0;
-        /// <summary>The card does not answer.</summary>
-        public bool Mute => (State & SCARD_STATE_MUTE) != 0;
 
         internal ReaderStatus(string reader, uint state, byte[] atr)
         {
@@ -191,7 +179,6 @@ public class pcscWrapper
 
     private readonly SynchronizationContext syncContext;
     private Thread monitorThread;
-    private volatile bool monitoring;
     private nuint monitorContext;
 
     /// <summary>Creates the wrapper; captures the current SynchronizationContext for ReaderChanged.</summary>
@@ -379,21 +366,8 @@ public class pcscWrapper
         if (monitorThread != null)
             return;
         monitorContext = EstablishContext();
-        monitoring = true;
         monitorThread = new Thread(monitorLoop) { IsBackground = true, Name = "pcscWrapper monitor" };
         monitorThread.Start();
-    }
-
-    /// <summary>Stops the monitoring thread and releases its context.</summary>
-    public void StopMonitoring()
-    {
-        if (monitorThread == null)
-            return;
-        monitoring = false;
-        Native.SCardCancel(monitorContext);
-        monitorThread.Join(2000);
-        ReleaseContext(monitorContext);
-        monitorThread = null;
     }
 
     private void monitorLoop()
@@ -402,7 +376,7 @@ public class pcscWrapper
         var known = new Dictionary<string, uint>();
         uint pnpState = SCARD_STATE_UNAWARE;
         bool first = true;
-        while (monitoring)
+        while (true)
         {
             string[] readers;
             try
@@ -434,8 +408,6 @@ public class pcscWrapper
             {
                 freeStates(states);
             }
-            if (!monitoring)
-                break;
             if (rc == SCARD_E_TIMEOUT)
                 continue;
             if (rc != SCARD_S_SUCCESS)

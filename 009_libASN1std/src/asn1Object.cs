@@ -1,7 +1,7 @@
-namespace libASN1std;
-
 using System.Collections.Generic;
 using System.Linq;
+
+namespace libASN1std;
 
 /// <summary>A DER element: one tag and its content, encoded as tag, DER length and content.</summary>
 public abstract class asn1Object

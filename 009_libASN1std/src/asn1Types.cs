@@ -1,8 +1,8 @@
-namespace libASN1std;
-
 using System.Globalization;
 using System.Linq;
 using System.Text;
+
+namespace libASN1std;
 
 /// <summary>SEQUENCE (30).</summary>
 public class asn1Sequence : asn1Constructed

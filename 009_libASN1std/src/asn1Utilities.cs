@@ -1,6 +1,6 @@
-namespace libASN1std;
-
 using System.Collections.Generic;
+
+namespace libASN1std;
 
 /// <summary>DER length fields.</summary>
 public static class asn1Utilities

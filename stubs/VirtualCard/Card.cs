@@ -1,9 +1,8 @@
 // Stand-in for the smart card (a device), used because no real card is available.
 // The card's state and the command dispatch. Command handlers live in the Card.*.cs partial-class files,
 // each marked with [Ins(..)]: Card.Files.cs (SELECT, binary, CREATE/DELETE/ACTIVATE), Card.Records.cs,
-// Card.Info.cs (80 AA). Later work adds its own file the same way, e.g. Card.Pins.cs (VERIFY 20, CHANGE 24,
-// RESET RETRY COUNTER 2C, 80 AA 09 with the DFs' Pin objects; implementing OnReset/CheckAccess below)
-// or Card.Keys.cs (MSE 22, PSO 2A, key generation, 44 with P1 21).
+// Card.Info.cs (80 AA), Card.Pins.cs (VERIFY 20, CHANGE 24, RESET RETRY COUNTER 2C, 80 AA 09, GET CHALLENGE,
+// EXTERNAL AUTHENTICATE; its OnReset clears the security state) and Card.Access.cs (CheckAccess: the access rules).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -44,10 +43,10 @@ namespace VirtualCard
             OnReset();
         }
 
-        /// <summary>Hook for later work: clear what VERIFY and co. have opened.</summary>
+        /// <summary>Clears what VERIFY and co. have opened (Card.Pins.cs).</summary>
         partial void OnReset();
 
-        /// <summary>Hook for later work: throw a CardException (6982, ...) when the access rules of f deny the command.</summary>
+        /// <summary>Throws a CardException (6982) when the access rules of f deny the command (Card.Access.cs).</summary>
         partial void CheckAccess(CardFile f, Apdu a);
 
         public int FreeMemory => Memory - MF.Used;

@@ -24,11 +24,11 @@ namespace VirtualCard
         public int MaxRecordSize, MaxRecords;
         public byte[] Data = new byte[0];
         public List<byte[]> Records = new List<byte[]>();
-        /// <summary>Value of the access rule template AB, kept as given (checked by later work, see Card.CheckAccess).</summary>
+        /// <summary>Value of the access rule template AB, kept as given and checked by Card.CheckAccess.</summary>
         public byte[] AccessRules;
         /// <summary>Further FCP objects kept as given and returned in the FCP (e.g. 85: internal file type and flags).</summary>
         public List<byte[]> Extra = new List<byte[]>();
-        /// <summary>Password objects of this DF (declared by the profile; VERIFY and co. come with later work).</summary>
+        /// <summary>Password objects of this DF (declared by the profile; VERIFY and co. in Card.Pins.cs).</summary>
         public List<Pin> Pins = new List<Pin>();
         public CardFile Parent;
         public List<CardFile> Children = new List<CardFile>();
