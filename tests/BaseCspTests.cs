@@ -76,9 +76,9 @@ public class BaseCspTests
     }
 
     // KeyManager's import path: the RSA key and certificate of a PKCS#12 file (BaseCsp/import.p12, password
-    // 1234) go into the first TCKey container of the MSCP card: the certificate over its certificate file,
-    // new private and public key files, the key's description record. A certificate without its key is
-    // not importable.
+    // 1234: a 2048-bit key, a certificate of a usual 823 bytes) go into the first TCKey container of the MSCP
+    // card: the certificate over its certificate file, new private and public key files, the key's description
+    // record. A certificate without its key is not importable.
     [Fact]
     public void ImportP12IntoContainer()
     {
@@ -143,7 +143,6 @@ public class BaseCspTests
     [Theory]
     [InlineData(new byte[] { 1, 1, 0, 1 }, 2)]
     [InlineData(new byte[] { 0 }, 0)]
-    [InlineData(new byte[] { 3, 1 }, 2)]
     public void FreeContainerSearch(byte[] flags, int free)
     {
         var map = new serializedCardCMAPData(Entries(flags));

@@ -47,6 +47,22 @@ public partial class MainTests
         Assert.Contains(UIlanguage.get("ErrorReaderEmptyOrNoQUANEVIO"), app.Call(Page)[0]);
     }
 
+    // Choosing another reader while a Base CSP 4 page is open reads the card there in its place.
+    [Fact]
+    public void OtherReaderChosenWithBaseCsp4PageOpenReadsItsCard()
+    {
+        using var first = new StandInCard("quanevio4-idlm.xml");
+        using var second = new StandInCard("idkey-1.0.xml", 35964);
+        using var app = new App();
+        app.Call(SelectFileSystemViewer);
+        app.Call(ChooseReader1);
+        string[] tree = null;
+        for (int i = 0; i < 50 && !(tree = app.Call(Tree))[0].Contains("IDKey"); i++)
+            Thread.Sleep(100);
+        Assert.StartsWith("CardManager: IDKey 1.0 ", tree[0]);
+        Assert.DoesNotContain(tree, l => l.Contains("QUANEVIO 4 IDLM") || l.Contains("FileSystem"));
+    }
+
     [Fact]
     public void PlugInStatesSavedAreReadBackByNewHandler()
     {
@@ -92,6 +108,21 @@ public partial class MainTests
     static void Menu() => Result(OnUi(() =>
         ((ReaderSelectMenu)Window.MainMenuStrip.Items[0]).DropDownItems.Cast<ToolStripItem>()
             .Where(i => i.Enabled).Select(i => i.Text).ToArray()));
+
+    static void SelectFileSystemViewer() => Result(OnUi(() =>
+    {
+        TreeView tv = (TreeView)Window.Controls.Find("tvCard", true)[0];
+        tv.SelectedNode = tv.Nodes.Find("FileSystem", true)[0];
+        return new string[0];
+    }));
+
+    /// <summary>Kartenleser > the second reader; not waited for, since the program may answer with a box.</summary>
+    static void ChooseReader1()
+    {
+        Window.BeginInvoke(new Action(() => ((ReaderSelectMenu)Window.MainMenuStrip.Items[0]).DropDownItems.Cast<ToolStripItem>()
+            .First(i => i.Text.StartsWith(StandInCard.Reader1)).PerformClick()));
+        Result(new string[0]);
+    }
 
     static void SaveAndReadStates()
     {

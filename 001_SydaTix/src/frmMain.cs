@@ -230,6 +230,8 @@ namespace SydaTix
 
         private void UnloadCard()
         {
+            // Dropped first: while the plug-ins' nodes go, no other node is selected in their place.
+            tvCard.SelectedNode = null;
             if (plugins != null)
                 foreach (ISmartPlugIn p in plugins.getPlugIns())
                     p.DeActivate();

@@ -6,7 +6,7 @@ namespace libInterface
 {
     /// <summary>
     /// Card-wide events. The PIN results ucPinHandling reports are the same events as the
-    /// ones PinHandling passes on: a login, a wrong PIN, a PIN unblocked by init or reset.
+    /// ones PinHandling passes on: a login, a wrong PIN, a PIN unblocked by init, reset or change.
     /// </summary>
     public enum ControlCode
     {
@@ -20,10 +20,10 @@ namespace libInterface
         ControlPinWrong,
         ControlPinLocked,
         ControlPinUnLock,
-        PinChangeSuccess,
         PinSucess = ControlPinLogin,
         PinError = ControlPinWrong,
-        PinInitSuccsess = ControlPinUnLock
+        PinInitSuccsess = ControlPinUnLock,
+        PinChangeSuccess = ControlPinUnLock
     }
 
     /// <summary>

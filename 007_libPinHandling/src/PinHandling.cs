@@ -244,7 +244,7 @@ namespace libPinHandling
                             throwGlobalCardControl(this, GlobalCardControlArgs.PinWrongTry(Name, myCard.Reader, p.AppName, p.ID, p.Name, p.GlobalPin));
                     }
 
-                    else if (c == ControlCode.ControlPinUnLock || c == ControlCode.PinChangeSuccess)
+                    else if (c == ControlCode.ControlPinUnLock)
                         throwGlobalCardControl(this, GlobalCardControlArgs.PinUnLocked(Name, myCard.Reader, p.AppName, p.ID, p.Name, p.GlobalPin));
                 }
             }
