@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using System.Xml;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
+using System.Formats.Asn1;
 using System.Text;
 using System.IO;
 using System.Diagnostics;
@@ -79,11 +80,14 @@ namespace libInterface
         private static byte[] DecodePrivateKey(byte[] encodedPrivateKey)
         {
             // The PKCS#8 inner blob for EC is an RFC 5915 ECPrivateKey: SEQUENCE { INTEGER
-            // version, OCTET STRING privateKey, [0] parameters, [1] publicKey }. Only the OCTET
-            // STRING is read, so the optional tagged fields after it are ignored.
+            // version, OCTET STRING privateKey, [0] parameters, [1] publicKey }. Only the first
+            // two fields are read, so the optional tagged fields after them are ignored.
+            var reader = new AsnReader(encodedPrivateKey, AsnEncodingRules.DER);
+            reader = reader.ReadSequence();
+            reader.ReadInteger();
             // This is the raw private scalar with no tag or length. For a 256-bit curve it is 32
             // bytes.
-            byte[] privateKey = new TLVObject(encodedPrivateKey).getSubObject(0x04).Value;
+            byte[] privateKey = reader.ReadOctetString();
             return privateKey;
         }
 
@@ -705,10 +709,20 @@ namespace libInterface
                 // limit which curve is used.
                 ecdsa.KeySize = 256;
                 ecdsa.GenerateKey(ECCAlgo);
-                // net48 exports the private scalar and the point, not their DER forms; the
-                // SubjectPublicKeyInfo is built from the point.
+                // net48 exports the private scalar and the point, not their DER forms: the RFC 5915
+                // ECPrivateKey and the SubjectPublicKeyInfo are built from them.
                 ECParameters ecp = ecdsa.ExportParameters(true);
-                byte[] cspKeyPair = ecp.D;
+                var ecPrivateKey = new AsnWriter(AsnEncodingRules.DER);
+                using (ecPrivateKey.PushSequence())
+                {
+                    ecPrivateKey.WriteInteger(1);
+                    ecPrivateKey.WriteOctetString(ecp.D);
+                    using (ecPrivateKey.PushSequence(new Asn1Tag(TagClass.ContextSpecific, 0, true)))
+                        ecPrivateKey.WriteObjectIdentifier(ECCAlgo.Oid.Value);
+                    using (ecPrivateKey.PushSequence(new Asn1Tag(TagClass.ContextSpecific, 1, true)))
+                        ecPrivateKey.WriteBitString(SBConvert.Combine(new byte[] { 0x04 }, ecp.Q.X, ecp.Q.Y));
+                }
+                byte[] cspKeyPair = ecPrivateKey.Encode();
 
                 byte[] PublicKey = TLVObject.generateTLVObject(0x30, SBConvert.Combine(TLVObject.generateTLVObject(0x30, SBConvert.Combine(CryptoConfig.EncodeOID("1.2.840.10045.2.1"), CryptoConfig.EncodeOID(ECCAlgo.Oid.Value))), TLVObject.generateTLVObject(0x03, SBConvert.Combine(new byte[] { 0x00, 0x04 }, ecp.Q.X, ecp.Q.Y))));
                 PublicKey = decodePublicKey(PublicKey, kTarget, ECCAlgo);
