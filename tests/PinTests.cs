@@ -108,6 +108,8 @@ public class PinTests
         var panel = h.Open<ucPinHandling>("Pin 1");
         h.Click(panel, "bPinEnter", "123456");
         Assert.Equal(NotifyImages.OK, h.Notes.Last().Image);
+        h.Click(panel, "bPinChange", "123456", "470815\n470815");
+        Assert.True(h.Card.Login(0x00, Encoding.ASCII.GetBytes("470815")).Success);
     }
 
     [Fact]

@@ -77,6 +77,60 @@ namespace libSmartCard.SmartCards
             return new PinStatus_QUANEVIO3(new RAPDU(Transmit(new APDU(0x00, 0x20, 0x00, bPWDID).COMMAND)).StatusWord);
         }
 
+        // The reader's pin pad (PC/SC part 10, through the features it announces). A QUANEVIO PIN
+        // goes as ASCII of the entered length: byte units, at the start of the data, left-justified,
+        // no length field and no fixed block (bmFormatString 82, bmPINBlockString and
+        // bmPINLengthFormat 00); wPINMaxExtraDigit is the maximum, then the minimum length.
+
+        public override CardResponse LoginPinPad(byte bPWDID, int iMinLen, int iMaxLen)
+        {
+            byte[] verify = { 0x1E, 0x05, 0x82, 0x00, 0x00, (byte)iMaxLen, (byte)iMinLen, 0x02, 0x01, 0x09, 0x04, 0x00,
+                              0x00, 0x00, 0x00, 0x04, 0x00, 0x00, 0x00, 0x00, 0x20, 0x00, bPWDID };
+            return pinPad(0x20, verify, myFeatures.pVerifyPinDirect, myFeatures.pVerifyPinStart, myFeatures.pVerifyPinFinish, "LoginPinPad");
+        }
+
+        public override CardResponse ChangePinPinPad(byte bPWDID, int iMinLen, int iMaxLen) => modifyPinPad(0x24, bPWDID, null, iMinLen, iMaxLen, "ChangePinPinPad");
+
+        /// <summary>
+        /// RESET RETRY COUNTER (P1 00) of the PIN bPWDID: the resetting PIN, then the new PIN.
+        /// </summary>
+        public override CardResponse resetPinPinPad(byte bPWDID, int iMinLen, int iMaxLen) => modifyPinPad(0x2C, bPWDID, null, iMinLen, iMaxLen, "resetPinPinPad");
+
+        /// <summary>
+        /// The first PIN of a PIN in NullPIN state: the NullPIN stands in the command, the pin pad
+        /// asks for the new PIN only and puts it after the NullPIN.
+        /// </summary>
+        public override CardResponse initPinPinPad(byte bPWDID, byte[] bNullPin, int iMinLen, int iMaxLen) => modifyPinPad(0x24, bPWDID, bNullPin, iMinLen, iMaxLen, "initPinPinPad");
+
+        /// <summary>
+        /// PIN_MODIFY_STRUCTURE for INS bINS: the current PIN (none with bOldPin, which then stands
+        /// in the command) and the new PIN with its confirmation.
+        /// </summary>
+        private CardResponse modifyPinPad(byte bINS, byte bPWDID, byte[] bOldPin, int iMinLen, int iMaxLen, string sFunction)
+        {
+            byte[] apdu = bOldPin == null ? new byte[] { 0x00, bINS, 0x00, bPWDID } : SBConvert.Combine(new byte[] { 0x00, bINS, 0x00, bPWDID, (byte)bOldPin.Length }, bOldPin);
+            byte[] modify = SBConvert.Combine(new byte[] { 0x1E, 0x05, 0x82, 0x00, 0x00, 0x00, (byte)(bOldPin == null ? 0 : bOldPin.Length), (byte)iMaxLen, (byte)iMinLen,
+                                                           (byte)(bOldPin == null ? 0x03 : 0x01), 0x02, (byte)(bOldPin == null ? 0x03 : 0x02), 0x09, 0x04, 0x00, 0x01, 0x02,
+                                                           0x00, 0x00, 0x00, (byte)apdu.Length, 0x00, 0x00, 0x00 }, apdu);
+            return pinPad(bINS, modify, myFeatures.pModifyPinDirect, myFeatures.pModifyPinStart, myFeatures.pModifyPinFinish, sFunction);
+        }
+
+        /// <summary>
+        /// Hands the structure to the reader, directly or by start and finish; the answer is the
+        /// card's status word. 6400 when the reader lacks the feature.
+        /// </summary>
+        private CardResponse pinPad(byte bINS, byte[] structure, nuint direct, nuint start, nuint finish, string sFunction)
+        {
+            if (direct == 0 && (start == 0 || finish == 0))
+                return new CardResponse(bINS, 0x6400, null, "PinPad not supported !", sFunction);
+            byte[] retVal = direct != 0 ? pcscWrapper.SCardControl(iCard, direct, structure, (nuint)structure.Length)
+                          : pcscWrapper.SCardControl(iCard, start, structure, (nuint)structure.Length) == null ? null : pcscWrapper.SCardControl(iCard, finish, null, UIntPtr.Zero);
+            if (retVal == null || retVal.Length != 2)
+                return new CardResponse(bINS, 0x0000, null, "Unknown Error !", sFunction);
+            short SW = (short)((retVal[0] << 8) + retVal[1]);
+            return SW == unchecked((short)0x9000) ? new CardResponse(bINS, SW, retVal, sFunction) : new CardResponse(bINS, SW, retVal, "Unknown Error !", sFunction);
+        }
+
         /// <summary>
         /// The record of key bKeyID in the KeyD file bKeyDFile under the MF; null when there is none.
         /// </summary>

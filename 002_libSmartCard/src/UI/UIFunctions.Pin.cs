@@ -78,7 +78,7 @@ namespace libSmartCard.UI
         {
             try
             {
-                if (UsePinPad && myCard.SupportsVerifyPinPad)
+                if (UsePinPad && myCard.SupportsModifyPinPad)
                     return Tuple.Create(toLoginReturn(myCard.initPinPinPad(bPinID, SBConvert.HexStringToByte(sNullPin), iMinLen, iMaxLen)), (PinRuleReturnValue)null);
 
                 byte[] bNew = enterNewPin(sPinName + UIlanguage.get("uiPinInit"), UIlanguage.get("uiNewPinEnter") + sPinName + UIlanguage.get("uiNewPinEnter2"), false);
@@ -100,7 +100,7 @@ namespace libSmartCard.UI
         /// </summary>
         public static Tuple<LoginReturn, PinRuleReturnValue> doPinReset(byte bPinID, string sPinName, string sResetPinName, SmartCard myCard, int iMinLenReset, int iMaxLenReset, int iMinLenNew, int iMaxLenNew, bool UsePinPad, string ConfigPath)
         {
-            return resetPin(bPinID, sPinName, sResetPinName, myCard, iMinLenReset, iMaxLenReset, iMinLenNew, iMaxLenNew, UsePinPad, ConfigPath, false, false);
+            return resetPin(bPinID, sPinName, sResetPinName, myCard, iMinLenReset, iMaxLenReset, iMinLenNew, iMaxLenNew, UsePinPad, ConfigPath, false, false, null);
         }
 
         /// <summary>
@@ -109,7 +109,7 @@ namespace libSmartCard.UI
         /// </summary>
         public static Tuple<LoginReturn, PinRuleReturnValue> doPinResetHBA(byte bPinID, string sPinName, string sResetPinName, SmartCard myCard, int iMinLenReset, int iMaxLenReset, int iMinLenNew, int iMaxLenNew, bool UsePinPad, string ConfigPath, bool DigitsOnly, bool resetOnly, string appID)
         {
-            return resetPin(bPinID, sPinName, sResetPinName, myCard, iMinLenReset, iMaxLenReset, iMinLenNew, iMaxLenNew, UsePinPad, ConfigPath, DigitsOnly, resetOnly);
+            return resetPin(bPinID, sPinName, sResetPinName, myCard, iMinLenReset, iMaxLenReset, iMinLenNew, iMaxLenNew, UsePinPad, ConfigPath, DigitsOnly, resetOnly, appID);
         }
 
         private static LoginReturn changePin(byte bPinID, string sPinName, SmartCard myCard, int iMinLen, int iMaxLen, bool UsePinPad, bool bTransport, string ConfigPath, bool DigitsOnly, out PinRuleReturnValue r, out short HBAPinRetries)
@@ -119,7 +119,7 @@ namespace libSmartCard.UI
             try
             {
                 CardResponse cr;
-                if (UsePinPad && myCard.SupportsVerifyPinPad)
+                if (UsePinPad && myCard.SupportsModifyPinPad)
                     cr = myCard.ChangePinPinPad(bPinID, iMinLen, iMaxLen);
                 else
                 {
@@ -149,12 +149,17 @@ namespace libSmartCard.UI
             }
         }
 
-        private static Tuple<LoginReturn, PinRuleReturnValue> resetPin(byte bPinID, string sPinName, string sResetPinName, SmartCard myCard, int iMinLenReset, int iMaxLenReset, int iMinLenNew, int iMaxLenNew, bool UsePinPad, string ConfigPath, bool DigitsOnly, bool resetOnly)
+        private static Tuple<LoginReturn, PinRuleReturnValue> resetPin(byte bPinID, string sPinName, string sResetPinName, SmartCard myCard, int iMinLenReset, int iMaxLenReset, int iMinLenNew, int iMaxLenNew, bool UsePinPad, string ConfigPath, bool DigitsOnly, bool resetOnly, string appID)
         {
             try
             {
-                if (UsePinPad && myCard.SupportsVerifyPinPad)
+                // The pin pad sets a new PIN: a reset with the resetting PIN alone is asked in the dialog.
+                if (UsePinPad && myCard.SupportsModifyPinPad && !resetOnly)
+                {
+                    if (appID != null)
+                        myCard.SelectApplicationbyAppID(appID);
                     return Tuple.Create(toLoginReturn(myCard.resetPinPinPad(bPinID, iMinLenNew, iMaxLenNew)), (PinRuleReturnValue)null);
+                }
 
                 string sTitle = sPinName + UIlanguage.get("uiPinResetTitle") + sResetPinName;
                 string sReset = enterPin(sTitle, UIlanguage.get("uiPinEnter") + sResetPinName + UIlanguage.get("uiPinEnter2"), DigitsOnly);
