@@ -29,6 +29,7 @@ namespace libSmartCard
         /// </summary>
         public CardResponse(byte instruction, short sw, byte[] bData,String Function)
         {
+            ins = instruction;
             StatusWord = sw;
             ResponseData = bData;
 
@@ -60,6 +61,7 @@ namespace libSmartCard
         public CardResponse(APDU a, byte instruction, short sw, byte[] bData, String Function)
         {
             APDUData = a;
+            ins = instruction;
             StatusWord = sw;
             ResponseData = bData;
             Succeeded = true;
