@@ -91,8 +91,14 @@ namespace libSmartCard
                 if (cr.Success)
                 {
                     // IndexOf works on the hex string, so the byte offset is half the character
-                    // index; for example a hit at character 10 means byte 5.
+                    // index; for example a hit at character 10 means byte 5. A hit at an odd
+                    // character straddles two bytes and is skipped; no marker, or fewer than 18
+                    // bytes from it, means no QUANEVIO card.
                     int iPos = cr.ResponseHexString.IndexOf("D310");
+                    while (iPos % 2 == 1)
+                        iPos = cr.ResponseHexString.IndexOf("D310", iPos + 1);
+                    if (iPos < 0 || iPos / 2 + 18 > cr.Response.Length)
+                        return false;
                     byte[] bData1 = new byte[18];
                     // 18 bytes are copied from the marker; the TLV value is read from that slice,
                     // so the tag, length and value must fit within those 18 bytes.
@@ -817,19 +823,19 @@ namespace libSmartCard
             }
 
             BeginTransaction();
-            // For ID 0x81 the application is selected first, and the command always becomes
-            // PUK-only, dropping any new PIN. In the two-PIN case bPWDOld is already a PIN block
-            // here, so it is turned into a block a second time.
+            // For ID 0x81 the application is selected first, as in ChangePin; the command keeps
+            // the input built above.
             if (bPWDID == 0x81)
             {
-                CardResponse cr = SelectApplicationbyAppID("D27600006601");
+                /* The new HBAs have a different AppID for the Qual. Sig Key*/
+                bool newHBA = (myCardType == "Institutionskarte") || (myCardType == "Kassenärztliche Bundesvereingung Praxisausweis") ||
+                    (myCardType == "SMC-B Testkarte") || (myCardType == "Kassenzahnärztliche Bundesvereinigung Praxisausweis");
+                CardResponse cr = SelectApplicationbyAppID(newHBA ? "D27600014607" : "D27600006601");
                 if (!cr.Success)
                 {
                     EndTransaction();
                     return new CardResponse(0x24, cr.SW, null, "Select Application failed", "resetpin");
                 }
-                P1 = 0x01;
-                bInput = createFormat2PinBlock(bPWDOld);
             }
             APDU cApdu = new APDU(0x00, 0x2C, P1, bPWDID, bInput, false);
             RAPDU rApdu = new RAPDU(pcscWrapper.Transmit(iCard, cApdu.COMMAND, dwProtocol));
