@@ -189,82 +189,91 @@ public class SmartCard_QUANEVIO2 : SmartCard_ISO7816
 
     public override Applications[] ListApplications(short bEFDIR)
     {
-        // Every return path ends the transaction. A new early return must call EndTransaction too.
+        // Every return path ends the transaction, and so does an exception. A new early return must
+        // call EndTransaction too.
         BeginTransaction();
-        if (SelectMF().Success)
+        try
         {
-            var R = SelectFilebyID(bEFDIR, eFileInfo.FCP);
-            if (R.Success)
+            if (SelectMF().Success)
             {
-                var fcp = getFCPFromData(R.Response);
-                if (fcp.isBinaryFile)
+                var R = SelectFilebyID(bEFDIR, eFileInfo.FCP);
+                if (R.Success)
                 {
-                    var AIDs = HelperClass.HexStringToByte("61134F0AA000000167455349474E5005455349474E61134F07D276000003010250084E4B532056332E31");
-                    var Apps = new List<Applications>();
-                    // The data is wrapped in an outer 0xA0 TLV so that each 0x61 entry is
-                    // reachable as a sub-object. An entry without 0x4F is skipped, and one without
-                    // 0x50 gets an empty name.
-                    var tlv = new TLVObject(TLVObject.generateTLVObject(0xA0, AIDs));
-                    if (tlv != null)
+                    var fcp = getFCPFromData(R.Response);
+                    if (fcp.isBinaryFile)
                     {
-                        TLVObject[] objs = tlv.getSubObjects(0x61);
-                        for (int i = 0; i < objs.Length; i++)
+                        var AIDs = readBinaryFile().Response;
+                        var Apps = new List<Applications>();
+                        // The data is wrapped in an outer 0xA0 TLV so that each 0x61 entry is
+                        // reachable as a sub-object. An entry without 0x4F is skipped, and one without
+                        // 0x50 gets an empty name.
+                        var tlv = new TLVObject(TLVObject.generateTLVObject(0xA0, AIDs));
+                        if (tlv != null)
                         {
-                            if (objs[i].hasSubObject(0x4F))
+                            TLVObject[] objs = tlv.getSubObjects(0x61);
+                            for (int i = 0; i < objs.Length; i++)
                             {
-                                var tmp = objs[i].getSubObject(0x4F);
+                                if (objs[i].hasSubObject(0x4F))
+                                {
+                                    var tmp = objs[i].getSubObject(0x4F);
+                                    string AID = HelperClass.HexValuesToHexString(tmp.Value);
+                                    string Name = "";
+                                    if (objs[i].hasSubObject(0x50))
+                                    {
+                                        tmp = objs[i].getSubObject(0x50);
+                                        Name = HelperClass.HexValuesToString(tmp.Value);
+                                    }
+                                    Apps.Add(new Applications(AID, Name));
+                                }
+                            }
+                        }
+                        EndTransaction();
+                        return Apps.ToArray();
+                    }
+                    else
+                    {
+                        var Apps = new List<Applications>();
+                        int iRec = 1;
+                        // Selects the file again before the record loop.
+                        R = SelectFilebyID(bEFDIR, eFileInfo.FCP);
+                        while (true)
+                        {
+                            // Records are read from number 1 until a read fails or comes back empty.
+                            // Records without a 0x4F tag are skipped.
+                            var Resp = readRecord(iRec++, false);
+                            if (!Resp.Success)
+                                break;
+                            byte[] bRes = Resp.Response;
+                            if (bRes == null || bRes.Length == 0)
+                                break;
+                            var tlv = new TLVObject(bRes);
+                            if (tlv.hasSubObject(0x4F))
+                            {
+                                TLVObject tmp = tlv.getSubObject(0x4F);
                                 string AID = HelperClass.HexValuesToHexString(tmp.Value);
                                 string Name = "";
-                                if (objs[i].hasSubObject(0x50))
+                                if (tlv.hasSubObject(0x50))
                                 {
-                                    tmp = objs[i].getSubObject(0x50);
+                                    tmp = tlv.getSubObject(0x50);
                                     Name = HelperClass.HexValuesToString(tmp.Value);
                                 }
                                 Apps.Add(new Applications(AID, Name));
                             }
                         }
+                        EndTransaction();
+                        return Apps.ToArray();
                     }
-                    EndTransaction();
-                    return Apps.ToArray();
-                }
-                else
-                {
-                    var Apps = new List<Applications>();
-                    int iRec = 1;
-                    // Selects the file again before the record loop.
-                    R = SelectFilebyID(bEFDIR, eFileInfo.FCP);
-                    while (true)
-                    {
-                        // Records are read from number 1 until a read fails or comes back empty.
-                        // Records without a 0x4F tag are skipped.
-                        var Resp = readRecord(iRec++, false);
-                        if (!Resp.Success)
-                            break;
-                        byte[] bRes = Resp.Response;
-                        if (bRes == null || bRes.Length == 0)
-                            break;
-                        var tlv = new TLVObject(bRes);
-                        if (tlv.hasSubObject(0x4F))
-                        {
-                            TLVObject tmp = tlv.getSubObject(0x4F);
-                            string AID = HelperClass.HexValuesToHexString(tmp.Value);
-                            string Name = "";
-                            if (tlv.hasSubObject(0x50))
-                            {
-                                tmp = tlv.getSubObject(0x50);
-                                Name = HelperClass.HexValuesToString(tmp.Value);
-                            }
-                            Apps.Add(new Applications(AID, Name));
-                        }
-                    }
-                    EndTransaction();
-                    return Apps.ToArray();
                 }
             }
+            EndTransaction();
+            // Returns an empty array, never null, when the master file or EF.DIR cannot be selected.
+            return new List<Applications>().ToArray();
         }
-        EndTransaction();
-        // Returns an empty array, never null, when the master file or EF.DIR cannot be selected.
-        return new List<Applications>().ToArray();
+        catch
+        {
+            EndTransaction();
+            throw;
+        }
     }
 
     #endregion
@@ -328,30 +337,38 @@ public class SmartCard_QUANEVIO2 : SmartCard_ISO7816
     public override string getCardNumber(byte[] bFileID)
     {
         // Returns "Unknown Number" when a select, the read, or the data step fails. The
-        // transaction is still ended.
+        // transaction is still ended, also when one of them throws.
         BeginTransaction();
-        string sRet = "Unknown Number";
-        if (SelectMF().Success)
-            if (SelectFilebyID(bFileID).Success)
-            {
-                var Resp = readBinaryFile();
-                if (Resp.Success)
+        try
+        {
+            string sRet = "Unknown Number";
+            if (SelectMF().Success)
+                if (SelectFilebyID(bFileID).Success)
                 {
-                    byte[] bData = Resp.Response;
-                    if (bData != null)
+                    var Resp = readBinaryFile();
+                    if (Resp.Success)
                     {
-                        var C8 = new TLVObject(bData);
-                        if (C8 != null)
+                        byte[] bData = Resp.Response;
+                        if (bData != null)
                         {
-                            string _Number = HelperClass.HexValuesToHexString(C8.Value);
-                            if (_Number.Length > 0)
-                                sRet = _Number.Remove(_Number.Length - 1);
+                            var C8 = new TLVObject(bData);
+                            if (C8 != null)
+                            {
+                                string _Number = HelperClass.HexValuesToHexString(C8.Value);
+                                if (_Number.Length > 0)
+                                    sRet = _Number.Remove(_Number.Length - 1);
+                            }
                         }
                     }
                 }
-            }
-        EndTransaction();
-        return sRet;
+            EndTransaction();
+            return sRet;
+        }
+        catch
+        {
+            EndTransaction();
+            throw;
+        }
     }
 
     #endregion
