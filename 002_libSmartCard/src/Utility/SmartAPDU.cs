@@ -300,9 +300,9 @@ namespace libSmartCard.Utility
 				}
 				catch(SmartCardException)
 				{
-					// A transmit failure is only reported, and ret stays true, so the script goes
-					// on with the next line.
+					// A transmit failure is reported and fails the line, so the script stops.
 					this.addOutput(this, new SmartAPDUEventArgs("Bearbeitung abgebrochen !", OutputType.CommandError));
+					ret = false;
 				}
 			}
 			else
