@@ -51,10 +51,9 @@ namespace libSmartCard.Utility
 			if(sectreIDString.Length != 4)
 				return;
 
-			// Byte.Parse reads each pair as decimal, not hex, so "1020" gives AppID 10 and
-			// KeyIndex 20, and "1A20" throws.
-			this.bAppID = Byte.Parse(sectreIDString.Substring(0,2));
-			this.bKeyIndex = Byte.Parse(sectreIDString.Substring(2,2));
+			// Each pair is read as hex, so "1A20" gives AppID 0x1A and KeyIndex 0x20.
+			this.bAppID = Byte.Parse(sectreIDString.Substring(0,2), System.Globalization.NumberStyles.HexNumber);
+			this.bKeyIndex = Byte.Parse(sectreIDString.Substring(2,2), System.Globalization.NumberStyles.HexNumber);
 		}
 		
 	}
