@@ -122,17 +122,17 @@ namespace libSmartCard.Utility
 
                             // Resolves reset names after all pins and keys so far are in the
                             // lists. A ResetBy id with no matching pin, or a ResetByCR id with no
-                            // matching key, makes the lookup return null, and reading Name then
-                            // throws.
+                            // matching key yet, keeps its name; a later product row that adds the
+                            // pin or key resolves it on its pass.
                             foreach (PinInfo pi in Pins)
                             {
                                 if (pi.ResetBy != "")
                                 {
-                                    pi.ResetbyName = this.getPinInfoByPinId(pi.ResetBy).Name;
+                                    pi.ResetbyName = this.getPinInfoByPinId(pi.ResetBy)?.Name ?? pi.ResetbyName;
                                 }
                                 if (pi.ResetByCR != "")
                                 {
-                                    pi.ResetbyCRName = getCRKeyInfoByKeyId(pi.ResetByCR).Name;
+                                    pi.ResetbyCRName = getCRKeyInfoByKeyId(pi.ResetByCR)?.Name ?? pi.ResetbyCRName;
                                 }
                             }
                         }
