@@ -31,7 +31,7 @@ public class CurrentFolder
         {
             int num = 0;
             // Depth counts the filled slots up to the first null.
-            while (FolderPath[num] != null && num < 128)
+            while (num < 128 && FolderPath[num] != null)
             {
                 num++;
             }
@@ -59,7 +59,7 @@ public class CurrentFolder
         {
             string text = "";
             int num = 0;
-            while (FolderPath[num] != null)
+            while (num < 128 && FolderPath[num] != null)
             {
                 // Every name gets a trailing backslash, so folders "MF" and "DF01" give
                 // "MF\DF01\".
