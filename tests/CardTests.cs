@@ -1,9 +1,14 @@
 using System;
+using System.Data;
+using System.IO;
 using System.Linq;
+using System.Text;
 using System.Threading.Tasks;
+using libPCSC;
 using libSmartCard;
 using libSmartCard.SmartCards;
 using libSmartCard.Types;
+using libSmartCard.Utility;
 using Xunit;
 
 namespace Security.Tests;
@@ -121,5 +126,81 @@ public class CardTests
         a.EndTransaction();
         Assert.Same(other, await Task.WhenAny(other, Task.Delay(5000)));
         Assert.Equal(new byte[] { 0x90, 0x00 }, await other);
+    }
+
+    // A successful answer names the instruction it answers: SELECT (sent as an APDU) and READ BINARY
+    // (put together from its blocks).
+    [Fact]
+    public void ResponseInstruction()
+    {
+        using var standIn = new StandInCard("quanevio4-idlm.xml");
+        SmartCard card = new CardFactory(false).getCard(standIn.Reader);
+        Assert.Equal(0xA4, card.SelectFilebyID("2F02").Instruction);
+        Assert.Equal(0xB0, card.readBinaryFile().Instruction);
+    }
+
+    // A QUANEVIO 2 card with a transparent EF.DIR: its applications are the 61 entries the file holds.
+    [Fact]
+    public void TransparentEfDir()
+    {
+        using var standIn = new StandInCard("quanevio4-idlm.xml");
+        SmartCard card = new CardFactory(false).getCard(standIn.Reader);
+        byte[] dir = HelperClass.HexStringToByte("610A4F05D276000001500141");
+        Assert.True(card.SelectMF().Success);
+        Assert.True(card.createFile(card.createBinaryFCP((short)dir.Length, 0x2F10, 0, LifeCycleStatus.OperationalActivated,
+                                                         InternalFileType.DataFile, false, false, ACL.QUANEVIO3_ALL)).Success);
+        Assert.True(card.writeBinaryFile(dir).Success);
+        SmartCard q2 = new SmartCard_QUANEVIO2(new pcscWrapper().EstablishContext(), standIn.Reader, typeof(pcscWrapper));
+        Assert.Equal("D276000001 A", string.Join("|", q2.ListApplications(0x2F10).Select(a => a.AID + " " + a.Name)));
+    }
+
+    // EF.ATR of an HBA with D3 10 in its last bytes (no T-Systems object): the card is no QUANEVIO card.
+    [Fact]
+    public void HbaEfAtrWithoutMarkerObject()
+    {
+        using var standIn = new StandInCard("hba.xml");
+        SmartCard card = new CardFactory(false).getCard(standIn.Reader);
+        Assert.True(card.SelectMF().Success && card.SelectFilebyID("2F01").Success);
+        Assert.True(card.writeBinaryFile(HelperClass.HexStringToByte("000000000000000000000000000000D31054")).Success);
+        Assert.False(card.QUANEVIO);
+    }
+
+    // PIN.QES (81) reset with the PUK and a new PIN: an HBA keeps it in D27600006601, an SMC-B
+    // (Institutionskarte, card number 8027600173..) in D27600014607; the new PIN then verifies there.
+    [Theory]
+    [InlineData(0x08, "D27600006601")]
+    [InlineData(0x73, "D27600014607")]
+    public void ResetQesPin(byte cardKind, string app)
+    {
+        using var standIn = new StandInCard("hba.xml");
+        SmartCard card = new CardFactory(false).getCard(standIn.Reader);
+        Assert.True(card.SelectMF().Success && card.SelectFilebyID("2F02").Success);
+        Assert.True(card.writeBinaryFile(new[] { cardKind }, 6).Success);
+        card.getCardType();
+        Assert.True(card.resetPin(0x81, Encoding.ASCII.GetBytes("12345678"), Encoding.ASCII.GetBytes("654321")).Success);
+        Assert.True(card.SelectApplicationbyAppID(app).Success);
+        Assert.True(card.Login(0x81, Encoding.ASCII.GetBytes("654321")).Success);
+    }
+
+    // The card reader fails while a script line is sent (the card is gone): the script reports failure.
+    [Fact]
+    public void ScriptWithFailedTransmit()
+    {
+        SmartCard card;
+        using (var standIn = new StandInCard("quanevio4-idlm.xml"))
+            card = new CardFactory(false).getCard(standIn.Reader);
+        Assert.False(new SmartAPDU(new[] { "send:00A4000C023F00" }, card).SendCommands());
+    }
+
+    // A PIN reset by a PIN of a product further down the table, both products on the card.
+    [Fact]
+    public void PinResetByLaterProduct()
+    {
+        var ds = new DataSet();
+        ds.ReadXml(new StringReader(
+            "<PinHandling><Product quanevio='4' minor='0' aid='D2760000030D01' name='EXTKEY V1.2'><Pin id='81' name='PW.Ext' minlen='6' maxlen='12' resetby='01' /></Product>" +
+            "<Product quanevio='4' minor='0' aid='D2760000030C01' name='TCKEY V1.1'><Pin id='01' name='Puk' minlen='8' maxlen='8' /></Product></PinHandling>"));
+        var pins = new GlobalPins(ds, new[] { new Applications("D2760000030C01", "TCKEY V1.1"), new Applications("D2760000030D01", "EXTKEY V1.2") }, 4, 0);
+        Assert.Equal("Puk", pins.getPinInfoByPinId("81").ResetbyName);
     }
 }
