@@ -156,4 +156,13 @@ public class BaseCspTests
         Assert.Equal(-1, CSP.getNextFreeID(full.Entries));
         Assert.False(full.AddEntry(Entry("x", 1)));
     }
+
+    // A card without the CSP application has no deletable CSP files: the list is empty.
+    [Fact]
+    public void DeleteableCspFilesWithoutCspApplication()
+    {
+        using var standIn = new StandInCard("hba.xml");
+        SmartCard card = new CardFactory(false).getCard(standIn.Reader);
+        Assert.Empty(CSP.ListDeleteableCSPFiles(card));
+    }
 }

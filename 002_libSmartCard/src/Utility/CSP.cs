@@ -174,7 +174,7 @@ namespace libSmartCard.Utility
         public static string[] ListDeleteableCSPFiles(SmartCard myCard)
         {
             List<string> list = new List<string>();
-            list.AddRange(CSP.ListCSPFiles(myCard));
+            list.AddRange(CSP.ListCSPFiles(myCard) ?? new string[0]);
             // The card ID, cache, cardapps and container map files are removed from the list so
             // they can never be offered for deletion.
             list.Remove("cardid");
@@ -292,7 +292,7 @@ namespace libSmartCard.Utility
             catch (Exception)
             {
                 // On any exception, null is returned rather than an empty array.
-                // ListDeleteableCSPFiles passes this result straight to AddRange.
+                // ListDeleteableCSPFiles takes null as an empty list.
                 return null;
             }
             finally
@@ -442,9 +442,8 @@ namespace libSmartCard.Utility
                     // method returns -1 before anything is written.
                     int iCMapIndex = getNextFreeID(cmap);
                     if (iCMapIndex < 0) { return -1; }
-                    // In this branch the entry is copied at iCMapIndex * 86 with no 5-byte header
-                    // offset, unlike the QUANEVIO 3 branch.
-                    id.CopyTo(cmap, iCMapIndex * CMAP_SIZES);
+                    // The CMAP layout has a 5-byte header, so slot i starts at 5 + i * 86.
+                    id.CopyTo(cmap, 5 + iCMapIndex * CMAP_SIZES);
                     // The CMAP file is written before the TSEC map. If a later step fails, the
                     // CMAP entry is already on the card.
                     if (!myCard.writeBinaryFile(cmap).Success) { return -1; }
