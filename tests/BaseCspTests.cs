@@ -157,6 +157,23 @@ public class BaseCspTests
         Assert.False(full.AddEntry(Entry("x", 1)));
     }
 
+    // The mini-driver file table of the QUANEVIO 4 card (quanevioVFS): deleting a name that has no entry is
+    // refused; a container map whose file entry was deleted is written as a new file and read back.
+    [Fact]
+    public void VfsCmapFileRecreated()
+    {
+        using var standIn = new StandInCard("quanevio4-idlm.xml");
+        SmartCard card = new CardFactory(false).getCard(standIn.Reader);
+        quanevioVFS.AIDCSP = CSP.AIDCSP11;
+        Assert.False(quanevioVFS.deleteFile(card, "mscp", "nofile"));
+
+        byte[] cmap = quanevioVFS.readCMAPFile(card);
+        Assert.True(quanevioVFS.deleteFile(card, "mscp", "cmapfile"));
+        Assert.Null(quanevioVFS.readCMAPFile(card));
+        Assert.True(quanevioVFS.writeCMAPFile(card, cmap));
+        Assert.Equal(cmap, quanevioVFS.readCMAPFile(card));
+    }
+
     // A card without the CSP application has no deletable CSP files: the list is empty.
     [Fact]
     public void DeleteableCspFilesWithoutCspApplication()

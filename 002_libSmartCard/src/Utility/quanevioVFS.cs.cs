@@ -720,12 +720,19 @@ namespace libSmartCard.Utility
             }
 
             /// <summary>
-            /// Requires an existing "mscp\cmapfile" entry. If getEntry returns null, File.FileSize
-            /// throws a NullReferenceException. It is not caught here.
+            /// Without an "mscp\cmapfile" entry the file is created in the next free record. It
+            /// returns false when the entry can be neither found nor created.
             /// </summary>
             public static bool writeCMAPFile(SmartCard myCard, Byte[] bCMAPFile)
             {
                 FileEntry File = quanevioVFS.getEntry(myCard, NAME_MSCP, "cmapfile", false);
+                if (File == null)
+                {
+                    File = quanevioVFS.createFile(myCard, NAME_MSCP, "cmapfile", FileAccessRigths.EveryoneReadUserWriteAc, false);
+                    if (File == null)
+                        return false;
+                    File.RecordNr = getNextFreeRecord(myCard, NAME_MSCP, File.isSecured);
+                }
                 // updateFile resets FileSize to the written length anyway. Setting it here keeps
                 // the entry consistent even before that call.
                 File.FileSize = bCMAPFile.Length;
@@ -870,9 +877,10 @@ namespace libSmartCard.Utility
             {
                 bool bRet = false;
 
-                // A missing entry makes File null. The isDirectory check below then throws, except
-                // for the ksc/kxc names, where deleteEntry simply returns false.
+                // A missing entry makes File null, and there is nothing to delete.
                 FileEntry File = quanevioVFS.getEntry(myCard, sDirName, sFileName, false);
+                if (File == null)
+                    return false;
 
 
 
