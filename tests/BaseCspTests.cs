@@ -174,6 +174,32 @@ public class BaseCspTests
         Assert.Equal(cmap, quanevioVFS.readCMAPFile(card));
     }
 
+    // A container is found by its certificate's application and file alone, whatever record holds the
+    // certificate (QUANEVIO 4: the certificate in a record of C000).
+    [Fact]
+    public void ContainerByCertFile()
+    {
+        using var standIn = new StandInCard("quanevio4-idlm.xml");
+        SmartCard card = new CardFactory(false).getCard(standIn.Reader);
+        quanevioVFS.AIDCSP = CSP.AIDCSP11;
+        ContainerInfo[] cis = ContainerInfo.readContainerInfo(card);
+        ContainerInfo c = cis.First(x => x != null);
+        Assert.Same(c, ContainerInfo.getContainerByCertFile(c.AIDAsString, c.FileIDCertAsString, cis));
+    }
+
+    // The TSEC map of the MSCP card is written whole: the id given to the first container is on the card.
+    [Fact]
+    public void TsecMapWrittenWhole()
+    {
+        using var standIn = new StandInCard("idkey-1.0.xml");
+        SmartCard card = new CardFactory(false).getCard(standIn.Reader);
+        byte[] map = SBConvert.HexStringToByte(CSP.IDKey_TSECMap_Initial);
+        map[2] = 0;
+        Assert.True(ContainerInfo.WriteTSECMapFile(map, card));
+        Assert.True(card.SelectApplicationbyAppID(CSP.AIDCSP).Success && card.SelectFilebyID(CSP.TSECMAPFILETCOS3).Success);
+        Assert.Equal(map, card.readBinaryFile().Response);
+    }
+
     // A card without the CSP application has no deletable CSP files: the list is empty.
     [Fact]
     public void DeleteableCspFilesWithoutCspApplication()

@@ -705,7 +705,7 @@ namespace libSmartCard.Utility
 
         public static ContainerInfo getContainerByCertFile(string AID, string FID, ContainerInfo[] Containers)
         {
-            return getContainerByCertFile(AID, FID, 0, Containers);
+            return getContainerByCertFile(AID, FID, 0xFF, Containers);
         }
 
 
@@ -856,7 +856,7 @@ namespace libSmartCard.Utility
 
                                 // The n-th map entry goes to the container whose Id is n, not to
                                 // the one in slot n.
-                                do
+                                while (iCmapOffset < CMAPMap.Length)
                                 {
                                     foreach (ContainerInfo c in cis)
                                     {
@@ -866,7 +866,6 @@ namespace libSmartCard.Utility
                                     iCmapOffset += CSP.CMAP_SIZES;
                                     iIndex++;
                                 }
-                                while (iCmapOffset < CMAPMap.Length);
                                 return cis;
                             }
                             else if (myCard.SelectFilebyID(quanevioVFS.TSEC_System).Success)
@@ -921,11 +920,10 @@ namespace libSmartCard.Utility
                 myCard.BeginTransaction();
                 myCard.SelectMF();
 
-                // Only content[0] is written at offset 0. An empty array throws, which is caught
-                // and returns false.
+                // The whole content is written from offset 0.
                 if (myCard.SelectApplicationbyAppID(CSP.AIDCSP).Success
                     && myCard.SelectFilebyID(CSP.TSECMAPFILETCOS3).Success
-                    && myCard.updateBinaryFile(new byte[] { content[0] }, 0).Success)
+                    && myCard.updateBinaryFile(content, 0).Success)
                     return true;
                 else
                     return false;
