@@ -40,9 +40,8 @@ namespace libSmartCard.Utility
 
         public int KeySizeInBits
         {
-            // Counts private key bytes times four, for example 64 bytes gives 256, which matches
-            // hex text and not raw bytes.
-            get { return bPrivateKey.Length * 4;}
+            // Counts raw private key bytes times eight, for example 32 bytes gives 256.
+            get { return bPrivateKey.Length * 8;}
         }
     }
 }
