@@ -57,28 +57,29 @@ namespace libSmartCard.Utility
         public int KeySizeInBits;
 
         /// <summary>
-        /// Builds 7F49 with a modulus element followed by the exponent element, leaving room for a
-        /// five-byte outer header.
+        /// Builds 7F49 with a modulus element followed by the exponent element, behind a five-byte
+        /// header of the tag and the body length.
         /// </summary>
         public byte[]? PublicTLV
         {
             get
             {
                 byte[] publicExp = PubExponent;
-                // Lengths of 0xF0 and above use the three-byte 82 01 form, which is exact only for
-                // 256 to 511 bytes, such as a 2048-bit modulus of 256 bytes giving 82 01 00.
-                byte[] ExpTL = new byte[3] { (byte)0x82, (byte)0x01, (byte)publicExp.Length };
-                if (publicExp.Length < 0xF0)
+                // Each element is its tag (81 modulus, 82 exponent) and its length; from 0x80 bytes
+                // on the length takes the 82 form, so a 2048-bit modulus of 256 bytes gives
+                // 81 82 01 00.
+                byte[] ExpTL = new byte[4] { (byte)0x82, (byte)0x82, (byte)(publicExp.Length >> 8), (byte)publicExp.Length };
+                if (publicExp.Length < 0x80)
                 {
-                    ExpTL = new byte[2] { (byte)0x81, (byte)publicExp.Length };
+                    ExpTL = new byte[2] { (byte)0x82, (byte)publicExp.Length };
                 }
 
-                byte[] ModTL = new byte[3] { (byte)0x82, (byte)0x01, (byte)M.Length };
-                if (M.Length < 0xF0)
+                byte[] ModTL = new byte[4] { (byte)0x81, (byte)0x82, (byte)(M.Length >> 8), (byte)M.Length };
+                if (M.Length < 0x80)
                 {
                     ModTL = new byte[2] { (byte)0x81, (byte)M.Length };
                 }
-                // Build Public TLV E5 L -> 7F49 L (81 L E) (82 L N)
+                // Build Public TLV 7F49 L (81 L N) (82 L E)
                 byte[] TLV_E = new byte[5 + ExpTL.Length + ModTL.Length + publicExp.Length + M.Length];
                 int pos = 5;
                 Buffer.BlockCopy(ModTL, 0, TLV_E, pos, ModTL.Length); pos += ModTL.Length;
@@ -86,10 +87,10 @@ namespace libSmartCard.Utility
                 Buffer.BlockCopy(ExpTL, 0, TLV_E, pos, ExpTL.Length); pos += ExpTL.Length;
                 Buffer.BlockCopy(publicExp, 0, TLV_E, pos, publicExp.Length);
                 TLV_E[0] = 0x7F; TLV_E[1] = 0x49;
-                // Byte 4 holds the body length, so a body over 255 bytes wraps on the byte cast.
-                TLV_E[2] = 0x81; TLV_E[4] = (byte)(TLV_E.Length - 5);
-                // Byte 3 is the body length plus six, and it wraps the same way past 255.
-                TLV_E[3] = (byte)(TLV_E[4] + 6);
+                // Bytes 2 to 4 hold the body length in the 82 form, high byte first, so a body
+                // over 255 bytes keeps its length.
+                TLV_E[2] = 0x82; TLV_E[4] = (byte)(TLV_E.Length - 5);
+                TLV_E[3] = (byte)((TLV_E.Length - 5) >> 8);
 
                 return TLV_E;
             }
@@ -103,8 +104,8 @@ namespace libSmartCard.Utility
             {
                 byte[] publicExp = PubExponent;
 
-                byte[] ModTL = new byte[3] { (byte)0x82, (byte)0x01, (byte)M.Length };
-                if (M.Length < 0xF0)
+                byte[] ModTL = new byte[4] { (byte)0x81, (byte)0x82, (byte)(M.Length >> 8), (byte)M.Length };
+                if (M.Length < 0x80)
                 {
                     ModTL = new byte[2] { (byte)0x81, (byte)M.Length };
                 }
