@@ -17,6 +17,7 @@ namespace libSmartCard.Utility
         public static int TSEC_SIZES = 0x20;
         public static string TSECMAPFILE = "8041";
         public static string TSECCFG = "8045";
+        private static readonly Random random = new Random();
         /// <summary>
         /// Lists every plain file on the card plus entries whose directory is the NAME_MSCP
         /// directory. Returns null on any failure, so callers must test for null rather than for an
@@ -132,9 +133,9 @@ namespace libSmartCard.Utility
             // 0..6.
             byte[] bValue = new byte[8]; 
             // Next(0xff) yields 0..254, so 0xFF never appears in the random bytes.
-            bValue[0] = (byte) (new Random()).Next(0xff);
-            bValue[1] = (byte)(new Random()).Next(0xff);
-            bValue[2] = (byte)(new Random()).Next(0xff);
+            bValue[0] = (byte)random.Next(0xff);
+            bValue[1] = (byte)random.Next(0xff);
+            bValue[2] = (byte)random.Next(0xff);
             bValue[3] = 0;
             bValue[4] = 0;
             bValue[5] = 0;
@@ -147,9 +148,9 @@ namespace libSmartCard.Utility
         public static byte[] DeactivateGAKP()
         {
             byte[] bValue = new byte[8];
-            bValue[0] = (byte)(new Random()).Next(0xff);
-            bValue[1] = (byte)(new Random()).Next(0xff);
-            bValue[2] = (byte)(new Random()).Next(0xff);
+            bValue[0] = (byte)random.Next(0xff);
+            bValue[1] = (byte)random.Next(0xff);
+            bValue[2] = (byte)random.Next(0xff);
             bValue[3] = 0;
             bValue[4] = 0;
             bValue[5] = 0;
@@ -257,9 +258,7 @@ namespace libSmartCard.Utility
 
                 serializedCardCMAPData cmapData = new serializedCardCMAPData(bData);
 
-                // An index equal to Entries.Length passes this test, but the loop below never
-                // matches it, so all default flags are cleared and the write still happens.
-                if (cmapData.Entries.Length < iIndex)
+                if (cmapData.Entries.Length <= iIndex)
                     return false;
 
                 for (int i = 0; i < cmapData.Entries.Length; i++)
@@ -584,7 +583,8 @@ namespace libSmartCard.Utility
                     f = quanevioVFS.createFile(myCard, "", "mscp", FileAccessRigths.EveryoneReadUserWriteAc, false);
                     // A freshly created mscp entry must be flagged as a directory before the
                     // update writes it.
-                    f.Flags = (byte)quanevioVFS.FLAG_VFS_FILE_DIRECTORY;
+                    if (f != null)
+                        f.Flags = (byte)quanevioVFS.FLAG_VFS_FILE_DIRECTORY;
                 }
 
                 if (f != null)
