@@ -145,6 +145,38 @@ public class PinTests
         Assert.Equal(NotifyImages.OK, h.Notes.Last().Image);
     }
 
+    // ---- the key dialogs' boxes, typed into ----
+
+    // The last digit typed is wrong: Backspace takes it back in the box of either dialog.
+    [Fact]
+    public void BackspaceInKeyDialogsTakesBackTheLastDigit()
+    {
+        string keys = Host.AdminKey.Substring(0, 47) + "0\b" + Host.AdminKey.Substring(47);
+        using (var enter = new CRKeyEnter("key", 24))
+            Assert.Equal(new[] { Host.AdminKey }, Typed(enter, keys, "rtbCR"));
+        using (var change = new CRKeyChange("key"))
+            Assert.Equal(new[] { Host.AdminKey, Host.AdminKey }, Typed(change, keys, "rtbCR", "rtbCR2"));
+    }
+
+    /// <summary>
+    /// Types keys into each box of the shown dialog, as the window system hands them over (key down, character,
+    /// key up); returns the boxes' digits.
+    /// </summary>
+    private static string[] Typed(Form f, string keys, params string[] boxes)
+    {
+        var wndProc = typeof(Control).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic);
+        f.Show();
+        foreach (var box in boxes.Select(n => f.Controls.Find(n, true)[0]))
+        {
+            box.Focus();
+            foreach (char c in keys)
+                foreach (var (msg, w) in new[] { (0x100, (int)char.ToUpper(c)), (0x102, (int)c), (0x101, (int)char.ToUpper(c)) })
+                    wndProc.Invoke(box, new object[] { Message.Create(box.Handle, msg, (IntPtr)w, IntPtr.Zero) });
+        }
+        Application.DoEvents();
+        return boxes.Select(n => f.Controls.Find(n, true)[0].Text.Replace(" ", "").Replace("\n", "")).ToArray();
+    }
+
     // ---- the rules they rest on ----
 
     // Length first; Methode 1 forbids three alike, 2 a run of three up or down; a RegEx names forbidden PINs.

@@ -84,7 +84,11 @@ namespace libSmartCard.UI {
                 rtbSender.SelectionStart = sbCRKeyTextbox.ToString().Length;
                 rtbSender.SelectionLength = 0;
             } else if( e.KeyChar == (char)8 && sbCRKeyTextbox.Length > 0 ) {
-                sbCRKeyTextbox = sbCRKeyTextbox.Remove(sbCRKeyTextbox.Length - 1, 1);
+                // Backspace takes the last digit; the rest is grouped again and shown.
+                string digits = sbCRKeyTextbox.ToString().Replace(" ", "").Replace("\n", "");
+                sbCRKeyTextbox = new StringBuilder(this.ReplaceByteValue(digits.Substring(0, digits.Length - 1)));
+                rtbSender.Text = sbCRKeyTextbox.ToString();
+                rtbSender.SelectionStart = sbCRKeyTextbox.ToString().Length;
             }
             e.Handled = true;
 
@@ -141,13 +145,16 @@ namespace libSmartCard.UI {
 
             RichTextBox rtbSender = (RichTextBox)sender;
             // If the buffer ends in a separator, Delete removes it together with the digit before
-            // it. Otherwise it removes one character.
+            // it. Otherwise it removes one character. The box then shows the buffer.
             if( (e.KeyCode == Keys.Delete) && sbCRKeyTextbox.Length > 0 ) {
                 if( sbCRKeyTextbox[sbCRKeyTextbox.Length - 1].ToString() == " ") {
                     sbCRKeyTextbox = sbCRKeyTextbox.Remove(sbCRKeyTextbox.Length - 2, 2);
                 } else {
                     sbCRKeyTextbox = sbCRKeyTextbox.Remove(sbCRKeyTextbox.Length - 1, 1);
                 }
+                rtbSender.Text = sbCRKeyTextbox.ToString();
+                rtbSender.SelectionStart = rtbSender.Text.Length;
+                this.checkReadyForAChange();
             }
         }
 
@@ -159,6 +166,9 @@ namespace libSmartCard.UI {
                 } else {
                     sbCRKeyTextbox2 = sbCRKeyTextbox2.Remove(sbCRKeyTextbox2.Length - 1, 1);
                 }
+                rtbSender.Text = sbCRKeyTextbox2.ToString();
+                rtbSender.SelectionStart = rtbSender.Text.Length;
+                this.checkReadyForAChange();
             }
         }
 
@@ -192,7 +202,10 @@ namespace libSmartCard.UI {
                 rtbSender.SelectionStart = sbCRKeyTextbox2.ToString().Length;
                 rtbSender.SelectionLength = 0;
             } else if( e.KeyChar == (char)8 && sbCRKeyTextbox2.Length > 0 ) {
-                sbCRKeyTextbox2 = sbCRKeyTextbox2.Remove(sbCRKeyTextbox2.Length - 1, 1);
+                string digits = sbCRKeyTextbox2.ToString().Replace(" ", "").Replace("\n", "");
+                sbCRKeyTextbox2 = new StringBuilder(this.ReplaceByteValue(digits.Substring(0, digits.Length - 1)));
+                rtbSender.Text = sbCRKeyTextbox2.ToString();
+                rtbSender.SelectionStart = sbCRKeyTextbox2.ToString().Length;
             }
             e.Handled = true;
 

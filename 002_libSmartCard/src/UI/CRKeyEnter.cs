@@ -40,6 +40,12 @@ namespace libSmartCard.UI {
         private void rtbCR_KeyPress( object sender, KeyPressEventArgs e ) {
             string sIn = rtbCR.Text;
             sIn = sIn.Replace(" ", "").Replace("\n", "").ToUpper();
+            // Backspace takes the last digit; formatBox groups the rest again.
+            if( e.KeyChar == (char)8 && sIn.Length > 0 ) {
+                rtbCR.Text = sIn.Substring(0, sIn.Length - 1);
+                e.Handled = true;
+                return;
+            }
             // Once the digit count reaches pinlength * 2, any further typed character is rejected.
             if( sIn.Length >= this.pinlength * 2 ) {
                 e.Handled = true;
