@@ -1,8 +1,11 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using libSmartCard;
+using libSmartCard.UI;
 using SydaTix;
 using Xunit;
 
@@ -33,6 +36,18 @@ public partial class MainTests
         {
             File.Delete(file);
         }
+    }
+
+    // With no PC/SC context the reader menu holds only its "not available" entry; updating the items passes it by.
+    [Fact]
+    public void ReaderMenuWithoutContextUpdatesItsItems()
+    {
+        var factory = new CardFactory(false);
+        typeof(CardFactory).GetField("hContext", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(factory, (nuint)0);
+        var menu = new ReaderSelectMenu(factory);
+        Assert.Null(menu.SelectFirstNoEvent());
+        menu.updateItems();
+        Assert.Equal(UIlanguage.get("rmNotAvailable"), menu.DropDownItems[0].Text);
     }
 
     /// <summary>Settings > Plug-Ins, untick PinHandling's "Aktiv", OK.</summary>

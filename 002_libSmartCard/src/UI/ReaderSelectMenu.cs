@@ -82,9 +82,11 @@ namespace libSmartCard.UI
 			catch (SmartCardException)
 			{
 				// A SmartCardException while listing is handled by discarding the factory and
-				// building a new one, then listing once more; a second failure is shown in a
-				// dialog and the menu falls back to the "not available" entry.
+				// building a new one, which takes over the reader events, then listing once more;
+				// a second failure is shown in a dialog and the menu falls back to the "not
+				// available" entry.
 				try {
+					myFactory.ReaderChanged -= this.onReaderChange;
 					myFactory = null;
 
                     // The microSD configuration is chosen only when a whitespace-separated
@@ -107,6 +109,9 @@ namespace libSmartCard.UI
 
 					if (myFactory == null) {
 						throw new SmartCardException("ReaderSelectMenu", "myFactory is null");
+					}
+					if (!HelperClass.IsRunningOnMono()) {
+						myFactory.ReaderChanged += new System.EventHandler<libPCSC.ReaderChangedArgs>(this.onReaderChange);
 					}
 
 					rd = myFactory.ListReaders();
@@ -164,8 +169,8 @@ namespace libSmartCard.UI
 		}
 
 		/// <summary>
-		/// Walks the items from first to last and raises the selection for every enabled HBA or
-		/// QUANEVIO reader, so with several matches the last one becomes the current reader.
+		/// Walks the items from first to last and raises the selection for the first enabled HBA or
+		/// QUANEVIO reader.
 		/// </summary>
 		public void SelectFirst()
 		{
@@ -181,6 +186,7 @@ namespace libSmartCard.UI
 						// skipped.
 						if (((ReaderListItem)DropDownItems[i].Tag).IsHBA || ((ReaderListItem)DropDownItems[i].Tag).IsQUANEVIO) {
 							onReaderSelect(DropDownItems[i], null);
+							return;
 						}
 					}
 				}
@@ -239,11 +245,12 @@ namespace libSmartCard.UI
 
 		public void updateItems()
 		{
-			// Every item is treated as a reader entry; each call attaches another Click handler to
-			// the same item.
+			// The "not available" entry has no reader and is skipped; each call attaches another
+			// Click handler to the same item.
 			foreach (ToolStripMenuItem tr in DropDownItems)
 			{
 				ReaderListItem r = tr.Tag as ReaderListItem;
+				if (r == null) continue;
 				tr.Text = (r.IsEmpty) ? r.ReaderName + " | " + myLanguage.getOrNot("ReaderEmpty") : r.ReaderName + " | " + r.ATRasString;
 				tr.Tag = r;
 				tr.Click += new System.EventHandler(this.onReaderSelect);
@@ -267,15 +274,15 @@ namespace libSmartCard.UI
 		private void onReaderChange(object sender, ReaderChangedArgs e)
 		{
             HelperClass.DebugMac("onReaderChange");
-            // Removal is reported only for the current reader, and CurrentReader is reset only
-            // when a listener is attached.
+            // Removal is reported only for the current reader; CurrentReader is reset even when
+            // no listener is attached.
             if (e.Reader == CurrentReader)
             {
                 if (e.CardRemoved)
                 {
+                    CurrentReader = "";
                     if (CurrentReaderRemoved != null)
                     {
-                        CurrentReader = "";
                         CurrentReaderRemoved(this, new ReaderChangeArgs(CurrentReader));
                     }
 				}
