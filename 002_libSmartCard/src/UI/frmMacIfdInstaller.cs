@@ -89,8 +89,9 @@ public class frmMacIfdInstaller : Form
             var xmlDocument = new XmlDocument();
             xmlDocument.Load(process.StandardOutput);
             // When nothing matches, this returns null, and the first dereference below throws
-            // inside the try.
-            var xmlNode = xmlDocument.SelectSingleNode("//*[text()[contains(.,'" + d.VolumeLabel + "')]]");
+            // inside the try. The label goes in as concat() of quoted parts, so a quote in it stays
+            // text.
+            var xmlNode = xmlDocument.SelectSingleNode("//*[text()[contains(.,concat('" + d.VolumeLabel.Replace("'", "',\"'\",'") + "',''))]]");
             try
             {
                 // Climbs five levels from the element whose text holds the volume label to the
@@ -140,6 +141,8 @@ public class frmMacIfdInstaller : Form
     private void check()
     {
         dgvDrives.Rows.Clear();
+        // The rows are listed anew, so the row entered before no longer counts for Save.
+        row = -1;
         if (RunningPlatform() == Platform.MacOS &&
             !Directory.Exists("/usr/local/libexec/SmartCardServices/drivers/ifd_tsecscv3.bundle"))
         {
@@ -153,6 +156,10 @@ public class frmMacIfdInstaller : Form
         }
         else
         {
+            // The grid takes double-clicks again, e.g. once the bundle has been installed.
+            dgvDrives.Enabled = true;
+            dgvDrives.CellDoubleClick -= dgvDrives_CellDoubleClick;
+            dgvDrives.CellDoubleClick += dgvDrives_CellDoubleClick;
             var drives = DriveInfo.GetDrives();
             foreach (var driveInfo in drives)
             {
@@ -254,10 +261,11 @@ public class frmMacIfdInstaller : Form
                         array[0].Substring(0, 6);
                     xmlDocument.SelectSingleNode("//*[text()[contains(.,'ifdProductID')]]").NextSibling.InnerText =
                         array[1].Substring(0, 6);
-                    // Save writes over the existing bytes from position 0. The file is then read
-                    // back and written again in full with FileMode.Truncate.
+                    // Save writes from position 0 and the file is cut where it ends. The file is
+                    // then read back and written again in full with FileMode.Truncate.
                     fileStream.Seek(0L, SeekOrigin.Begin);
                     xmlDocument.Save(fileStream);
+                    fileStream.SetLength(fileStream.Position);
                     fileStream.Flush();
                     fileStream.Close();
                     xmlDocument = null;
@@ -280,8 +288,8 @@ public class frmMacIfdInstaller : Form
                     streamWriter.Close();
                     dgvDrives.Rows[e.RowIndex].Selected = false;
                     dgvDrives.Rows[e.RowIndex].DefaultCellStyle.BackColor = Color.Green;
-                    // Once this is detached, double-clicks do nothing more. The Save button still
-                    // calls this handler directly, so it can write again.
+                    // Once this is detached, double-clicks do nothing until the next check. The
+                    // Save button still calls this handler directly, so it can write again.
                     dgvDrives.CellDoubleClick -= dgvDrives_CellDoubleClick;
                     dgvDrives.Rows[e.RowIndex].Cells[1].Value = get("uiMacIfdSuccess");
                     dgvDrives.Rows[e.RowIndex].Cells[1].ToolTipText = get("uiMacIfdSuccess");
@@ -335,6 +343,7 @@ public class frmMacIfdInstaller : Form
                     xmlDocument2.Save(writer);
                     writer.Flush();
                 }
+                fileStream2.SetLength(fileStream2.Position);
 
                 xmlDocument2 = null;
                 fileStream2 =
