@@ -31,8 +31,8 @@ public partial class PublicKeyView : Form
         {
             return;
         }
-        // Existing spaces and newlines are dropped, so the grouping of the input has no effect.
-        sTemp = sTemp.Replace(" ", "").Replace("\n", "");
+        // Existing spaces and line breaks are dropped, so the grouping of the input has no effect.
+        sTemp = sTemp.Replace(" ", "").Replace("\r", "").Replace("\n", "");
         rtbKey.Clear();
         if (sTemp.Length == 0)
         {

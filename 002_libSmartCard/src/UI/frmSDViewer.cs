@@ -79,8 +79,8 @@ namespace libSmartCard.UI
             if (d == null) return false;
 
             // Both marker files must be in the volume root; one alone does not mark a V1 volume.
-            // The names are joined directly to d.Name with no separator added.
-            return File.Exists(d.Name + "_quanevio00.dat") && File.Exists(d.Name + "_quanevio01.dat");
+            // Path.Combine adds the separator that a mount point such as "/Volumes/CARD" lacks.
+            return File.Exists(Path.Combine(d.Name, "_quanevio00.dat")) && File.Exists(Path.Combine(d.Name, "_quanevio01.dat"));
 
         }
 
@@ -203,7 +203,8 @@ namespace libSmartCard.UI
                         return Platform.Linux;
                 case PlatformID.MacOSX:
                     return Platform.MacOS;
-                // Windows reports Win32NT and so returns Unknown from this method.
+                case PlatformID.Win32NT:
+                    return Platform.Windows;
                 default:
                     return Platform.Unknown;
             }
@@ -357,7 +358,7 @@ namespace libSmartCard.UI
         }
 
         /// <summary>
-        /// RunningPlatform returns only Linux, MacOS or Unknown.
+        /// RunningPlatform returns Windows, Linux, MacOS or Unknown.
         /// </summary>
         public enum Platform
         {
