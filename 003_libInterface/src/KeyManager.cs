@@ -709,20 +709,11 @@ namespace libInterface
                 // limit which curve is used.
                 ecdsa.KeySize = 256;
                 ecdsa.GenerateKey(ECCAlgo);
-                // net48 exports the private scalar and the point, not their DER forms: the RFC 5915
-                // ECPrivateKey and the SubjectPublicKeyInfo are built from them.
+                // net48 exports the private scalar and the point, not their DER forms. The card takes
+                // the raw scalar, as importECC gets it from a PKCS#12 or a certificate; the
+                // SubjectPublicKeyInfo is built from the point.
                 ECParameters ecp = ecdsa.ExportParameters(true);
-                var ecPrivateKey = new AsnWriter(AsnEncodingRules.DER);
-                using (ecPrivateKey.PushSequence())
-                {
-                    ecPrivateKey.WriteInteger(1);
-                    ecPrivateKey.WriteOctetString(ecp.D);
-                    using (ecPrivateKey.PushSequence(new Asn1Tag(TagClass.ContextSpecific, 0, true)))
-                        ecPrivateKey.WriteObjectIdentifier(ECCAlgo.Oid.Value);
-                    using (ecPrivateKey.PushSequence(new Asn1Tag(TagClass.ContextSpecific, 1, true)))
-                        ecPrivateKey.WriteBitString(SBConvert.Combine(new byte[] { 0x04 }, ecp.Q.X, ecp.Q.Y));
-                }
-                byte[] cspKeyPair = ecPrivateKey.Encode();
+                byte[] cspKeyPair = ecp.D;
 
                 byte[] PublicKey = TLVObject.generateTLVObject(0x30, SBConvert.Combine(TLVObject.generateTLVObject(0x30, SBConvert.Combine(CryptoConfig.EncodeOID("1.2.840.10045.2.1"), CryptoConfig.EncodeOID(ECCAlgo.Oid.Value))), TLVObject.generateTLVObject(0x03, SBConvert.Combine(new byte[] { 0x00, 0x04 }, ecp.Q.X, ecp.Q.Y))));
                 PublicKey = decodePublicKey(PublicKey, kTarget, ECCAlgo);
