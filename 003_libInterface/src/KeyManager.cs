@@ -385,11 +385,14 @@ namespace libInterface
                     return false;
                 }
 
-                blnRet = myCard.ImportPublicKeyData(bOID, pKeyData.bPublicKey, ECCAlgo.Equals(ECCurve.NamedCurves.nistP256) ? libSmartCard.Utility.ECParams.secp256r1 : libSmartCard.Utility.ECParams.brainpoolP256r1, myKeyInfo.PublicKeyRecord).Success;
+                // The curve is told by its OID value: ECCurve's Equals compares its Oid objects by
+                // reference, so two nistP256 curves never compare equal.
+                ECParams curveParams = ECCAlgo.Oid.Value == ECCurve.NamedCurves.nistP256.Oid.Value ? libSmartCard.Utility.ECParams.secp256r1 : libSmartCard.Utility.ECParams.brainpoolP256r1;
+                blnRet = myCard.ImportPublicKeyData(bOID, pKeyData.bPublicKey, curveParams, myKeyInfo.PublicKeyRecord).Success;
                 if (blnRet)
                 {
                     // write Private-Key Data
-                    blnRet = myCard.ImportKeyData(myKeyInfo.IdByte, bOID, pKeyData.bPrivateKey, ECParams.secp256r1, myKeyInfo.PrivateKeyRecordOffset).Success;
+                    blnRet = myCard.ImportKeyData(myKeyInfo.IdByte, bOID, pKeyData.bPrivateKey, curveParams, myKeyInfo.PrivateKeyRecordOffset).Success;
                 }
                 // update key information in DF.Key
                 if (blnRet && !myCard.IsSignatureCard2 && !myCard.IsSignatureCard3)
