@@ -224,9 +224,9 @@ namespace libInterface
                 string command2 = "ec -inform PEM -in \"" + OpenSSLManager.TempPath + "privateKey.pem\" -outform DER -out \"" + OpenSSLManager.TempPath + "private.key\" -passin " + passSource;
                 string command3 = "pkcs12 -in \"" + fileName + "\" -nokeys -out \"" + OpenSSLManager.TempPath + "publicCert.pem\" -passin " + passSource;
                 string command4 = "x509 -in \"" + OpenSSLManager.TempPath + "publicCert.pem\" -inform PEM -out \"" + OpenSSLManager.TempPath + "publicCert.crt\" -outform DER";
-                // There is no -out here, so the public key goes to stdout. It is picked up from
-                // sbSTDOut below; that is why command5 is started with the extra flag.
-                string command5 = "ec -in \"" + OpenSSLManager.TempPath + "privateKey.pem\" -pubout -outform DER";
+                // The public key goes to a file of its own, as the binary DER would not survive a
+                // trip through stdout's text.
+                string command5 = "ec -in \"" + OpenSSLManager.TempPath + "privateKey.pem\" -pubout -outform DER -out \"" + OpenSSLManager.TempPath + "publicKey.der\"";
 
                 if (OpenSSLManager.OpenSSLPath == "")
                 {
@@ -246,12 +246,10 @@ namespace libInterface
                             {
                                 if (OpenSSLManager.startSSL(command4) == 0
                                     && File.Exists(OpenSSLManager.TempPath + "publicCert.crt")
-                                    && OpenSSLManager.startSSL(command5, true) == 0)
+                                    && OpenSSLManager.startSSL(command5) == 0)
                                 {
-                                    // The stdout text is written byte-for-byte as ASCII.
                                     // publicKey.der is read back only when the private key carries
                                     // no [1] public key.
-                                    File.WriteAllBytes(OpenSSLManager.TempPath + "publicKey.der", Encoding.ASCII.GetBytes(OpenSSLManager.sbSTDOut.ToString()));
                                     byte[] priKey = File.ReadAllBytes(OpenSSLManager.TempPath + "private.key");
                                     //ecc_privKey structure https://datatracker.ietf.org/doc/html/rfc5915
                                     TLVObject testTLVObject = new TLVObject(priKey);
@@ -279,7 +277,9 @@ namespace libInterface
                                     {
                                         byte[] ecc_publikKey_only = File.ReadAllBytes(OpenSSLManager.TempPath + "publicKey.der");
                                         TLVObject testTLVObject2 = new TLVObject(ecc_publikKey_only);
-                                        rawPublicKeyValue = testTLVObject2.Value; 
+                                        // The SubjectPublicKeyInfo's BIT STRING without its
+                                        // unused-bits byte: the same point as above.
+                                        rawPublicKeyValue = testTLVObject2.getSubObject(0x03).Value.Skip(1).ToArray(); 
                                        
                                     }
                                     byte[] pubKey = File.ReadAllBytes(OpenSSLManager.TempPath + "publicCert.crt");
