@@ -1562,10 +1562,10 @@ namespace libInterface
                                     iOffset = i;
                                 else if (bRead[i + 3] == 0x04)  //with unused bits
                                     iOffset = i + 1;
-                                // Whatever the two checks above set, this line leaves iOffset at 0
-                                // after every match, so the key copy below only runs if iOffset is
-                                // non-zero when the loop ends.
-                                iOffset = 0;
+                                // The first such BIT STRING is the SubjectPublicKeyInfo's; the
+                                // signature and extensions that follow it are not scanned.
+                                if (iOffset > 0)
+                                    break;
                             }
                         }
 
