@@ -1110,7 +1110,7 @@ namespace libInterface
             // Delete PublicKey
             if ((crRet = myCard.SelectFilebyID(k.PublicKeyFile)).Success)
             {
-                if (!myCard.deleteFile().Success)
+                if (!(crRet = myCard.deleteFile()).Success)
                 {
                     myCard.EndTransaction();
                     return crRet;
@@ -1119,7 +1119,7 @@ namespace libInterface
             // Delete PrivateKey
             if ((crRet = myCard.SelectFilebyID(k.PrivateKeyFile)).Success)
             {
-                if (!myCard.deleteFile().Success)
+                if (!(crRet = myCard.deleteFile()).Success)
                 {
                     myCard.EndTransaction();
                     return crRet; 
