@@ -886,11 +886,13 @@ namespace libInterface
                     }
                     else
                     {
+                        // As for the private key below: a file that is already gone counts as
+                        // deleted.
                         if (myCard.SelectFilebyID(k.PublicKeyFile).Success)
                         {
                             myCard.EndTransaction();
+                            return "Konnte das KeyFile " + k.PublicKeyFile + " nicht löschen!";
                         }
-                        return "Konnte das KeyFile " + k.PublicKeyFile + " nicht löschen!";
                     }
 
                 }
@@ -941,6 +943,7 @@ namespace libInterface
                 myCard.EndTransaction();
                 return blnRet;
             }
+            myCard.EndTransaction();
             return false;
         }
 
