@@ -5,9 +5,11 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using libInterface;
 using libSmartCard;
+using libSmartCard.Types;
 using libSmartCard.UI;
 using libSmartCard.Utility;
 using Xunit;
@@ -99,6 +101,53 @@ public class BaseCspTests
         Assert.Equal(p12.Thumbprint, CertificateManager.LoadCert(card, k.Aid, k.CertificateFile).Thumbprint);
         byte[] modulus = ((RSA)p12.PublicKey.Key).ExportParameters(false).Modulus;
         Assert.Contains(BitConverter.ToString(modulus), BitConverter.ToString(KeyManager.ReadPublicKeyData(card, k)));
+    }
+
+    // KeyManager's key jobs on the MSCP card's first TCKey container. A key generated into new key files
+    // fails when the old public key file cannot be deleted (its rules forbid DELETE).
+    [Fact]
+    public void GeneratedKeyOverUndeletableKeyFile()
+    {
+        using var standIn = new StandInCard("idkey-1.0.xml");
+        SmartCard card = new CardFactory(false).getCard(standIn.Reader);
+        var k = new KeyInfo(false) { Aid = "D2760000030C01", Id = "84", PublicKeyFile = "5345", PrivateKeyFile = "5344", KeyDFile = "5349" };
+        Assert.True(card.SelectApplicationbyAppID(k.Aid).Success);
+        Assert.True(card.createFile(card.createBinaryFCP(0x100, 0x5345, 0, LifeCycleStatus.Activated, InternalFileType.EFKeyDF, false, false, new ACL(0x84, 1, 0xE4, 0x97, 0))).Success);
+
+        Assert.False(new KeyManager(card, Languages.German).GenerateAndInsertRSA(k, 1024));
+    }
+
+    // The public key of an EC certificate in the container's certificate file: X and Y of its point.
+    [Fact]
+    public void PublicKeyFromECCertificate()
+    {
+        using var standIn = new StandInCard("idkey-1.0.xml");
+        SmartCard card = new CardFactory(false).getCard(standIn.Reader);
+        var k = new KeyInfo(false) { Aid = "D2760000030C01", CertificateFile = "4331" };
+        byte[] cert = libPCSC.HelperClass.HexStringToByte(
+            "308201143081BB02145FC00F9DD20FE7F948F38773D951E0904046D41E300A06082A8648CE3D040302300D310B300906035504030C024543301E170D" +
+            "3236313231343031353531345A170D3336313231313031353531345A300D310B300906035504030C0245433059301306072A8648CE3D020106082A" +
+            "8648CE3D030107034200049455D841507795BF728EE287C66559B5645CBB2C2CEEF1BC67B647162820FFE96BFACB09EABAFA9C2CA03EABDBF7581B" +
+            "3229474847DD2FD05A49B483158830D1300A06082A8648CE3D0403020348003045022017CEC33E70A757CF2EC17D8F0775E4F0C771D5B5BEF8A553" +
+            "DDA0C26FB95E78F8022100A3058B3CDE2F49FAF6C92D8E0E5118AF3D05F899D273E625BA2681EFD1B58AAC");
+        Assert.True(card.SelectApplicationbyAppID(k.Aid).Success && card.SelectFilebyID(k.CertificateFile).Success && card.writeBinaryFile(cert).Success);
+
+        Assert.Equal(new X509Certificate2(cert).GetPublicKey().Skip(1), KeyManager.ReadPublicKeyFromCert(card, k));
+    }
+
+    // Deleting the keys of a container whose public key file is already gone leaves the card free for
+    // other connections.
+    [Fact]
+    public async Task DeleteKeysWithoutPublicKeyFile()
+    {
+        using var standIn = new StandInCard("idkey-1.0.xml");
+        var factory = new CardFactory(false);
+        SmartCard card = factory.getCard(standIn.Reader), other = factory.getCard(standIn.Reader);
+        var k = new KeyInfo(false) { Aid = "D2760000030C01", Id = "84", PublicKeyFile = "5345", PrivateKeyFile = "5344", KeyDFile = "5349" };
+
+        KeyManager.deleteKeys(card, k);
+        var select = Task.Run(() => other.SelectMF());
+        Assert.Same(select, await Task.WhenAny(select, Task.Delay(5000)));
     }
 
     static CMAPEntry Entry(string name, byte flags)
