@@ -224,9 +224,9 @@ namespace libInterface
                 string command2 = "ec -inform PEM -in \"" + OpenSSLManager.TempPath + "privateKey.pem\" -outform DER -out \"" + OpenSSLManager.TempPath + "private.key\" -passin " + passSource;
                 string command3 = "pkcs12 -in \"" + fileName + "\" -nokeys -out \"" + OpenSSLManager.TempPath + "publicCert.pem\" -passin " + passSource;
                 string command4 = "x509 -in \"" + OpenSSLManager.TempPath + "publicCert.pem\" -inform PEM -out \"" + OpenSSLManager.TempPath + "publicCert.crt\" -outform DER";
-                // There is no -out here, so the public key goes to stdout. It is picked up from
-                // sbSTDOut below; that is why command5 is started with the extra flag.
-                string command5 = "ec -in \"" + OpenSSLManager.TempPath + "privateKey.pem\" -pubout -outform DER";
+                // The public key goes to a file of its own, as the binary DER would not survive a
+                // trip through stdout's text.
+                string command5 = "ec -in \"" + OpenSSLManager.TempPath + "privateKey.pem\" -pubout -outform DER -out \"" + OpenSSLManager.TempPath + "publicKey.der\"";
 
                 if (OpenSSLManager.OpenSSLPath == "")
                 {
@@ -246,12 +246,10 @@ namespace libInterface
                             {
                                 if (OpenSSLManager.startSSL(command4) == 0
                                     && File.Exists(OpenSSLManager.TempPath + "publicCert.crt")
-                                    && OpenSSLManager.startSSL(command5, true) == 0)
+                                    && OpenSSLManager.startSSL(command5) == 0)
                                 {
-                                    // The stdout text is written byte-for-byte as ASCII.
                                     // publicKey.der is read back only when the private key carries
                                     // no [1] public key.
-                                    File.WriteAllBytes(OpenSSLManager.TempPath + "publicKey.der", Encoding.ASCII.GetBytes(OpenSSLManager.sbSTDOut.ToString()));
                                     byte[] priKey = File.ReadAllBytes(OpenSSLManager.TempPath + "private.key");
                                     //ecc_privKey structure https://datatracker.ietf.org/doc/html/rfc5915
                                     TLVObject testTLVObject = new TLVObject(priKey);
@@ -279,7 +277,9 @@ namespace libInterface
                                     {
                                         byte[] ecc_publikKey_only = File.ReadAllBytes(OpenSSLManager.TempPath + "publicKey.der");
                                         TLVObject testTLVObject2 = new TLVObject(ecc_publikKey_only);
-                                        rawPublicKeyValue = testTLVObject2.Value; 
+                                        // The SubjectPublicKeyInfo's BIT STRING without its
+                                        // unused-bits byte: the same point as above.
+                                        rawPublicKeyValue = testTLVObject2.getSubObject(0x03).Value.Skip(1).ToArray(); 
                                        
                                     }
                                     byte[] pubKey = File.ReadAllBytes(OpenSSLManager.TempPath + "publicCert.crt");
@@ -385,11 +385,14 @@ namespace libInterface
                     return false;
                 }
 
-                blnRet = myCard.ImportPublicKeyData(bOID, pKeyData.bPublicKey, ECCAlgo.Equals(ECCurve.NamedCurves.nistP256) ? libSmartCard.Utility.ECParams.secp256r1 : libSmartCard.Utility.ECParams.brainpoolP256r1, myKeyInfo.PublicKeyRecord).Success;
+                // The curve is told by its OID value: ECCurve's Equals compares its Oid objects by
+                // reference, so two nistP256 curves never compare equal.
+                ECParams curveParams = ECCAlgo.Oid.Value == ECCurve.NamedCurves.nistP256.Oid.Value ? libSmartCard.Utility.ECParams.secp256r1 : libSmartCard.Utility.ECParams.brainpoolP256r1;
+                blnRet = myCard.ImportPublicKeyData(bOID, pKeyData.bPublicKey, curveParams, myKeyInfo.PublicKeyRecord).Success;
                 if (blnRet)
                 {
                     // write Private-Key Data
-                    blnRet = myCard.ImportKeyData(myKeyInfo.IdByte, bOID, pKeyData.bPrivateKey, ECParams.secp256r1, myKeyInfo.PrivateKeyRecordOffset).Success;
+                    blnRet = myCard.ImportKeyData(myKeyInfo.IdByte, bOID, pKeyData.bPrivateKey, curveParams, myKeyInfo.PrivateKeyRecordOffset).Success;
                 }
                 // update key information in DF.Key
                 if (blnRet && !myCard.IsSignatureCard2 && !myCard.IsSignatureCard3)
@@ -709,20 +712,11 @@ namespace libInterface
                 // limit which curve is used.
                 ecdsa.KeySize = 256;
                 ecdsa.GenerateKey(ECCAlgo);
-                // net48 exports the private scalar and the point, not their DER forms: the RFC 5915
-                // ECPrivateKey and the SubjectPublicKeyInfo are built from them.
+                // net48 exports the private scalar and the point, not their DER forms. The card takes
+                // the raw scalar, as importECC gets it from a PKCS#12 or a certificate; the
+                // SubjectPublicKeyInfo is built from the point.
                 ECParameters ecp = ecdsa.ExportParameters(true);
-                var ecPrivateKey = new AsnWriter(AsnEncodingRules.DER);
-                using (ecPrivateKey.PushSequence())
-                {
-                    ecPrivateKey.WriteInteger(1);
-                    ecPrivateKey.WriteOctetString(ecp.D);
-                    using (ecPrivateKey.PushSequence(new Asn1Tag(TagClass.ContextSpecific, 0, true)))
-                        ecPrivateKey.WriteObjectIdentifier(ECCAlgo.Oid.Value);
-                    using (ecPrivateKey.PushSequence(new Asn1Tag(TagClass.ContextSpecific, 1, true)))
-                        ecPrivateKey.WriteBitString(SBConvert.Combine(new byte[] { 0x04 }, ecp.Q.X, ecp.Q.Y));
-                }
-                byte[] cspKeyPair = ecPrivateKey.Encode();
+                byte[] cspKeyPair = ecp.D;
 
                 byte[] PublicKey = TLVObject.generateTLVObject(0x30, SBConvert.Combine(TLVObject.generateTLVObject(0x30, SBConvert.Combine(CryptoConfig.EncodeOID("1.2.840.10045.2.1"), CryptoConfig.EncodeOID(ECCAlgo.Oid.Value))), TLVObject.generateTLVObject(0x03, SBConvert.Combine(new byte[] { 0x00, 0x04 }, ecp.Q.X, ecp.Q.Y))));
                 PublicKey = decodePublicKey(PublicKey, kTarget, ECCAlgo);
@@ -892,11 +886,13 @@ namespace libInterface
                     }
                     else
                     {
+                        // As for the private key below: a file that is already gone counts as
+                        // deleted.
                         if (myCard.SelectFilebyID(k.PublicKeyFile).Success)
                         {
                             myCard.EndTransaction();
+                            return "Konnte das KeyFile " + k.PublicKeyFile + " nicht löschen!";
                         }
-                        return "Konnte das KeyFile " + k.PublicKeyFile + " nicht löschen!";
                     }
 
                 }
@@ -947,6 +943,7 @@ namespace libInterface
                 myCard.EndTransaction();
                 return blnRet;
             }
+            myCard.EndTransaction();
             return false;
         }
 
@@ -1116,7 +1113,7 @@ namespace libInterface
             // Delete PublicKey
             if ((crRet = myCard.SelectFilebyID(k.PublicKeyFile)).Success)
             {
-                if (!myCard.deleteFile().Success)
+                if (!(crRet = myCard.deleteFile()).Success)
                 {
                     myCard.EndTransaction();
                     return crRet;
@@ -1125,7 +1122,7 @@ namespace libInterface
             // Delete PrivateKey
             if ((crRet = myCard.SelectFilebyID(k.PrivateKeyFile)).Success)
             {
-                if (!myCard.deleteFile().Success)
+                if (!(crRet = myCard.deleteFile()).Success)
                 {
                     myCard.EndTransaction();
                     return crRet; 
@@ -1568,10 +1565,10 @@ namespace libInterface
                                     iOffset = i;
                                 else if (bRead[i + 3] == 0x04)  //with unused bits
                                     iOffset = i + 1;
-                                // Whatever the two checks above set, this line leaves iOffset at 0
-                                // after every match, so the key copy below only runs if iOffset is
-                                // non-zero when the loop ends.
-                                iOffset = 0;
+                                // The first such BIT STRING is the SubjectPublicKeyInfo's; the
+                                // signature and extensions that follow it are not scanned.
+                                if (iOffset > 0)
+                                    break;
                             }
                         }
 
