@@ -115,13 +115,13 @@ namespace libPKCS15
         {
             return
                 ("send: 00a4000000, 9000" +
-                   "|send: 00a4080402df0700, 9000|send: 00a4080402544F00, 9000|send: 00e40000, 9000");
+                   "|send: 00a4080402df0700, 9000|send: 00a4080404df07544F00, 9000|send: 00e40000, 9000");
         }
         public static String PKCS15EF_TranslateDF08DOEintraegeLoeschen()
         {
             return
                 ("send: 00a4000000, 9000" +
-                   "|send: 00a4080402df0800, 9000|send: 00a4080402544F00, 9000|send: 00e40000, 9000");
+                   "|send: 00a4080402df0800, 9000|send: 00a4080404df08544F00, 9000|send: 00e40000, 9000");
         }
         /// <summary>
         /// The record appended here holds the same entry that createDF15QUANEVIO3 searches for, and
