@@ -533,7 +533,8 @@ namespace libPKCS15
                     s.SendCommands();
                     List<Byte[]> tlvObjects = new List<byte[]>();
                     // Builds one TLV entry per configured key. Every entry is rebuilt and written,
-                    // even when the script above failed.
+                    // even when the script above failed (e.g. on a DF15 that exists already); a DF15
+                    // or 4401 that is missing then fails the create below.
                     foreach (PKCS15KeyInfo key in myKeys)
                     {
 
@@ -596,6 +597,8 @@ namespace libPKCS15
                         if (r.Success)
                             r = myCard.writeBinaryFileResize(DODF06, new byte[] { 0x44, 0x01 });
                     }
+                    if (!r.Success)
+                        return false;
                 }
                 catch (Exception)
                 {
