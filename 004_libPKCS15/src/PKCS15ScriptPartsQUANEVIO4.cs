@@ -9,8 +9,9 @@ public class PKCS15ScriptPartsQUANEVIO4
 {
     /// <summary>
     /// Writes the four PKCS#15 files in a fixed order: token info, PINs, keys, certificates. It
-    /// stops at the first failure. Files written before that point keep their new content, so the
-    /// card can be left partly updated.
+    /// stops at the first failure, and a key or certificate list that could not be built (null)
+    /// counts as one before its file is touched. Files written before that point keep their new
+    /// content, so the card can be left partly updated.
     /// </summary>
     public static bool ApplikationAktualisieren(libSmartCard.SmartCard myCard, string pathToConfig)
     {
@@ -27,13 +28,13 @@ public class PKCS15ScriptPartsQUANEVIO4
         }
 
         var bKeyFile = CreateKeyInfo(pathToConfig, myCard);
-        if (!UpdateFile(myCard, "4401", bKeyFile))
+        if (bKeyFile == null || !UpdateFile(myCard, "4401", bKeyFile))
         {
             return false;
         }
 
         var bCertFile = CreateCertificateInfo(pathToConfig, myCard);
-        if (!UpdateFile(myCard, "4402", bCertFile))
+        if (bCertFile == null || !UpdateFile(myCard, "4402", bCertFile))
         {
             return false;
         }
@@ -136,8 +137,7 @@ public class PKCS15ScriptPartsQUANEVIO4
 
     /// <summary>
     /// Reads one certificate per "Cert" row of libPKCS15QUANEVIO4IDLMCerts.xml. If an exception occurs
-    /// partway through, it is swallowed and the rows encoded so far are still returned. The caller
-    /// cannot tell a truncated list from a complete one.
+    /// partway through, null is returned rather than the rows encoded so far, as CreateKeyInfo does.
     /// </summary>
     public static byte[] CreateCertificateInfo(string PathToConfig, libSmartCard.SmartCard myCard)
     {
@@ -244,7 +244,7 @@ public class PKCS15ScriptPartsQUANEVIO4
         }
         catch (Exception)
         {
-            // ignored
+            return null;
         }
 
         return SeqOfObj.asArray;
@@ -418,8 +418,8 @@ public class PKCS15ScriptPartsQUANEVIO4
                 var bSeqKeySize =
                     libPCSC.TLVObject.generateTLVObject(0x02,
                         libSmartCard.SBConvert.HexStringToByte(pki.isRSA
-                            ? pki.KeysizeinBitsRSA.ToString("X2")
-                            : pki.KeysizeinBitsECC.ToString("X2")));
+                            ? pki.KeysizeinBitsRSA.ToString("X4")
+                            : pki.KeysizeinBitsECC.ToString("X4")));
 
                 // 1 Pathinfo (not optional!)
                 var bAblprikeypath = libPCSC.TLVObject.generateTLVObject(0xA1,
