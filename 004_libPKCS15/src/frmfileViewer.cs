@@ -81,11 +81,12 @@ namespace libPKCS15
                 }
             }
 
-            if (tcMain.SelectedTab == tpProperties)
+            // A page is built on its first showing only; the FCP does not change, so it is kept.
+            if (tcMain.SelectedTab == tpProperties && tpProperties.Controls.Count == 0)
             {
                 if (fileView)
                 {
-                    ucParamsView paramPage = new libInterface.ucParamsView("File Details", new mL(Languages.Deutsch));
+                    ucParamsView paramPage = new libInterface.ucParamsView("File Details", new mL(myLanguage));
                     paramPage.addKey("FileID", fileFCP.FileIDAsString);
                     paramPage.addKey("Type", fileFCP.FileTypeAsString);
                     paramPage.addKey("Size", fileFCP.FileSize.ToString());
@@ -106,7 +107,7 @@ namespace libPKCS15
                 }
                 else 
                 {
-                    ucParamsView paramPage = new libInterface.ucParamsView("File Details", new mL(Languages.Deutsch));
+                    ucParamsView paramPage = new libInterface.ucParamsView("File Details", new mL(myLanguage));
                     paramPage.addKey("AID", fileFCP.AIDAsString);
                     paramPage.addKey("FileID", fileFCP.FileIDAsString);
                     paramPage.addKey("Type", fileFCP.FileTypeAsString);
@@ -115,13 +116,13 @@ namespace libPKCS15
                     paramPage.Dock = DockStyle.Fill;
                 }
             }
-            else if (tcMain.SelectedTab == tpFCP)
+            else if (tcMain.SelectedTab == tpFCP && tpFCP.Controls.Count == 0)
             {
                 ucHexView fcpPage = new libInterface.ucHexView("File Control Parameter", fileFCP.DATA, myLanguage);
                 fcpPage.Parent = tpFCP;
                 fcpPage.Dock = DockStyle.Fill;
             }
-            else if (tcMain.SelectedTab == tpAccess)
+            else if (tcMain.SelectedTab == tpAccess && tpAccess.Controls.Count == 0)
             {
                 byte[] d = null;
                 if (fileFCP.AccessRules != null)

@@ -251,9 +251,15 @@ namespace libPKCS15
                     // The probe runs in its own transaction so that the card is released before
                     // the notification on failure.
                     myCard.BeginTransaction();
-                    myCard.SelectMF();
-                    PKCS15App = myCard.SelectApplicationbyFileID(new byte[] { 0xDF, 0x15 }).Success;
-                    myCard.EndTransaction();
+                    try
+                    {
+                        myCard.SelectMF();
+                        PKCS15App = myCard.SelectApplicationbyFileID(new byte[] { 0xDF, 0x15 }).Success;
+                    }
+                    finally
+                    {
+                        myCard.EndTransaction();
+                    }
                     break;
                 }
             if (!PKCS15App)
@@ -263,63 +269,69 @@ namespace libPKCS15
             }
 
             myCard.BeginTransaction();
-            myCard.SelectMF();
-            myCard.SelectApplicationbyFileID(new byte[] { 0xDF, 0x15 });
-            // ListFiles runs with DF15 selected, so the IDs are files inside DF15.
-            String[] s = myCard.ListFiles();
-            if (s != null)
-                foreach (String t in s)
-                {
-                    // DF15 is selected again on each pass because selecting the previous file
-                    // changed the current selection.
-                    myCard.SelectApplicationbyFileID(new byte[] { 0xDF, 0x15 });
-                    FCP f = myCard.getFCPFromData(myCard.SelectFilebyID(t, eFileInfo.FCP).Response);
-                    TreeNode newNode = null;
-                    switch (t)
+            try
+            {
+                myCard.SelectMF();
+                myCard.SelectApplicationbyFileID(new byte[] { 0xDF, 0x15 });
+                // ListFiles runs with DF15 selected, so the IDs are files inside DF15.
+                String[] s = myCard.ListFiles();
+                if (s != null)
+                    foreach (String t in s)
                     {
-                        // 5031 and 5345 get no node. The continue also skips the notification and
-                        // the cache entry for them.
-                        case "5031":
-                            continue;
-                        case "5345":
-                            continue;
-                        case "4401":
-                            newNode = new TreeNode(myLanguage.get("Private Keys"));
-                            newNode.ImageKey = "Keys.png";
-                            newNode.SelectedImageKey = "Keys.png";
-                            newNode.ToolTipText = myLanguage.get("Private Keys");
-                            newNode.Tag = t;
-                            break;
-                        case "4402":
-                            newNode = new TreeNode(myLanguage.get("Certificates"));
-                            newNode.ImageKey = "Certificate.png";
-                            newNode.SelectedImageKey = "Certificate.png";
-                            newNode.ToolTipText = myLanguage.get("Certificates");
-                            newNode.Tag = t;
-                            break;
-                        case "4404":
-                            newNode = new TreeNode(myLanguage.get("Pins"));
-                            newNode.ToolTipText = t;
-                            newNode.ImageKey = "Apply Key.png";
-                            newNode.SelectedImageKey = "Apply Key.png";
-                            newNode.ToolTipText = myLanguage.get("Pins");
-                            newNode.Tag = t;
-                            break;
-                        case "5032":
-                            newNode = new TreeNode(myLanguage.get("Info"));
-                            newNode.ToolTipText = myLanguage.get("Info");
-                            newNode.ImageKey = "Info.png";
-                            newNode.SelectedImageKey = "Info.png";
-                            newNode.Tag = t;
-                            break;
+                        // DF15 is selected again on each pass because selecting the previous file
+                        // changed the current selection.
+                        myCard.SelectApplicationbyFileID(new byte[] { 0xDF, 0x15 });
+                        FCP f = myCard.getFCPFromData(myCard.SelectFilebyID(t, eFileInfo.FCP).Response);
+                        TreeNode newNode = null;
+                        switch (t)
+                        {
+                            // 5031 and 5345 get no node. The continue also skips the notification and
+                            // the cache entry for them.
+                            case "5031":
+                                continue;
+                            case "5345":
+                                continue;
+                            case "4401":
+                                newNode = new TreeNode(myLanguage.get("Private Keys"));
+                                newNode.ImageKey = "Keys.png";
+                                newNode.SelectedImageKey = "Keys.png";
+                                newNode.ToolTipText = myLanguage.get("Private Keys");
+                                newNode.Tag = t;
+                                break;
+                            case "4402":
+                                newNode = new TreeNode(myLanguage.get("Certificates"));
+                                newNode.ImageKey = "Certificate.png";
+                                newNode.SelectedImageKey = "Certificate.png";
+                                newNode.ToolTipText = myLanguage.get("Certificates");
+                                newNode.Tag = t;
+                                break;
+                            case "4404":
+                                newNode = new TreeNode(myLanguage.get("Pins"));
+                                newNode.ToolTipText = t;
+                                newNode.ImageKey = "Apply Key.png";
+                                newNode.SelectedImageKey = "Apply Key.png";
+                                newNode.ToolTipText = myLanguage.get("Pins");
+                                newNode.Tag = t;
+                                break;
+                            case "5032":
+                                newNode = new TreeNode(myLanguage.get("Info"));
+                                newNode.ToolTipText = myLanguage.get("Info");
+                                newNode.ImageKey = "Info.png";
+                                newNode.SelectedImageKey = "Info.png";
+                                newNode.Tag = t;
+                                break;
+                        }
+                        if (newNode != null)
+                            myTopNode.Nodes.Add(newNode);
+                        // This is raised once per listed file, not once per tree.
+                        throwInfoNotify(this, myLanguage.get("PKCS15Loaded"), myLanguage.get("PKCS15"));
+                        myCache.addDirectory(f);
                     }
-                    if (newNode != null)
-                        myTopNode.Nodes.Add(newNode);
-                    // This is raised once per listed file, not once per tree.
-                    throwInfoNotify(this, myLanguage.get("PKCS15Loaded"), myLanguage.get("PKCS15"));
-                    myCache.addDirectory(f);
-                }
-            myCard.EndTransaction();
+            }
+            finally
+            {
+                myCard.EndTransaction();
+            }
         }
 
         /// <summary>
