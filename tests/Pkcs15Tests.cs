@@ -10,6 +10,7 @@ using libPCSC;
 using libPKCS15;
 using libSmartCard;
 using libSmartCard.UI;
+using libSmartCard.Utility;
 using Xunit;
 
 namespace Security.Tests;
@@ -81,6 +82,54 @@ public class Pkcs15Tests
             seen = f.Text + "|" + string.Join("|", All(tabs.SelectedTab).OfType<Label>().Select(l => l.Text));
         });
         Assert.Equal(title + "|" + content, seen);
+    }
+
+    // A DF15 that lacks its key file (4401), as a create cut short leaves it: create again does not report success.
+    [Fact]
+    public void CreateOnPartialApp()
+    {
+        using var h = new Host("idkey-1.0.xml");
+        h.WithPin(() => h.PlugIn.InstallApp());
+        h.Card.SelectMF();
+        h.Card.SelectApplicationbyFileID(new byte[] { 0xDF, 0x15 });
+        Assert.True(h.Card.SelectFilebyID(new byte[] { 0x44, 0x01 }).Success && h.Card.deleteFile().Success);
+        Assert.False(h.WithPin(() => h.PlugIn.InstallApp()));
+    }
+
+    // The translate delete scripts remove the 544F files that create put into DF07 and DF08.
+    [Fact]
+    public void TranslateDelete()
+    {
+        using var h = new Host("idkey-1.0.xml");
+        h.WithPin(() => h.PlugIn.InstallApp());
+        Assert.True(new SmartAPDU(PKCS15ScriptPartsQUANEVIO3.TranslateDF07DOLoeschen(), h.Card).SendCommands());
+        Assert.True(new SmartAPDU(PKCS15ScriptPartsQUANEVIO3.TranslateDF08DOLoeschen(), h.Card).SendCommands());
+        foreach (byte df in new byte[] { 0x07, 0x08 })
+        {
+            h.Card.SelectMF();
+            Assert.True(h.Card.SelectApplicationbyFileID(new byte[] { 0xDF, df }).Success);
+            Assert.False(h.Card.SelectFilebyID(new byte[] { 0x54, 0x4F }).Success);
+        }
+    }
+
+    // A bad hex value in the key or the certificate rows of the QUANEVIO 4 config: the update fails and the card
+    // keeps the key and certificate objects it had.
+    [Theory]
+    [InlineData("libPKCS15QUANEVIO4IDLM.xml")]
+    [InlineData("libPKCS15QUANEVIO4IDLMCerts.xml")]
+    public void UpdateWithBadRow(string bad)
+    {
+        using var h = new Host("quanevio4-idlm.xml");
+        string config = Path.Combine(StandInCard.Root, "001_SydaTix", "config") + VersionInformation.Separator;
+        string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName + VersionInformation.Separator;
+        foreach (string f in new[] { "libPKCS15QUANEVIO4IDLM.xml", "libPKCS15QUANEVIO4IDLMCerts.xml" })
+            File.Copy(config + f, dir + f);
+        File.WriteAllText(dir + bad, File.ReadAllText(dir + bad).Replace("DF08", "DF0G"));
+        Assert.True(PKCS15ScriptPartsQUANEVIO4.ApplikationAktualisieren(h.Card, config));
+        Assert.False(PKCS15ScriptPartsQUANEVIO4.ApplikationAktualisieren(h.Card, dir));
+        Assert.Equal("1|1", string.Join("|", new[] { "4401", "4402" }.Select(id =>
+            h.Open(h.Top.Nodes.Cast<TreeNode>().Single(n => (string)n.Tag == id)).Controls.OfType<ListView>().Single().Items.Count)));
+        Directory.Delete(dir, true);
     }
 
     // ---- the decoding of the view ----
