@@ -5,6 +5,8 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using libInterface;
 using libSmartCard;
@@ -155,5 +157,44 @@ public class BaseCspTests
         var full = new serializedCardCMAPData(Enumerable.Range(0, 46).Select(i => Entry("F" + i, 1)).ToArray());
         Assert.Equal(-1, CSP.getNextFreeID(full.Entries));
         Assert.False(full.AddEntry(Entry("x", 1)));
+    }
+
+    // Base CSP (005), resetting the MSCP application: the reset dialog, cancelled, gives the card back, so
+    // that another connection to the reader can talk to it again.
+    [Fact]
+    public void ResetCancelledReleasesCard()
+    {
+        using var standIn = new StandInCard("idkey-1.0.xml");
+        var config = Shown<libBaseCSP.ucCSPConfig>(new libBaseCSP.libBaseCSP(), standIn, "CSPConfig");
+        bool done = false;
+        var closer = new Thread(() =>
+        {
+            while (!done)
+            {
+                Thread.Sleep(100);
+                foreach (var f in Application.OpenForms.OfType<frmReset>().Where(f => f.IsHandleCreated && f.Visible).ToArray())
+                    f.Invoke(new Action(f.Close));
+            }
+        });
+        closer.Start();
+        ((ToolStrip)config.Controls["toolStrip1"]).Items["bResetApp"].PerformClick();
+        done = true;
+        closer.Join();
+
+        var other = Task.Run(() => new CardFactory(false).getCard(standIn.Reader));
+        Assert.True(other.Wait(10000) && other.Result != null);
+    }
+
+    // The view a Base CSP plug-in shows on selecting the child node of its top node, on the card in the stand-in.
+    static T Shown<T>(PlugInBase plugIn, StandInCard standIn, string node) where T : UserControl
+    {
+        SmartCard card = new CardFactory(false).getCard(standIn.Reader);
+        var cardNode = new TreeNode();
+        plugIn.Init(cardNode, null);
+        UserControl shown = null;
+        plugIn.UserControlChanged += (s, e) => shown = e.Control;
+        Assert.True(plugIn.Initialize(card, new VersionInformation { Applications = new List<Applications>(card.ListApplications()), Versiontype = VersionType.CardManager }));
+        Assert.True(plugIn.NodeSelected(cardNode.Nodes[0].Nodes[node]));
+        return Assert.IsType<T>(shown);
     }
 }

@@ -544,10 +544,16 @@ namespace libBaseCSP
             myCard.BeginTransaction();
             myCard.SelectMF();
             if (frm.ShowDialog() != DialogResult.OK)
+            {
+                myCard.EndTransaction();
                 return;
+            }
 
             if (!parent.PinEnterIfNeeded(false))
+            {
+                myCard.EndTransaction();
                 return;
+            }
 
             if (!myCard.SelectApplicationbyAppID(CSP.AIDCSP).Success)
             {
@@ -577,6 +583,7 @@ namespace libBaseCSP
                     if (!r.Success)
                     {
                         MessageBox.Show("Clean CMAPFile failed!");
+                        myCard.EndTransaction();
                         return;
                     }
                 }
@@ -587,6 +594,7 @@ namespace libBaseCSP
                 if (!CSP.invalidateContainer(0, myCard, true))
                 {
                     MessageBox.Show("invalidateContainer failed!");
+                    myCard.EndTransaction();
                     return;
                 }
 
@@ -604,6 +612,7 @@ namespace libBaseCSP
                     if (!myCard.writeBinaryFile(Data).Success)
                     {
                         MessageBox.Show("Select File failed!");
+                        myCard.EndTransaction();
                         return;
                     }
             }
@@ -617,6 +626,7 @@ namespace libBaseCSP
                     if (!myCard.writeBinaryFile(Data).Success)
                     {
                         MessageBox.Show("Select File failed!");
+                        myCard.EndTransaction();
                         return;
                     }
 
@@ -624,6 +634,7 @@ namespace libBaseCSP
 
             // Reached only when every selected reset step succeeded.
             CSP.DeleteCSPFiles(myCard, frm.CSPFiles);
+            myCard.EndTransaction();
 
             MessageBox.Show("Success !");
             // Reloads the plugin so the tree reflects the changed card contents.
