@@ -230,7 +230,7 @@ namespace libBaseCSP
             // 
             // sfSupportFile
             // 
-            this.sfSupportFile.DefaultExt = "txt";
+            this.sfSupportFile.DefaultExt = "xml";
             this.sfSupportFile.FileName = "protocol.xml";
             this.sfSupportFile.Filter = "XML | *.xml";
             this.sfSupportFile.Title = "Protokoll speichern unter";
