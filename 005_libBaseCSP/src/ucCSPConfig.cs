@@ -464,7 +464,7 @@ namespace libBaseCSP
 
         private void setPinPad(bool bActivate)
         {
-            String Key = "MSCP";
+            String Key = "\\MSCP";
             if(myCard.getCardType() == "Signature Card 2.0" ||
                 myCard.getCardType() == "Signature Card 3.0")
             {
