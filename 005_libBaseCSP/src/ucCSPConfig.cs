@@ -608,13 +608,12 @@ namespace libBaseCSP
                 Data[2] = 0x04;
                 Data[3] = 0x3D;
 
-                if (myCard.SelectFilebyID(CSP.CARDCF).Success)
-                    if (!myCard.writeBinaryFile(Data).Success)
-                    {
-                        MessageBox.Show("Select File failed!");
-                        myCard.EndTransaction();
-                        return;
-                    }
+                if (!myCard.SelectFilebyID(CSP.CARDCF).Success || !myCard.writeBinaryFile(Data).Success)
+                {
+                    MessageBox.Show("Select File failed!");
+                    myCard.EndTransaction();
+                    return;
+                }
             }
 
             if (frm.ResetCARDAPPS)
@@ -622,13 +621,12 @@ namespace libBaseCSP
 
                 Byte[] Data = new byte[] { 0x00, 0x08, 0x04, 0x35, 0x00, 0x6D, 0x73, 0x63, 0x70, 0x00, 0x00, 0x00, 0x00 };
 
-                if (myCard.SelectFilebyID(CSP.CARDAPPS).Success)
-                    if (!myCard.writeBinaryFile(Data).Success)
-                    {
-                        MessageBox.Show("Select File failed!");
-                        myCard.EndTransaction();
-                        return;
-                    }
+                if (!myCard.SelectFilebyID(CSP.CARDAPPS).Success || !myCard.writeBinaryFile(Data).Success)
+                {
+                    MessageBox.Show("Select File failed!");
+                    myCard.EndTransaction();
+                    return;
+                }
 
             }
 
