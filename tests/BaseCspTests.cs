@@ -12,6 +12,7 @@ using libInterface;
 using libSmartCard;
 using libSmartCard.UI;
 using libSmartCard.Utility;
+using Microsoft.Win32;
 using Xunit;
 
 namespace Security.Tests;
@@ -183,6 +184,20 @@ public class BaseCspTests
 
         var other = Task.Run(() => new CardFactory(false).getCard(standIn.Reader));
         Assert.True(other.Wait(10000) && other.Result != null);
+    }
+
+    // Base CSP 4 (006), "Clear Global Cache" clicked twice: the second click finds the cache value gone
+    // and is no error.
+    [Fact]
+    public void ClearGlobalCacheTwice()
+    {
+        using var standIn = new StandInCard("quanevio4-idlm.xml");
+        var config = Shown<libBaseCSP4.ucCSPConfig>(new libBaseCSP4.libBaseCSP4(), standIn, "CSPConfig");
+        Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Cryptography\Calais\Cache").Close();
+        var clear = ((ToolStripDropDownItem)((ToolStrip)config.Controls["toolStrip1"]).Items["bCacheMode"]).DropDownItems["clearGlobalCacheToolStripMenuItem"];
+        clear.PerformClick();
+        clear.PerformClick();
+        Assert.Null(Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Cryptography\Calais\Cache").GetValue("Cache"));
     }
 
     // The view a Base CSP plug-in shows on selecting the child node of its top node, on the card in the stand-in.

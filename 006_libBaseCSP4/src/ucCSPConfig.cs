@@ -851,8 +851,11 @@ namespace libBaseCSP4
 
         private void clearGlobalCacheToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            // This removes only the "Cache" value under the Calais cache key, not the key itself.
-            Registry.LocalMachine.OpenSubKey(CacheReg,true).DeleteValue("Cache");
+            // This removes only the "Cache" value under the Calais cache key, not the key itself; a value
+            // already gone counts as cleared.
+            RegistryKey k = Registry.LocalMachine.OpenSubKey(CacheReg,true);
+            k.DeleteValue("Cache", false);
+            k.Close();
             parent.throwOKNotify(this, this.LNG.get("ClearGlobalCache"), this.LNG.get("GenSuccess"));
         }
     }
