@@ -100,7 +100,8 @@ namespace libBaseCSP4
             }
             else
             {
-                // PIN Cache Mode
+                // PIN Cache Mode: only the mode read is checked
+                normalToolStripMenuItem.Checked = timedToolStripMenuItem.Checked = noneToolStripMenuItem.Checked = alwaysPromptToolStripMenuItem.Checked = false;
                 switch (regPinCacheMode)
                 {
                     case 0:
@@ -118,6 +119,7 @@ namespace libBaseCSP4
                 }
 
                 // QUANEVIO Cache mode
+                tsmiQUANEVIOCacheDeaktivieren.Checked = tsmiQUANEVIOCacheAktivieren.Checked = false;
                 if (regQUANEVIOCacheMode == 0)
                 {
                     tsmiQUANEVIOCacheDeaktivieren.Checked = true;
