@@ -404,7 +404,7 @@ namespace libBaseCSP4
             // 
             // ofp12
             // 
-            this.ofp12.Filter = "PKCS#12|*.p12||*.*";
+            this.ofp12.Filter = "PKCS#12|*.p12|Alle Dateien|*.*";
             this.ofp12.InitialDirectory = "E:\\Mein Repository\\Wichtig\\Zertifikate";
             this.ofp12.Title = "PKCS#12 Datei auswählen";
             // 
