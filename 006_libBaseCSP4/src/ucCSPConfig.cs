@@ -100,7 +100,7 @@ namespace libBaseCSP4
             }
             else
             {
-                // PIN Cache Mode: only the mode read is checked
+                // PIN Cache Mode
                 normalToolStripMenuItem.Checked = timedToolStripMenuItem.Checked = noneToolStripMenuItem.Checked = alwaysPromptToolStripMenuItem.Checked = false;
                 switch (regPinCacheMode)
                 {
