@@ -5,6 +5,7 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using libInterface;
@@ -12,6 +13,7 @@ using libSmartCard;
 using libSmartCard.Types;
 using libSmartCard.UI;
 using libSmartCard.Utility;
+using Microsoft.Win32;
 using Xunit;
 
 namespace Security.Tests;
@@ -256,5 +258,58 @@ public class BaseCspTests
         using var standIn = new StandInCard("hba.xml");
         SmartCard card = new CardFactory(false).getCard(standIn.Reader);
         Assert.Empty(CSP.ListDeleteableCSPFiles(card));
+    }
+
+    // Base CSP (005), resetting the MSCP application: the reset dialog, cancelled, gives the card back, so
+    // that another connection to the reader can talk to it again.
+    [Fact]
+    public void ResetCancelledReleasesCard()
+    {
+        using var standIn = new StandInCard("idkey-1.0.xml");
+        var config = Shown<libBaseCSP.ucCSPConfig>(new libBaseCSP.libBaseCSP(), standIn, "CSPConfig");
+        bool done = false;
+        var closer = new Thread(() =>
+        {
+            while (!done)
+            {
+                Thread.Sleep(100);
+                foreach (var f in Application.OpenForms.OfType<frmReset>().Where(f => f.IsHandleCreated && f.Visible).ToArray())
+                    f.Invoke(new Action(f.Close));
+            }
+        });
+        closer.Start();
+        ((ToolStrip)config.Controls["toolStrip1"]).Items["bResetApp"].PerformClick();
+        done = true;
+        closer.Join();
+
+        var other = Task.Run(() => new CardFactory(false).getCard(standIn.Reader));
+        Assert.True(other.Wait(10000) && other.Result != null);
+    }
+
+    // Base CSP 4 (006), "Clear Global Cache" clicked twice: the second click finds the cache value gone
+    // and is no error.
+    [Fact]
+    public void ClearGlobalCacheTwice()
+    {
+        using var standIn = new StandInCard("quanevio4-idlm.xml");
+        var config = Shown<libBaseCSP4.ucCSPConfig>(new libBaseCSP4.libBaseCSP4(), standIn, "CSPConfig");
+        Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Cryptography\Calais\Cache").Close();
+        var clear = ((ToolStripDropDownItem)((ToolStrip)config.Controls["toolStrip1"]).Items["bCacheMode"]).DropDownItems["clearGlobalCacheToolStripMenuItem"];
+        clear.PerformClick();
+        clear.PerformClick();
+        Assert.Null(Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Cryptography\Calais\Cache").GetValue("Cache"));
+    }
+
+    // The view a Base CSP plug-in shows on selecting the child node of its top node, on the card in the stand-in.
+    static T Shown<T>(PlugInBase plugIn, StandInCard standIn, string node) where T : UserControl
+    {
+        SmartCard card = new CardFactory(false).getCard(standIn.Reader);
+        var cardNode = new TreeNode();
+        plugIn.Init(cardNode, null);
+        UserControl shown = null;
+        plugIn.UserControlChanged += (s, e) => shown = e.Control;
+        Assert.True(plugIn.Initialize(card, new VersionInformation { Applications = new List<Applications>(card.ListApplications()), Versiontype = VersionType.CardManager }));
+        Assert.True(plugIn.NodeSelected(cardNode.Nodes[0].Nodes[node]));
+        return Assert.IsType<T>(shown);
     }
 }

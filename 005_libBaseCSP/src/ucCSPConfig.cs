@@ -464,7 +464,7 @@ namespace libBaseCSP
 
         private void setPinPad(bool bActivate)
         {
-            String Key = "MSCP";
+            String Key = "\\MSCP";
             if(myCard.getCardType() == "Signature Card 2.0" ||
                 myCard.getCardType() == "Signature Card 3.0")
             {
@@ -544,10 +544,16 @@ namespace libBaseCSP
             myCard.BeginTransaction();
             myCard.SelectMF();
             if (frm.ShowDialog() != DialogResult.OK)
+            {
+                myCard.EndTransaction();
                 return;
+            }
 
             if (!parent.PinEnterIfNeeded(false))
+            {
+                myCard.EndTransaction();
                 return;
+            }
 
             if (!myCard.SelectApplicationbyAppID(CSP.AIDCSP).Success)
             {
@@ -577,6 +583,7 @@ namespace libBaseCSP
                     if (!r.Success)
                     {
                         MessageBox.Show("Clean CMAPFile failed!");
+                        myCard.EndTransaction();
                         return;
                     }
                 }
@@ -587,6 +594,7 @@ namespace libBaseCSP
                 if (!CSP.invalidateContainer(0, myCard, true))
                 {
                     MessageBox.Show("invalidateContainer failed!");
+                    myCard.EndTransaction();
                     return;
                 }
 
@@ -600,12 +608,12 @@ namespace libBaseCSP
                 Data[2] = 0x04;
                 Data[3] = 0x3D;
 
-                if (myCard.SelectFilebyID(CSP.CARDCF).Success)
-                    if (!myCard.writeBinaryFile(Data).Success)
-                    {
-                        MessageBox.Show("Select File failed!");
-                        return;
-                    }
+                if (!myCard.SelectFilebyID(CSP.CARDCF).Success || !myCard.writeBinaryFile(Data).Success)
+                {
+                    MessageBox.Show("Select File failed!");
+                    myCard.EndTransaction();
+                    return;
+                }
             }
 
             if (frm.ResetCARDAPPS)
@@ -613,17 +621,18 @@ namespace libBaseCSP
 
                 Byte[] Data = new byte[] { 0x00, 0x08, 0x04, 0x35, 0x00, 0x6D, 0x73, 0x63, 0x70, 0x00, 0x00, 0x00, 0x00 };
 
-                if (myCard.SelectFilebyID(CSP.CARDAPPS).Success)
-                    if (!myCard.writeBinaryFile(Data).Success)
-                    {
-                        MessageBox.Show("Select File failed!");
-                        return;
-                    }
+                if (!myCard.SelectFilebyID(CSP.CARDAPPS).Success || !myCard.writeBinaryFile(Data).Success)
+                {
+                    MessageBox.Show("Select File failed!");
+                    myCard.EndTransaction();
+                    return;
+                }
 
             }
 
             // Reached only when every selected reset step succeeded.
             CSP.DeleteCSPFiles(myCard, frm.CSPFiles);
+            myCard.EndTransaction();
 
             MessageBox.Show("Success !");
             // Reloads the plugin so the tree reflects the changed card contents.

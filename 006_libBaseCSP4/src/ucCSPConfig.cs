@@ -101,6 +101,7 @@ namespace libBaseCSP4
             else
             {
                 // PIN Cache Mode
+                normalToolStripMenuItem.Checked = timedToolStripMenuItem.Checked = noneToolStripMenuItem.Checked = alwaysPromptToolStripMenuItem.Checked = false;
                 switch (regPinCacheMode)
                 {
                     case 0:
@@ -118,6 +119,7 @@ namespace libBaseCSP4
                 }
 
                 // QUANEVIO Cache mode
+                tsmiQUANEVIOCacheDeaktivieren.Checked = tsmiQUANEVIOCacheAktivieren.Checked = false;
                 if (regQUANEVIOCacheMode == 0)
                 {
                     tsmiQUANEVIOCacheDeaktivieren.Checked = true;
@@ -851,8 +853,11 @@ namespace libBaseCSP4
 
         private void clearGlobalCacheToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            // This removes only the "Cache" value under the Calais cache key, not the key itself.
-            Registry.LocalMachine.OpenSubKey(CacheReg,true).DeleteValue("Cache");
+            // This removes only the "Cache" value under the Calais cache key, not the key itself; a value
+            // already gone counts as cleared.
+            RegistryKey k = Registry.LocalMachine.OpenSubKey(CacheReg,true);
+            k.DeleteValue("Cache", false);
+            k.Close();
             parent.throwOKNotify(this, this.LNG.get("ClearGlobalCache"), this.LNG.get("GenSuccess"));
         }
     }
