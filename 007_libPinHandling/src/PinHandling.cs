@@ -180,7 +180,7 @@ namespace libPinHandling
                                 if (p.ResetBy != "")
                                 {
                                     PinStatus pR = myCard.getPinStatus(p.ResetByAsByte);
-                                    if (!pR.Found)
+                                    if (pR != null && !pR.Found)
                                     {
                                         p.ResetBy = "";
                                         p.ResetbyName = "";
