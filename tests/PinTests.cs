@@ -101,6 +101,33 @@ public class PinTests
         Assert.Equal("Apply key.png", h.Top.Nodes["EXTKEY V1.2"].Nodes["PW.Ext"].ImageKey);
     }
 
+    // A PIN of an application unblocked by a key, after the MF was selected (as a PUK entry's reload does):
+    // the key unlock must address the PIN inside its application.
+    [Fact]
+    public void UnblockApplicationPinByKeyAfterTheMasterFile()
+    {
+        string config = Path.Combine(Path.GetTempPath(), "pintests-crkey-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(config);
+        foreach (var f in Directory.GetFiles(Path.Combine(StandInCard.Root, "001_SydaTix", "config")))
+            File.Copy(f, Path.Combine(config, Path.GetFileName(f)));
+        string pins = Path.Combine(config, "libPinHandling.xml");
+        File.WriteAllText(pins, File.ReadAllText(pins).Replace("name=\"PW.Ext\" minlen=\"6\" maxlen=\"12\"", "name=\"PW.Ext\" minlen=\"6\" maxlen=\"12\" resetbycr=\"03\""));
+        try
+        {
+            using var h = new Host("quanevio4-idlm.xml", config: config);
+            var panel = h.Open<ucPinHandling>("PW.Ext");
+            h.Click(panel, "bPinInit", "470815\n470815");
+            h.Card.SelectMF();
+            h.Unblock(panel, "CRKEY", Host.AdminKey, "581926\n581926");
+            h.Card.SelectApplicationbyAppID("D2760000030D01");
+            Assert.True(h.Card.Login(0x81, Encoding.ASCII.GetBytes("581926")).Success);
+        }
+        finally
+        {
+            Directory.Delete(config, true);
+        }
+    }
+
     [Fact]
     public void PinPadOnAReaderWithoutOneFallsBackToTheDialog()
     {
@@ -179,13 +206,13 @@ public class PinTests
         public readonly SmartCard Card;
         public readonly List<NotifyShowEventArgs> Notes = new List<NotifyShowEventArgs>();
 
-        public Host(string profile, bool usePinPad = false)
+        public Host(string profile, bool usePinPad = false, string config = null)
         {
             standIn = new StandInCard(profile, 35964);
             Card = new CardFactory(false).getCard(standIn.Reader);
             var ver = new VersionInformation
             {
-                PathToConfig = Path.Combine(StandInCard.Root, "001_SydaTix", "config") + VersionInformation.Separator,
+                PathToConfig = (config ?? Path.Combine(StandInCard.Root, "001_SydaTix", "config")) + VersionInformation.Separator,
                 Applications = Card.ListApplications().ToList(),
                 QuanevioMajorVersion = Card.getMajorVersion(),
                 QuanevioMinorVersion = Card.getMinorVersion(),

@@ -699,6 +699,8 @@ namespace libPinHandling
                 CRKeyEnter myEnter = new CRKeyEnter(myLanguage.get("ucEnterKey") + " " + myInfo.ResetbyCRName, 24);
                 if (myEnter.ShowDialog() == DialogResult.OK)
                 {
+                    if (!myInfo.GlobalPin)
+                        myCard.SelectApplicationbyAppID(myInfo.AID);
                     // The first byte of ResetByCR is used as the key reference, and the entered
                     // key is converted from hex. Only a successful authentication leads to the
                     // new-PIN dialog.
