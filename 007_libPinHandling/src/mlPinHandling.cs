@@ -88,7 +88,7 @@ namespace libPinHandling
             {"ucEnterKeyNew", "Bitte geben Sie Ihren neuen CR-Key ein", "Please reenter your CR key"},
             {"ucAuthSuccess",  "Authentifikation erfolgreich", "Authentication successful"},
             {"ucAuthFail", "Authentifikation fehlgeschlagen", "Authentication failed"},
-            {"ucChangeSuccess","Schlüssel erfolgreich geändert","Key changed successfully"},
+            {"ucKeyChangeSuccess","Schlüssel erfolgreich geändert","Key changed successfully"},
             {"ucChangeFail", "Schlüsseländerung fehlgeschlagen","Changing key failed"},
             {"ibTitle", "Pin Informationen","Pin information"},
             {"ibName","Name","Name"},

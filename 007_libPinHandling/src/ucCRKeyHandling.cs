@@ -158,7 +158,7 @@ namespace libPinHandling
                             return;
                         }
 
-                        MessageBox.Show(myLanguage.get("ucChangeSuccess"));
+                        MessageBox.Show(myLanguage.get("ucKeyChangeSuccess"));
                     }
                 }
                 else
