@@ -112,7 +112,7 @@ namespace libPinHandling
         {
 
             // Keylen is a byte count kept as text. int.Parse throws if it is not numeric.
-            CRKeyEnter o = new CRKeyEnter(myLanguage.get("ucEnterKey") + " (" + myInfo.Keylen + " Bytes)", int.Parse(myInfo.Keylen));
+            using CRKeyEnter o = new CRKeyEnter(myLanguage.get("ucEnterKey") + " (" + myInfo.Keylen + " Bytes)", int.Parse(myInfo.Keylen));
             if (o.ShowDialog() == DialogResult.OK)
             {
                 if (myCard.AuthenticateCR(myInfo.IDAsByte, SBConvert.HexStringToByte(o.MyKey)).Success)
@@ -128,13 +128,13 @@ namespace libPinHandling
 
         private void bPinChange_Click(object sender, System.EventArgs e)
         {
-            CRKeyEnter o = new CRKeyEnter(myLanguage.get("ucEnterKey") + " (" + myInfo.Keylen + " Bytes)", int.Parse(myInfo.Keylen));
+            using CRKeyEnter o = new CRKeyEnter(myLanguage.get("ucEnterKey") + " (" + myInfo.Keylen + " Bytes)", int.Parse(myInfo.Keylen));
             if (o.ShowDialog() == DialogResult.OK)
             {
                 // The new key is written only after authenticating with the current key.
                 if (myCard.AuthenticateCR(myInfo.IDAsByte, SBConvert.HexStringToByte(o.MyKey)).Success)
                 {
-                    CRKeyChange c = new CRKeyChange(myLanguage.get("ucEnterKeyNew"));
+                    using CRKeyChange c = new CRKeyChange(myLanguage.get("ucEnterKeyNew"));
                     if (c.ShowDialog() == DialogResult.OK)
                     {
                         // Selecting the master file first makes the file ID below resolve from the
