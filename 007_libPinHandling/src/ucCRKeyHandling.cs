@@ -91,6 +91,8 @@ namespace libPinHandling
             // The retry counter row appears only when the status record carries one.
             if (kDa.FBZ != null) win.addKey(myLanguage.get("ibfbz"), System.Convert.ToString(kDa.FBZAsInt));
 
+            for (int i = panel1.Controls.Count - 1; i >= 0; i--)
+                panel1.Controls[i].Dispose();
             panel1.Controls.Clear();
             win.Parent = panel1;
             win.Dock = DockStyle.Fill;

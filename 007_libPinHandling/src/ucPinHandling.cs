@@ -147,8 +147,10 @@ namespace libPinHandling
                         param.addKey(myLanguage.get("ibtransportpin"), myStatus.NullPin);
                 }
 
-                // Clearing panel1 removes the previous view; the new one is attached and docked to
-                // fill the panel.
+                // The previous view is disposed and panel1 cleared; the new one is attached and
+                // docked to fill the panel.
+                for (int i = panel1.Controls.Count - 1; i >= 0; i--)
+                    panel1.Controls[i].Dispose();
                 panel1.Controls.Clear();
                 param.Parent = panel1;
                 param.Dock = DockStyle.Fill;
