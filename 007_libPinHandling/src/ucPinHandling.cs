@@ -89,8 +89,8 @@ namespace libPinHandling
         /// </summary>
         public void ReloadInternalData()
         {
-            // Any exception is swallowed, card errors included. The panel, the drop-down and the
-            // button states then keep what they had before, and bNullPin keeps its previous value.
+            // Any exception, card errors included, is shown, and the PIN operations are switched
+            // off, since the panel, the drop-down and bNullPin may still hold the previous state.
             try
             {
                 myLanguage.Language = myParent.Language;
@@ -215,8 +215,10 @@ namespace libPinHandling
                 }
                  
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                bPinEnter.Enabled = bPinChange.Enabled = bPinResetCount.Enabled = bPinInit.Enabled = bFreischalten.Enabled = false;
+                MessageBox.Show(ex.Message, myLanguage.get("ucGenError"), MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 
