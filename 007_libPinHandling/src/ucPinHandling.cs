@@ -344,7 +344,7 @@ namespace libPinHandling
                     return UIFunctions.doPinLogin(bPinID, myInfo.Name, myCard, myInfo.MinLen, myInfo.MaxLen, !isHBA() && myParent.v.UsePinPad, myParent.v.PathToConfig, false);
                 });
 
-                if (myCard.SupportsVerifyPinPad)
+                if (myParent.v.UsePinPad && !isHBA() && myCard.SupportsVerifyPinPad)
                 {
                     PinPadDialog = new PinEnterPinPad(myLanguage.get("ucPinPad"));
                     task.ContinueWith((Task<Tuple<UIFunctions.LoginReturn, PinRuleReturnValue>> completedTask) =>
