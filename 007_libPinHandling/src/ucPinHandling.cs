@@ -89,8 +89,8 @@ namespace libPinHandling
         /// </summary>
         public void ReloadInternalData()
         {
-            // Any exception is swallowed, card errors included. The panel, the drop-down and the
-            // button states then keep what they had before, and bNullPin keeps its previous value.
+            // Any exception, card errors included, is shown, and the PIN operations are switched
+            // off, since the panel, the drop-down and bNullPin may still hold the previous state.
             try
             {
                 myLanguage.Language = myParent.Language;
@@ -147,8 +147,10 @@ namespace libPinHandling
                         param.addKey(myLanguage.get("ibtransportpin"), myStatus.NullPin);
                 }
 
-                // Clearing panel1 removes the previous view; the new one is attached and docked to
-                // fill the panel.
+                // The previous view is disposed and panel1 cleared; the new one is attached and
+                // docked to fill the panel.
+                for (int i = panel1.Controls.Count - 1; i >= 0; i--)
+                    panel1.Controls[i].Dispose();
                 panel1.Controls.Clear();
                 param.Parent = panel1;
                 param.Dock = DockStyle.Fill;
@@ -213,8 +215,10 @@ namespace libPinHandling
                 }
                  
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                bPinEnter.Enabled = bPinChange.Enabled = bPinResetCount.Enabled = bPinInit.Enabled = bFreischalten.Enabled = false;
+                MessageBox.Show(ex.Message, myLanguage.get("ucGenError"), MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 
@@ -340,7 +344,7 @@ namespace libPinHandling
                     return UIFunctions.doPinLogin(bPinID, myInfo.Name, myCard, myInfo.MinLen, myInfo.MaxLen, !isHBA() && myParent.v.UsePinPad, myParent.v.PathToConfig, false);
                 });
 
-                if (myCard.SupportsVerifyPinPad)
+                if (myParent.v.UsePinPad && !isHBA() && myCard.SupportsVerifyPinPad)
                 {
                     PinPadDialog = new PinEnterPinPad(myLanguage.get("ucPinPad"));
                     task.ContinueWith((Task<Tuple<UIFunctions.LoginReturn, PinRuleReturnValue>> completedTask) =>
@@ -699,6 +703,8 @@ namespace libPinHandling
                 CRKeyEnter myEnter = new CRKeyEnter(myLanguage.get("ucEnterKey") + " " + myInfo.ResetbyCRName, 24);
                 if (myEnter.ShowDialog() == DialogResult.OK)
                 {
+                    if (!myInfo.GlobalPin)
+                        myCard.SelectApplicationbyAppID(myInfo.AID);
                     // The first byte of ResetByCR is used as the key reference, and the entered
                     // key is converted from hex. Only a successful authentication leads to the
                     // new-PIN dialog.
