@@ -322,7 +322,7 @@ namespace libBaseCSP4
             // 
             // sfSupportFile
             // 
-            this.sfSupportFile.DefaultExt = "txt";
+            this.sfSupportFile.DefaultExt = "xml";
             this.sfSupportFile.FileName = "protocol.xml";
             this.sfSupportFile.Filter = "XML | *.xml";
             this.sfSupportFile.Title = "Protokoll speichern unter";
