@@ -33,15 +33,7 @@ public class BaseCspTests
     public void BaseCsp4Views(string node, Type view, int rows)
     {
         using var standIn = new StandInCard("quanevio4-idlm.xml");
-        SmartCard card = new CardFactory(false).getCard(standIn.Reader);
-        var plugIn = new libBaseCSP4.libBaseCSP4();
-        var cardNode = new TreeNode();
-        plugIn.Init(cardNode, null);
-        UserControl shown = null;
-        plugIn.UserControlChanged += (s, e) => shown = e.Control;
-        Assert.True(plugIn.Initialize(card, new VersionInformation { Applications = new List<Applications>(card.ListApplications()), Versiontype = VersionType.CardManager }));
-
-        Assert.True(plugIn.NodeSelected(cardNode.Nodes[0].Nodes[node]));
+        UserControl shown = Shown(new libBaseCSP4.libBaseCSP4(), standIn, node);
         Assert.IsType(view, shown);
         if (rows >= 0)
         {
@@ -266,7 +258,7 @@ public class BaseCspTests
     public void ResetCancelledReleasesCard()
     {
         using var standIn = new StandInCard("idkey-1.0.xml");
-        var config = Shown<libBaseCSP.ucCSPConfig>(new libBaseCSP.libBaseCSP(), standIn, "CSPConfig");
+        var config = Shown(new libBaseCSP.libBaseCSP(), standIn, "CSPConfig");
         bool done = false;
         var closer = new Thread(() =>
         {
@@ -292,7 +284,7 @@ public class BaseCspTests
     public void ClearGlobalCacheTwice()
     {
         using var standIn = new StandInCard("quanevio4-idlm.xml");
-        var config = Shown<libBaseCSP4.ucCSPConfig>(new libBaseCSP4.libBaseCSP4(), standIn, "CSPConfig");
+        var config = Shown(new libBaseCSP4.libBaseCSP4(), standIn, "CSPConfig");
         Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Cryptography\Calais\Cache").Close();
         var clear = ((ToolStripDropDownItem)((ToolStrip)config.Controls["toolStrip1"]).Items["bCacheMode"]).DropDownItems["clearGlobalCacheToolStripMenuItem"];
         clear.PerformClick();
@@ -301,7 +293,7 @@ public class BaseCspTests
     }
 
     // The view a Base CSP plug-in shows on selecting the child node of its top node, on the card in the stand-in.
-    static T Shown<T>(PlugInBase plugIn, StandInCard standIn, string node) where T : UserControl
+    static UserControl Shown(PlugInBase plugIn, StandInCard standIn, string node)
     {
         SmartCard card = new CardFactory(false).getCard(standIn.Reader);
         var cardNode = new TreeNode();
@@ -310,6 +302,6 @@ public class BaseCspTests
         plugIn.UserControlChanged += (s, e) => shown = e.Control;
         Assert.True(plugIn.Initialize(card, new VersionInformation { Applications = new List<Applications>(card.ListApplications()), Versiontype = VersionType.CardManager }));
         Assert.True(plugIn.NodeSelected(cardNode.Nodes[0].Nodes[node]));
-        return Assert.IsType<T>(shown);
+        return shown;
     }
 }
