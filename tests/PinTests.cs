@@ -108,7 +108,7 @@ public class PinTests
     {
         string config = Path.Combine(Path.GetTempPath(), "pintests-crkey-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(config);
-        foreach (var f in Directory.GetFiles(Path.Combine(StandInCard.Root, "001_SydaTix", "config")))
+        foreach (var f in Directory.GetFiles(Path.Combine(StandInCard.Root, "SydaTix", "config")))
             File.Copy(f, Path.Combine(config, Path.GetFileName(f)));
         string pins = Path.Combine(config, "libPinHandling.xml");
         File.WriteAllText(pins, File.ReadAllText(pins).Replace("name=\"PW.Ext\" minlen=\"6\" maxlen=\"12\"", "name=\"PW.Ext\" minlen=\"6\" maxlen=\"12\" resetbycr=\"03\""));
@@ -244,7 +244,7 @@ public class PinTests
             Card = new CardFactory(false).getCard(standIn.Reader);
             var ver = new VersionInformation
             {
-                PathToConfig = (config ?? Path.Combine(StandInCard.Root, "001_SydaTix", "config")) + VersionInformation.Separator,
+                PathToConfig = (config ?? Path.Combine(StandInCard.Root, "SydaTix", "config")) + VersionInformation.Separator,
                 Applications = Card.ListApplications().ToList(),
                 QuanevioMajorVersion = Card.getMajorVersion(),
                 QuanevioMinorVersion = Card.getMinorVersion(),

@@ -120,7 +120,7 @@ public class Pkcs15Tests
     public void UpdateWithBadRow(string bad)
     {
         using var h = new Host("quanevio4-idlm.xml");
-        string config = Path.Combine(StandInCard.Root, "001_SydaTix", "config") + VersionInformation.Separator;
+        string config = Path.Combine(StandInCard.Root, "SydaTix", "config") + VersionInformation.Separator;
         string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName + VersionInformation.Separator;
         foreach (string f in new[] { "libPKCS15QUANEVIO4IDLM.xml", "libPKCS15QUANEVIO4IDLMCerts.xml" })
             File.Copy(config + f, dir + f);
@@ -178,7 +178,7 @@ public class Pkcs15Tests
             Card = new CardFactory(false).getCard(standIn.Reader);
             ver = new VersionInformation
             {
-                PathToConfig = Path.Combine(StandInCard.Root, "001_SydaTix", "config") + VersionInformation.Separator,
+                PathToConfig = Path.Combine(StandInCard.Root, "SydaTix", "config") + VersionInformation.Separator,
                 QuanevioMajorVersion = Card.getMajorVersion(),
                 Language = Languages.English,
             };
