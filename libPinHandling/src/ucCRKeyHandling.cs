@@ -150,7 +150,7 @@ namespace libPinHandling
                             return;
                         }
 
-                        byte[] newValue = SBConvert.HexStringToByte(c.MyKey); ;
+                        byte[] newValue = SBConvert.HexStringToByte(c.MyKey);
                         // The key value is stored in record 1 of the key file.
                         CardResponse r1 = myCard.updateRecord(1, newValue);
 

@@ -101,7 +101,7 @@ namespace libPinHandling
                     myCard.SelectApplicationbyAppID(myInfo.AID);
                 myStatus = myCard.getPinStatus(bPinID);
                 bNullPin = myStatus.NullPin;
-                ucParamsView param = new ucParamsView("ibTitle", (mL)new mlPinHandling(myLanguage.Language));
+                ucParamsView param = new ucParamsView("ibTitle", new mlPinHandling(myLanguage.Language));
                 param.addKey(myLanguage.get("ibName"), myInfo.Name);
                 if (myInfo.GlobalPin)
                     param.addKey(myLanguage.get("ibAID"), myLanguage.get("ibGlobal"));
