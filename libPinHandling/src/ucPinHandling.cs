@@ -1112,7 +1112,7 @@ namespace libPinHandling
                     MessageBox.Show(myLanguage.get("ucPukReadError"), myLanguage.get("ucGenError"), MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return;
                 }
-                if ((myCard.SelectApplicationbyAppID("D2760000030102")).Success)
+                if ((myCard.SelectApplicationbyAppID(AppIDs.NetKey)).Success)
                 {
                     // The file contents go to SKCrypt while that application is selected.
                     var ret = myCard.SKCrypt(0x10, 0x81, data,true);
