@@ -52,15 +52,15 @@ namespace SydaTix
         public static void SendLogMessage(String sMessage)
         {
             IntPtr hWindow = NativeMethods.FindWindow(null, "Logger");
-            MyStruct ms;
-            ms.Message = sMessage;
+            LogMessage logMessage;
+            logMessage.Message = sMessage;
             // Always the full fixed size: 4096 UTF-16 chars, 8192 bytes. Longer messages are cut
             // off.
-            int iSize = Marshal.SizeOf(ms);
+            int iSize = Marshal.SizeOf(logMessage);
             IntPtr pAddr = Marshal.AllocHGlobal(iSize);
             try
             {
-                Marshal.StructureToPtr(ms, pAddr, true);
+                Marshal.StructureToPtr(logMessage, pAddr, true);
                 COPYDATASTRUCT cds = new COPYDATASTRUCT();
                 cds.cbData = iSize;
                 cds.lpData = pAddr;
@@ -77,17 +77,17 @@ namespace SydaTix
         {
             // Überschreiben von WndProc
             base.WndProc(ref m);
-            // Only a WM_COPYDATA whose size equals MyStruct exactly is accepted. Other senders'
+            // Only a WM_COPYDATA whose size equals LogMessage exactly is accepted. Other senders'
             // data is ignored, and dwData is not read.
             if (!HelperClass.IsRunningOnMono())
             {
                 if (m.Msg == WM_COPYDATA)
                 {
                     COPYDATASTRUCT cds = (COPYDATASTRUCT)m.GetLParam(typeof(COPYDATASTRUCT));
-                    if (cds.cbData == Marshal.SizeOf(typeof(MyStruct)))
+                    if (cds.cbData == Marshal.SizeOf(typeof(LogMessage)))
                     {
-                        MyStruct ms = (MyStruct)Marshal.PtrToStructure(cds.lpData, typeof(MyStruct));
-                        addLine(ms.Message);
+                        LogMessage logMessage = (LogMessage)Marshal.PtrToStructure(cds.lpData, typeof(LogMessage));
+                        addLine(logMessage.Message);
                     }
                 }
             }
@@ -216,7 +216,7 @@ namespace SydaTix
         /// its size.
         /// </summary>
         [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
-        internal struct MyStruct
+        internal struct LogMessage
         {
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 4096)]
             public String Message;
