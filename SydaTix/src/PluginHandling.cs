@@ -54,12 +54,12 @@ namespace SydaTix
         {
             for (int i = 0; i < myStates.Count; i++)
             {
-                libInterface.plugInState state = (libInterface.plugInState)myStates[i];
+                libInterface.plugInState state = myStates[i];
                 if (state.Name == s.Name)
                 {
                     // Read, change and write back, so the update also holds if plugInState is a
                     // value type.
-                    libInterface.plugInState ps = (libInterface.plugInState)myStates[i];
+                    libInterface.plugInState ps = myStates[i];
                     ps.Activated = s.Activated;
                     myStates[i] = ps;
                     return;
@@ -74,10 +74,10 @@ namespace SydaTix
         {
             for (int i = 0; i < myStates.Count; i++)
             {
-                libInterface.plugInState state = (libInterface.plugInState)myStates[i];
+                libInterface.plugInState state = myStates[i];
                 if (state.Name == s.Name)
                 {
-                    libInterface.plugInState ps = (libInterface.plugInState)myStates[i];
+                    libInterface.plugInState ps = myStates[i];
                     ps.ProfessionalMode = s.ProfessionalMode;
                     myStates[i] = ps;
                     return;
@@ -192,30 +192,30 @@ namespace SydaTix
                                 // Needs a public parameterless constructor. If creation or wiring
                                 // fails, the inner catch moves on to the next type in the same
                                 // assembly.
-                                object myPlugInInstance = myAssembly.CreateInstance(myType.FullName);
-                                ((ISmartPlugIn)myPlugInInstance).UserControlChanged += new System.EventHandler<UserControlChangedArgs>(UserControlPlugInChanged);
-                                ((ISmartPlugIn)myPlugInInstance).GlobalCardControl += new System.EventHandler<GlobalCardControlArgs>(GlobalCardControl);
-                                ((ISmartPlugIn)myPlugInInstance).ShowNotify += ShowNotifyEvent;
-                                PlugIns.Add((ISmartPlugIn)myPlugInInstance);
+                                ISmartPlugIn myPlugInInstance = (ISmartPlugIn)myAssembly.CreateInstance(myType.FullName);
+                                myPlugInInstance.UserControlChanged += new System.EventHandler<UserControlChangedArgs>(UserControlPlugInChanged);
+                                myPlugInInstance.GlobalCardControl += new System.EventHandler<GlobalCardControlArgs>(GlobalCardControl);
+                                myPlugInInstance.ShowNotify += ShowNotifyEvent;
+                                PlugIns.Add(myPlugInInstance);
                                 bool bFoundState = false;
                                 // Matched by exact Name, and the first saved row wins. The saved
                                 // flags and ranking override the plug-in's own values.
                                 // Description, version and elevation come from the plug-in.
                                 foreach (plugInState s in myStates)
                                 {
-                                    if (s.Name == ((ISmartPlugIn)myPlugInInstance).Name)
+                                    if (s.Name == myPlugInInstance.Name)
                                     {
                                         bFoundState = true;
                                         plugInState p = new plugInState();
-                                        p.Name = ((ISmartPlugIn)myPlugInInstance).Name;
-                                        p.NeedsElevatedRights = ((ISmartPlugIn)myPlugInInstance).NeedsElevatedRights;
+                                        p.Name = myPlugInInstance.Name;
+                                        p.NeedsElevatedRights = myPlugInInstance.NeedsElevatedRights;
                                         p.Activated = s.Activated;
-                                        p.RunsElevated = ((ISmartPlugIn)myPlugInInstance).RunsElevated;
+                                        p.RunsElevated = myPlugInInstance.RunsElevated;
                                         p.ProfessionalMode = s.ProfessionalMode;
                                         p.Ranking = s.Ranking;
-                                        p.Description = ((ISmartPlugIn)myPlugInInstance).Description;
-                                        p.Documentation = ((ISmartPlugIn)myPlugInInstance).Documentation;
-                                        p.Version = ((ISmartPlugIn)myPlugInInstance).VersionString;
+                                        p.Description = myPlugInInstance.Description;
+                                        p.Documentation = myPlugInInstance.Documentation;
+                                        p.Version = myPlugInInstance.VersionString;
                                         myPlugInStates.Add(p);
                                         break;
                                     }
@@ -226,14 +226,14 @@ namespace SydaTix
                                 if (!bFoundState)
                                 {
                                     plugInState p = new plugInState();
-                                    p.Name = ((ISmartPlugIn)myPlugInInstance).Name;
+                                    p.Name = myPlugInInstance.Name;
                                     p.Activated = true;
                                     p.ProfessionalMode = true;
                                     p.NeedsElevatedRights = false;
-                                    p.Ranking = ((ISmartPlugIn)myPlugInInstance).Ranking;
-                                    p.Description = ((ISmartPlugIn)myPlugInInstance).Description;
-                                    p.Documentation = ((ISmartPlugIn)myPlugInInstance).Documentation;
-                                    p.Version = ((ISmartPlugIn)myPlugInInstance).VersionString;
+                                    p.Ranking = myPlugInInstance.Ranking;
+                                    p.Description = myPlugInInstance.Description;
+                                    p.Documentation = myPlugInInstance.Documentation;
+                                    p.Version = myPlugInInstance.VersionString;
                                     p.RunsElevated = libInterface.Helper.IsProcessElevated;
                                     myPlugInStates.Add(p);
                                 }
