@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Text;
+using libPKCS15.classes;
 
 namespace libPKCS15;
 
@@ -156,14 +157,14 @@ public class PKCS15ScriptPartsQUANEVIO4
 
                 // Find out if there is a 05 Offset to use -----------------------------------
                 var tmpArr = ((string)dr["certificate"]).Split("-".ToCharArray());
-                global::libPKCS15.classes.PKCS15KeyInfo pki;
+                PKCS15KeyInfo pki;
                 if (tmpArr.Length > 1)
                 {
-                    pki = new global::libPKCS15.classes.PKCS15KeyInfo(true, myCard);
+                    pki = new PKCS15KeyInfo(true, myCard);
                 }
                 else
                 {
-                    pki = new global::libPKCS15.classes.PKCS15KeyInfo(myCard);
+                    pki = new PKCS15KeyInfo(myCard);
                 }
 
                 pki.Application = "PKCS15";
@@ -258,7 +259,7 @@ public class PKCS15ScriptPartsQUANEVIO4
     /// </summary>
     public static byte[] CreateKeyInfo(string PathToConfig, libSmartCard.SmartCard myCard)
     {
-        var arrKeyInfo = new List<global::libPKCS15.classes.PKCS15KeyInfo>();
+        var arrKeyInfo = new List<PKCS15KeyInfo>();
 
         try
         {
@@ -273,14 +274,14 @@ public class PKCS15ScriptPartsQUANEVIO4
             {
                 // Find out if there is a 05 Offset to use -----------------------------------
                 var tmpArr = ((string)dr["private"]).Split("-".ToCharArray());
-                global::libPKCS15.classes.PKCS15KeyInfo pki;
+                PKCS15KeyInfo pki;
                 if (tmpArr.Length > 1)
                 {
-                    pki = new global::libPKCS15.classes.PKCS15KeyInfo(true, myCard);
+                    pki = new PKCS15KeyInfo(true, myCard);
                 }
                 else
                 {
-                    pki = new global::libPKCS15.classes.PKCS15KeyInfo(myCard);
+                    pki = new PKCS15KeyInfo(myCard);
                 }
 
                 pki.Application = "PKCS15";
