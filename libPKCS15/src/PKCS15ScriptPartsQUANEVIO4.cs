@@ -168,11 +168,10 @@ public class PKCS15ScriptPartsQUANEVIO4
                 }
 
                 pki.Application = "PKCS15";
-                var kinfo = pki;
 
                 // Ids come from a counter, not from the XML. Reordering rows changes which Id each
                 // certificate gets.
-                kinfo.Id = (i++).ToString();
+                pki.Id = (i++).ToString();
                 pki.Name = (string)dr["name"];
                 pki.QUANEVIOId = (string)dr["id"];
 
@@ -285,9 +284,8 @@ public class PKCS15ScriptPartsQUANEVIO4
                 }
 
                 pki.Application = "PKCS15";
-                var kinfo = pki;
 
-                kinfo.Id = (i++).ToString();
+                pki.Id = (i++).ToString();
                 pki.Name = (string)dr["name"];
                 pki.QUANEVIOId = (string)dr["tcosid"];
 
