@@ -379,13 +379,13 @@ public class PKCS15ScriptPartsQUANEVIO4
                 // The subject key identifier entry nests as [0] SEQUENCE [0] SEQUENCE { INTEGER 4,
                 // OCTET STRING hash }. A missing SubjectKeyHash yields an empty OCTET STRING
                 // instead of an exception.
-                var bEmptyOctet = libPCSC.TLVObject.generateTLVObject(0x02, (byte)0x04);
+                var bKeyIdType = libPCSC.TLVObject.generateTLVObject(0x02, (byte)0x04);
                 var bKeyHash = libPCSC.TLVObject.generateTLVObject(0x04, pki.SubjectKeyHash ?? []);
                 var bAlblsubjecctkeyid = libPCSC.TLVObject.generateTLVObject(0xA0,
                     libPCSC.TLVObject.generateTLVObject(0x30,
                         libPCSC.TLVObject.generateTLVObject(0xA0,
                             libPCSC.TLVObject.generateTLVObject(0x30,
-                                libSmartCard.SBConvert.Combine([bEmptyOctet, bKeyHash])))));
+                                libSmartCard.SBConvert.Combine([bKeyIdType, bKeyHash])))));
 
                 byte[] bPrvKeyPath;
                 // This path is built from the public key file and its record, not from the private
