@@ -523,16 +523,16 @@ namespace libPKCS15
                             String str = l.ToString("X2");
                             cs[i] = cs[i].Replace("!!", str);
 
-                            String TCOSID;
+                            String labelHex;
                             // The label is padded the same way, so j counts its bytes. "IDKey Card
                             // 123450" has 17 chars, so it gets an extra "0" and j = 18.
                             if (("IDKey Card " + cardnumber).Length % 2 != 0)
-                                TCOSID = HelperClass.StringToHexString("IDKey Card " + cardnumber + "0");
+                                labelHex = HelperClass.StringToHexString("IDKey Card " + cardnumber + "0");
                             else
-                                TCOSID = HelperClass.StringToHexString("IDKey Card " + cardnumber);
-                            int j = (int)(TCOSID.Length / 2);
+                                labelHex = HelperClass.StringToHexString("IDKey Card " + cardnumber);
+                            int j = (int)(labelHex.Length / 2);
                             cs[i] = cs[i].Replace(@"??", j.ToString("X2"));
-                            cs[i] = cs[i].Replace(@"))", TCOSID);
+                            cs[i] = cs[i].Replace(@"))", labelHex);
                             // §§ is the inner length and (( is that plus the 2-byte header. With
                             // l=3 and j=18, §§ = 31+3+18+2 = 54 = "36" and (( = 56 = "38".
                             cs[i] = cs[i].Replace(@"§§", (31 + l + j + 2).ToString("X2"));
