@@ -96,7 +96,7 @@ namespace libPKCS15
                 myViewer = new ucPKCS15(myCard, this);
                 myCache = new browserCache();
 
-                PinID = (Byte)0;
+                PinID = 0;
 
                 DF15Init();
 
@@ -519,7 +519,7 @@ namespace libPKCS15
                                 cardnumber += "0";
 
                             cs[i] = cs[i].Replace("$$", cardnumber);
-                            int l = (int)(cardnumber.Length / 2);
+                            int l = cardnumber.Length / 2;
                             String str = l.ToString("X2");
                             cs[i] = cs[i].Replace("!!", str);
 
@@ -530,7 +530,7 @@ namespace libPKCS15
                                 labelHex = HelperClass.StringToHexString("IDKey Card " + cardnumber + "0");
                             else
                                 labelHex = HelperClass.StringToHexString("IDKey Card " + cardnumber);
-                            int j = (int)(labelHex.Length / 2);
+                            int j = labelHex.Length / 2;
                             cs[i] = cs[i].Replace(@"??", j.ToString("X2"));
                             cs[i] = cs[i].Replace(@"))", labelHex);
                             // §§ is the inner length and (( is that plus the 2-byte header. With
