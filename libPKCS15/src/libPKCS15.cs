@@ -633,7 +633,6 @@ namespace libPKCS15
         /// </summary>
         bool createDF15QUANEVIO4()
         {
-            String path;
             Byte PinIDAdmin = 0x00;
             if (myCard.getPinStatus(PinIDAdmin).NullPin)
             {
@@ -643,8 +642,7 @@ namespace libPKCS15
 
             if (PinEnterIfNeeded(false))
             {
-                path = v.PathToConfig;
-                return PKCS15ScriptPartsQUANEVIO4.ApplikationAktualisieren(myCard, path);
+                return PKCS15ScriptPartsQUANEVIO4.ApplikationAktualisieren(myCard, v.PathToConfig);
             }
             return false;
         }
