@@ -60,7 +60,7 @@ namespace libPKCS15
             this.bExit.TabIndex = 0;
             this.bExit.Text = "Schließen";
             this.bExit.UseVisualStyleBackColor = true;
-            this.bExit.Click += new System.EventHandler(this.button1_Click);
+            this.bExit.Click += new System.EventHandler(this.bExit_Click);
             // 
             // tcMain
             // 

@@ -50,7 +50,7 @@ namespace libPKCS15
         /// <summary>
         /// Setting DialogResult closes the dialog when it is shown modally.
         /// </summary>
-        private void button1_Click(object sender, EventArgs e)
+        private void bExit_Click(object sender, EventArgs e)
         {
             this.DialogResult = DialogResult.OK;
         }
