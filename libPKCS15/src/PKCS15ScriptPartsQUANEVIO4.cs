@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Text;
+using libPKCS15.classes;
 
 namespace libPKCS15;
 
@@ -156,22 +157,21 @@ public class PKCS15ScriptPartsQUANEVIO4
 
                 // Find out if there is a 05 Offset to use -----------------------------------
                 var tmpArr = ((string)dr["certificate"]).Split("-".ToCharArray());
-                global::libPKCS15.classes.PKCS15KeyInfo pki;
+                PKCS15KeyInfo pki;
                 if (tmpArr.Length > 1)
                 {
-                    pki = new global::libPKCS15.classes.PKCS15KeyInfo(true, myCard);
+                    pki = new PKCS15KeyInfo(true, myCard);
                 }
                 else
                 {
-                    pki = new global::libPKCS15.classes.PKCS15KeyInfo(myCard);
+                    pki = new PKCS15KeyInfo(myCard);
                 }
 
                 pki.Application = "PKCS15";
-                var kinfo = pki;
 
                 // Ids come from a counter, not from the XML. Reordering rows changes which Id each
                 // certificate gets.
-                kinfo.Id = (i++).ToString();
+                pki.Id = (i++).ToString();
                 pki.Name = (string)dr["name"];
                 pki.QUANEVIOId = (string)dr["id"];
 
@@ -258,7 +258,7 @@ public class PKCS15ScriptPartsQUANEVIO4
     /// </summary>
     public static byte[] CreateKeyInfo(string PathToConfig, libSmartCard.SmartCard myCard)
     {
-        var arrKeyInfo = new List<global::libPKCS15.classes.PKCS15KeyInfo>();
+        var arrKeyInfo = new List<PKCS15KeyInfo>();
 
         try
         {
@@ -273,20 +273,19 @@ public class PKCS15ScriptPartsQUANEVIO4
             {
                 // Find out if there is a 05 Offset to use -----------------------------------
                 var tmpArr = ((string)dr["private"]).Split("-".ToCharArray());
-                global::libPKCS15.classes.PKCS15KeyInfo pki;
+                PKCS15KeyInfo pki;
                 if (tmpArr.Length > 1)
                 {
-                    pki = new global::libPKCS15.classes.PKCS15KeyInfo(true, myCard);
+                    pki = new PKCS15KeyInfo(true, myCard);
                 }
                 else
                 {
-                    pki = new global::libPKCS15.classes.PKCS15KeyInfo(myCard);
+                    pki = new PKCS15KeyInfo(myCard);
                 }
 
                 pki.Application = "PKCS15";
-                var kinfo = pki;
 
-                kinfo.Id = (i++).ToString();
+                pki.Id = (i++).ToString();
                 pki.Name = (string)dr["name"];
                 pki.QUANEVIOId = (string)dr["tcosid"];
 
@@ -380,13 +379,13 @@ public class PKCS15ScriptPartsQUANEVIO4
                 // The subject key identifier entry nests as [0] SEQUENCE [0] SEQUENCE { INTEGER 4,
                 // OCTET STRING hash }. A missing SubjectKeyHash yields an empty OCTET STRING
                 // instead of an exception.
-                var bEmptyOctet = libPCSC.TLVObject.generateTLVObject(0x02, (byte)0x04);
+                var bKeyIdType = libPCSC.TLVObject.generateTLVObject(0x02, (byte)0x04);
                 var bKeyHash = libPCSC.TLVObject.generateTLVObject(0x04, pki.SubjectKeyHash ?? []);
                 var bAlblsubjecctkeyid = libPCSC.TLVObject.generateTLVObject(0xA0,
                     libPCSC.TLVObject.generateTLVObject(0x30,
                         libPCSC.TLVObject.generateTLVObject(0xA0,
                             libPCSC.TLVObject.generateTLVObject(0x30,
-                                libSmartCard.SBConvert.Combine([bEmptyOctet, bKeyHash])))));
+                                libSmartCard.SBConvert.Combine([bKeyIdType, bKeyHash])))));
 
                 byte[] bPrvKeyPath;
                 // This path is built from the public key file and its record, not from the private

@@ -96,7 +96,7 @@ namespace libPKCS15
                 myViewer = new ucPKCS15(myCard, this);
                 myCache = new browserCache();
 
-                PinID = (Byte)0;
+                PinID = 0;
 
                 DF15Init();
 
@@ -519,20 +519,20 @@ namespace libPKCS15
                                 cardnumber += "0";
 
                             cs[i] = cs[i].Replace("$$", cardnumber);
-                            int l = (int)(cardnumber.Length / 2);
+                            int l = cardnumber.Length / 2;
                             String str = l.ToString("X2");
                             cs[i] = cs[i].Replace("!!", str);
 
-                            String TCOSID;
+                            String labelHex;
                             // The label is padded the same way, so j counts its bytes. "IDKey Card
                             // 123450" has 17 chars, so it gets an extra "0" and j = 18.
                             if (("IDKey Card " + cardnumber).Length % 2 != 0)
-                                TCOSID = HelperClass.StringToHexString("IDKey Card " + cardnumber + "0");
+                                labelHex = HelperClass.StringToHexString("IDKey Card " + cardnumber + "0");
                             else
-                                TCOSID = HelperClass.StringToHexString("IDKey Card " + cardnumber);
-                            int j = (int)(TCOSID.Length / 2);
+                                labelHex = HelperClass.StringToHexString("IDKey Card " + cardnumber);
+                            int j = labelHex.Length / 2;
                             cs[i] = cs[i].Replace(@"??", j.ToString("X2"));
-                            cs[i] = cs[i].Replace(@"))", TCOSID);
+                            cs[i] = cs[i].Replace(@"))", labelHex);
                             // §§ is the inner length and (( is that plus the 2-byte header. With
                             // l=3 and j=18, §§ = 31+3+18+2 = 54 = "36" and (( = 56 = "38".
                             cs[i] = cs[i].Replace(@"§§", (31 + l + j + 2).ToString("X2"));
@@ -633,7 +633,6 @@ namespace libPKCS15
         /// </summary>
         bool createDF15QUANEVIO4()
         {
-            String path;
             Byte PinIDAdmin = 0x00;
             if (myCard.getPinStatus(PinIDAdmin).NullPin)
             {
@@ -643,8 +642,7 @@ namespace libPKCS15
 
             if (PinEnterIfNeeded(false))
             {
-                path = v.PathToConfig;
-                return PKCS15ScriptPartsQUANEVIO4.ApplikationAktualisieren(myCard, path);
+                return PKCS15ScriptPartsQUANEVIO4.ApplikationAktualisieren(myCard, v.PathToConfig);
             }
             return false;
         }
