@@ -78,7 +78,7 @@ public class frmMacIfdInstaller : Form
     /// </summary>
     private string[] getVIDandPID(DriveInfo d)
     {
-        var array = new string[3] { "", "", "" };
+        var VIDandPID = new string[3] { "", "", "" };
         if (RunningPlatform() == Platform.MacOS)
         {
             // system_profiler is started once for each drive listed by check().
@@ -97,17 +97,17 @@ public class frmMacIfdInstaller : Form
                 // Climbs five levels from the element whose text holds the volume label to the
                 // node whose key children name the IDs. Any other nesting yields null, and the
                 // exception is caught below.
-                array[1] = xmlNode.ParentNode.ParentNode.ParentNode.ParentNode.ParentNode
+                VIDandPID[1] = xmlNode.ParentNode.ParentNode.ParentNode.ParentNode.ParentNode
                     .SelectSingleNode("./key[text()[contains(.,'product_id')]]").NextSibling.InnerText;
-                array[0] = xmlNode.ParentNode.ParentNode.ParentNode.ParentNode.ParentNode
+                VIDandPID[0] = xmlNode.ParentNode.ParentNode.ParentNode.ParentNode.ParentNode
                     .SelectSingleNode("./key[text()[contains(.,'vendor_id')]]").NextSibling.InnerText;
                 // For example, label "CARD" and name "D:\" give "CARD (D:\)". An empty label gives
                 // just "D:\".
-                array[2] = d.VolumeLabel == "" ? d.Name : d.VolumeLabel + " (" + d.Name + ")";
+                VIDandPID[2] = d.VolumeLabel == "" ? d.Name : d.VolumeLabel + " (" + d.Name + ")";
             }
             catch (Exception)
             {
-                return array;
+                return VIDandPID;
             }
 
             xmlDocument = null;
@@ -121,21 +121,21 @@ public class frmMacIfdInstaller : Form
             var xmlNode = xmlDocument.SelectSingleNode("//*[text()[contains(.,'SD_QUANEVIO')]]");
             try
             {
-                array[1] = xmlNode.ParentNode.ParentNode.ParentNode.ParentNode.ParentNode
+                VIDandPID[1] = xmlNode.ParentNode.ParentNode.ParentNode.ParentNode.ParentNode
                     .SelectSingleNode("./key[text()[contains(.,'product_id')]]").NextSibling.InnerText;
-                array[0] = xmlNode.ParentNode.ParentNode.ParentNode.ParentNode.ParentNode
+                VIDandPID[0] = xmlNode.ParentNode.ParentNode.ParentNode.ParentNode.ParentNode
                     .SelectSingleNode("./key[text()[contains(.,'vendor_id')]]").NextSibling.InnerText;
-                array[2] = d.VolumeLabel == "" ? d.Name : d.VolumeLabel + " (" + d.Name + ")";
+                VIDandPID[2] = d.VolumeLabel == "" ? d.Name : d.VolumeLabel + " (" + d.Name + ")";
             }
             catch (Exception)
             {
-                return array;
+                return VIDandPID;
             }
 
             xmlDocument = null;
         }
 
-        return array;
+        return VIDandPID;
     }
 
     private void check()
@@ -177,14 +177,14 @@ public class frmMacIfdInstaller : Form
                 }
                 else
                 {
-                    var VIDandPID2 = getVIDandPID(driveInfo);
-                    if (!(VIDandPID2[0] == ""))
+                    var VIDandPID = getVIDandPID(driveInfo);
+                    if (!(VIDandPID[0] == ""))
                     {
                         var dataGridViewRow = (DataGridViewRow)dgvDrives.RowTemplate.Clone();
                         dataGridViewRow.CreateCells(dgvDrives);
-                        dataGridViewRow.Cells[0].Value = VIDandPID2[2];
-                        dataGridViewRow.Cells[1].Value = "vid: " + VIDandPID2[0] + " pid: " + VIDandPID2[1];
-                        dataGridViewRow.Tag = VIDandPID2;
+                        dataGridViewRow.Cells[0].Value = VIDandPID[2];
+                        dataGridViewRow.Cells[1].Value = "vid: " + VIDandPID[0] + " pid: " + VIDandPID[1];
+                        dataGridViewRow.Tag = VIDandPID;
                         dgvDrives.Rows.Add(dataGridViewRow);
                     }
                 }
@@ -240,8 +240,8 @@ public class frmMacIfdInstaller : Form
         {
             try
             {
-                var array = (string[])dgvDrives.Rows[e.RowIndex].Tag;
-                if (array[0] != "" &&
+                var VIDandPID = (string[])dgvDrives.Rows[e.RowIndex].Tag;
+                if (VIDandPID[0] != "" &&
                     File.Exists("/usr/local/libexec/SmartCardServices/drivers/ifd_tsecscv3.bundle/Contents/Info.plist"))
                 {
                     var xmlDocument = new XmlDocument();
@@ -258,9 +258,9 @@ public class frmMacIfdInstaller : Form
                     // (Some Vendor)" is written as "0x1234". A shorter value throws, and the catch
                     // below turns the row red.
                     xmlDocument.SelectSingleNode("//*[text()[contains(.,'ifdVendorID')]]").NextSibling.InnerText =
-                        array[0].Substring(0, 6);
+                        VIDandPID[0].Substring(0, 6);
                     xmlDocument.SelectSingleNode("//*[text()[contains(.,'ifdProductID')]]").NextSibling.InnerText =
-                        array[1].Substring(0, 6);
+                        VIDandPID[1].Substring(0, 6);
                     // Save writes from position 0 and the file is cut where it ends. The file is
                     // then read back and written again in full with FileMode.Truncate.
                     fileStream.Seek(0L, SeekOrigin.Begin);
@@ -316,19 +316,19 @@ public class frmMacIfdInstaller : Form
         else
         {
             // Off macOS, the same edit goes to a fixed path, with no catch around it.
-            var array2 = (string[])dgvDrives.Rows[e.RowIndex].Tag;
-            if (array2[0] != "" && File.Exists("Z:\\tg\\ifd_tsecscv3.bundle\\Contents\\Info.plist"))
+            var VIDandPID = (string[])dgvDrives.Rows[e.RowIndex].Tag;
+            if (VIDandPID[0] != "" && File.Exists("Z:\\tg\\ifd_tsecscv3.bundle\\Contents\\Info.plist"))
             {
-                var xmlDocument2 = new XmlDocument();
-                xmlDocument2.XmlResolver = null;
-                var fileStream2 = new FileStream("Z:\\tg\\ifd_tsecscv3.bundle\\Contents\\Info.plist", FileMode.Open,
+                var xmlDocument = new XmlDocument();
+                xmlDocument.XmlResolver = null;
+                var fileStream = new FileStream("Z:\\tg\\ifd_tsecscv3.bundle\\Contents\\Info.plist", FileMode.Open,
                     FileAccess.ReadWrite, FileShare.ReadWrite);
-                xmlDocument2.Load(fileStream2);
-                xmlDocument2.SelectSingleNode("//*[text()[contains(.,'ifdVendorID')]]").NextSibling.InnerText =
-                    array2[0].Substring(0, 6);
-                xmlDocument2.SelectSingleNode("//*[text()[contains(.,'ifdProductID')]]").NextSibling.InnerText =
-                    array2[1].Substring(0, 6);
-                fileStream2.Seek(0L, SeekOrigin.Begin);
+                xmlDocument.Load(fileStream);
+                xmlDocument.SelectSingleNode("//*[text()[contains(.,'ifdVendorID')]]").NextSibling.InnerText =
+                    VIDandPID[0].Substring(0, 6);
+                xmlDocument.SelectSingleNode("//*[text()[contains(.,'ifdProductID')]]").NextSibling.InnerText =
+                    VIDandPID[1].Substring(0, 6);
+                fileStream.Seek(0L, SeekOrigin.Begin);
                 // Indent reformats the saved plist, and UTF8 sets the declared and written
                 // encoding.
                 var settings = new XmlWriterSettings
@@ -338,27 +338,27 @@ public class frmMacIfdInstaller : Form
                     ConformanceLevel = ConformanceLevel.Document,
                     Indent = true
                 };
-                using (var writer = XmlWriter.Create(fileStream2, settings))
+                using (var writer = XmlWriter.Create(fileStream, settings))
                 {
-                    xmlDocument2.Save(writer);
+                    xmlDocument.Save(writer);
                     writer.Flush();
                 }
-                fileStream2.SetLength(fileStream2.Position);
+                fileStream.SetLength(fileStream.Position);
 
-                xmlDocument2 = null;
-                fileStream2 =
+                xmlDocument = null;
+                fileStream =
                     new FileStream("Z:\\tg\\ifd_tsecscv3.bundle\\Contents\\Info.plist", FileMode.Open,
                         FileAccess.ReadWrite, FileShare.ReadWrite);
-                var streamReader2 = new StreamReader(fileStream2);
-                var text2 = streamReader2.ReadToEnd();
-                streamReader2.Close();
-                if (text2.IndexOf("[") != -1) text2 = text2.Remove(text2.IndexOf("["), 1);
-                if (text2.IndexOf("]") != -1) text2 = text2.Remove(text2.IndexOf("]"), 1);
-                fileStream2 = new FileStream("Z:\\tg\\ifd_tsecscv3.bundle\\Contents\\Info.plist", FileMode.Truncate,
+                var streamReader = new StreamReader(fileStream);
+                var text = streamReader.ReadToEnd();
+                streamReader.Close();
+                if (text.IndexOf("[") != -1) text = text.Remove(text.IndexOf("["), 1);
+                if (text.IndexOf("]") != -1) text = text.Remove(text.IndexOf("]"), 1);
+                fileStream = new FileStream("Z:\\tg\\ifd_tsecscv3.bundle\\Contents\\Info.plist", FileMode.Truncate,
                     FileAccess.ReadWrite, FileShare.ReadWrite);
-                var streamWriter2 = new StreamWriter(fileStream2);
-                streamWriter2.Write(text2);
-                streamWriter2.Close();
+                var streamWriter = new StreamWriter(fileStream);
+                streamWriter.Write(text);
+                streamWriter.Close();
                 dgvDrives.Rows[e.RowIndex].Selected = false;
                 dgvDrives.Rows[e.RowIndex].DefaultCellStyle.BackColor = Color.Green;
                 dgvDrives.CellDoubleClick -= dgvDrives_CellDoubleClick;
