@@ -221,7 +221,7 @@ namespace libSmartCard.UI {
         }
 
         private void InitializeComponent() {
-            ComponentResourceManager componentResourceManager = new ComponentResourceManager(typeof(CRKeyChange));
+            ComponentResourceManager resources = new ComponentResourceManager(typeof(CRKeyChange));
             this.pictureBox1 = new PictureBox();
             this.lKeyInfo = new Label();
             this.bOK = new Button();
@@ -233,7 +233,7 @@ namespace libSmartCard.UI {
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).BeginInit();
             this.panel1.SuspendLayout();
             this.SuspendLayout();
-            this.pictureBox1.Image = (Image)componentResourceManager.GetObject("pictureBox1.Image");
+            this.pictureBox1.Image = (Image)resources.GetObject("pictureBox1.Image");
             this.pictureBox1.Location = new Point(294, 124);
             this.pictureBox1.Name = "pictureBox1";
             this.pictureBox1.Size = new Size(76, 76);
