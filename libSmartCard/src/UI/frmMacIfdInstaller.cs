@@ -167,7 +167,7 @@ public class frmMacIfdInstaller : Form
                 {
                     var VIDandPID = getVIDandPID(driveInfo);
                     // Only drives with a vendor ID get a row.
-                    if (!(VIDandPID[0] == ""))
+                    if (VIDandPID[0] != "")
                     {
                         dgvDrives.Rows.Add(VIDandPID[2], "vid: " + VIDandPID[0] + " pid: " + VIDandPID[1]);
                         // The Tag carries the string[] that the double-click handler casts back to
@@ -178,7 +178,7 @@ public class frmMacIfdInstaller : Form
                 else
                 {
                     var VIDandPID = getVIDandPID(driveInfo);
-                    if (!(VIDandPID[0] == ""))
+                    if (VIDandPID[0] != "")
                     {
                         var dataGridViewRow = (DataGridViewRow)dgvDrives.RowTemplate.Clone();
                         dataGridViewRow.CreateCells(dgvDrives);
