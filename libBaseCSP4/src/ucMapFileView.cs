@@ -63,7 +63,7 @@ namespace libBaseCSP4
 
 		private String getKeySpecString(Byte bKeySpec)
 		{
-			return libInterface.Helper.GetKeySpecString((int)bKeySpec);
+			return libInterface.Helper.GetKeySpecString(bKeySpec);
 		}
 		private String getCertFile(UInt16 wQuanevioSecretID)
 		{
