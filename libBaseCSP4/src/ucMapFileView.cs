@@ -141,12 +141,12 @@ namespace libBaseCSP4
 			if (myContainer == null)
 				return null;
 
-			foreach (MiniDriverContainerInfo i in myContainer)
+			foreach (MiniDriverContainerInfo container in myContainer)
 			{
                 // The first container whose secret ID matches wins, so duplicate IDs resolve to
                 // the lowest slot.
-                if (i != null && i.myInfo.wQuanevioSecretID == secretID.getSecretID())
-					return i;
+                if (container != null && container.myInfo.wQuanevioSecretID == secretID.getSecretID())
+					return container;
 			}			
 			return null;
 		}
@@ -243,10 +243,10 @@ namespace libBaseCSP4
 
 			// Nothing is shown when the certificate cannot be loaded. Handle makes this control
 			// the dialog's owner.
-			X509Certificate2 xx509 = CertificateManager.LoadCert(myCard, info.AID, info.FileIDCertAsString, info.RNR, null);
+			X509Certificate2 cert = CertificateManager.LoadCert(myCard, info.AID, info.FileIDCertAsString, info.RNR, null);
 
-			if (xx509 != null)				
-				X509Certificate2UI.DisplayCertificate(xx509, Handle);			
+			if (cert != null)				
+				X509Certificate2UI.DisplayCertificate(cert, Handle);			
 		}
 
 		private void bImportCert_Click(object sender, EventArgs e)
