@@ -136,7 +136,7 @@ namespace libBaseCSP4
 			return null;
 		}
 
-		private MiniDriverContainerInfo getContainerbyTSECIndex(SecretID secretID)
+		private MiniDriverContainerInfo getContainerbySecretID(SecretID secretID)
 		{
 			if (myContainer == null)
 				return null;
@@ -163,7 +163,7 @@ namespace libBaseCSP4
 				// while reading or parsing the cell, as on a blank row, makes this return null.
 				SecretID secretID = new SecretID(dgvData.SelectedRows[0].Cells[2].Value.ToString());
 				
-				return getContainerbyTSECIndex(secretID);
+				return getContainerbySecretID(secretID);
 			}
 			catch (Exception) { }
 
