@@ -618,22 +618,22 @@ namespace libBaseCSP4
             byte[] sCMAPDatafile = quanevioVFS.readCMAPFile(this.myCard);
             if (sCMAPDatafile == null)
                 return;
-            libSmartCard.Utility.serializedCardCMAPData sctmp = new libSmartCard.Utility.serializedCardCMAPData(sCMAPDatafile);
+            libSmartCard.Utility.serializedCardCMAPData cmapData = new libSmartCard.Utility.serializedCardCMAPData(sCMAPDatafile);
             int cnt = 0;
-            int LastFreeEntry = 0;
-            // cnt is the 1-based position of each entry; LastFreeEntry ends up as the position of
+            int LastValidEntry = 0;
+            // cnt is the 1-based position of each entry; LastValidEntry ends up as the position of
             // the last valid entry. Entries a b c with only b valid give 2.
-            foreach (CMAPEntry e1 in sctmp.Entries)
+            foreach (CMAPEntry entry in cmapData.Entries)
             {
                 cnt++;
-                if (e1.Valid)
+                if (entry.Valid)
                 {
-                    LastFreeEntry = cnt;
+                    LastValidEntry = cnt;
                 }
             }
             // The CMAP file is written back in the form produced by
             // serializedCardCMAPData.Serialize.
-            quanevioVFS.writeCMAPFile(this.myCard, sctmp.Serialize());
+            quanevioVFS.writeCMAPFile(this.myCard, cmapData.Serialize());
         }
 
         #region Toolbar Events
