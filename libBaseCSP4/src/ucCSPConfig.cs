@@ -172,15 +172,15 @@ namespace libBaseCSP4
                 v = (string)RKey.GetValue("UserPCP");
                 if (v != null)
                 {
-                    int UserPin=0;
+                    int iPinCacheMode=0;
                     // Unparsable or out-of-range UserPCP values fall back to 0, which is shown as
                     // Normal. If the value is missing, the previous field value is kept instead.
                     regPinCacheMode = 0;
                     try
                     {
-                        UserPin = Convert.ToInt32(v);
-                        if (UserPin > 0 && UserPin <= 3)
-                            regPinCacheMode = UserPin;
+                        iPinCacheMode = Convert.ToInt32(v);
+                        if (iPinCacheMode > 0 && iPinCacheMode <= 3)
+                            regPinCacheMode = iPinCacheMode;
                     }
                     catch (Exception) { }
                 }
