@@ -139,9 +139,8 @@ namespace libBaseCSP4
 
         public override bool isCompatible()
         {
-            string ct = myCard.getCardType();
             // Only this exact card type string counts as compatible.
-            return ct == "QUANEVIO 4 IDLM";
+            return myCard.getCardType() == "QUANEVIO 4 IDLM";
         }
         /// <summary>
         /// The app always reports as installed, and install or uninstall always report no action.
