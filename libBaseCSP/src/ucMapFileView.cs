@@ -211,11 +211,11 @@ namespace libBaseCSP
             }
 
             // Mach einen ein string, keine Rücksicht auf Gross und Kleinschreibung
-            string test = GUID.ToUpper();
+            string upperGUID = GUID.ToUpper();
 
             foreach (Utility.ContainerInfo container in myContainer)
             {
-                if (container != null && container.GuidAsString.ToUpper() == test)
+                if (container != null && container.GuidAsString.ToUpper() == upperGUID)
                 {
                     return container;
                 }
