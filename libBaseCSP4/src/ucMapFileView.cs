@@ -63,7 +63,7 @@ namespace libBaseCSP4
 
 		private String getKeySpecString(Byte bKeySpec)
 		{
-			return libInterface.Helper.GetKeySpecString((int)bKeySpec);
+			return libInterface.Helper.GetKeySpecString(bKeySpec);
 		}
 		private String getCertFile(UInt16 wQuanevioSecretID)
 		{
@@ -136,17 +136,17 @@ namespace libBaseCSP4
 			return null;
 		}
 
-		private MiniDriverContainerInfo getContainerbyTSECIndex(SecretID secretID)
+		private MiniDriverContainerInfo getContainerbySecretID(SecretID secretID)
 		{
 			if (myContainer == null)
 				return null;
 
-			foreach (MiniDriverContainerInfo i in myContainer)
+			foreach (MiniDriverContainerInfo container in myContainer)
 			{
                 // The first container whose secret ID matches wins, so duplicate IDs resolve to
                 // the lowest slot.
-                if (i != null && i.myInfo.wQuanevioSecretID == secretID.getSecretID())
-					return i;
+                if (container != null && container.myInfo.wQuanevioSecretID == secretID.getSecretID())
+					return container;
 			}			
 			return null;
 		}
@@ -163,7 +163,7 @@ namespace libBaseCSP4
 				// while reading or parsing the cell, as on a blank row, makes this return null.
 				SecretID secretID = new SecretID(dgvData.SelectedRows[0].Cells[2].Value.ToString());
 				
-				return getContainerbyTSECIndex(secretID);
+				return getContainerbySecretID(secretID);
 			}
 			catch (Exception) { }
 
@@ -243,10 +243,10 @@ namespace libBaseCSP4
 
 			// Nothing is shown when the certificate cannot be loaded. Handle makes this control
 			// the dialog's owner.
-			X509Certificate2 xx509 = CertificateManager.LoadCert(myCard, info.AID, info.FileIDCertAsString, info.RNR, null);
+			X509Certificate2 cert = CertificateManager.LoadCert(myCard, info.AID, info.FileIDCertAsString, info.RNR, null);
 
-			if (xx509 != null)				
-				X509Certificate2UI.DisplayCertificate(xx509, Handle);			
+			if (cert != null)				
+				X509Certificate2UI.DisplayCertificate(cert, Handle);			
 		}
 
 		private void bImportCert_Click(object sender, EventArgs e)
