@@ -29,13 +29,13 @@ public class CurrentFolder
     {
         get
         {
-            int num = 0;
+            int depth = 0;
             // Depth counts the filled slots up to the first null.
-            while (num < 128 && FolderPath[num] != null)
+            while (depth < 128 && FolderPath[depth] != null)
             {
-                num++;
+                depth++;
             }
-            return num;
+            return depth;
         }
     }
 
@@ -57,15 +57,15 @@ public class CurrentFolder
     {
         get
         {
-            string text = "";
-            int num = 0;
-            while (num < 128 && FolderPath[num] != null)
+            string path = "";
+            int i = 0;
+            while (i < 128 && FolderPath[i] != null)
             {
                 // Every name gets a trailing backslash, so folders "MF" and "DF01" give
                 // "MF\DF01\".
-                text = text + FolderPath[num++] + "\\";
+                path = path + FolderPath[i++] + "\\";
             }
-            return text;
+            return path;
         }
     }
 
