@@ -99,11 +99,11 @@ namespace libSmartCard
                         iPos = cr.ResponseHexString.IndexOf("D310", iPos + 1);
                     if (iPos < 0 || iPos / 2 + 18 > cr.Response.Length)
                         return false;
-                    byte[] bData1 = new byte[18];
+                    byte[] bMarker = new byte[18];
                     // 18 bytes are copied from the marker; the TLV value is read from that slice,
                     // so the tag, length and value must fit within those 18 bytes.
-                    Array.Copy(cr.Response, iPos / 2, bData1, 0, 18);
-                    TLVObject tlvData = new TLVObject(bData1);
+                    Array.Copy(cr.Response, iPos / 2, bMarker, 0, 18);
+                    TLVObject tlvData = new TLVObject(bMarker);
                     String strData = HelperClass.HexValuesToString(tlvData.Value);
                     // Only the start of the decoded value is compared, so trailing bytes after the
                     // text don't matter.

@@ -83,10 +83,10 @@ public class SmartCard_QUANEVIO2 : SmartCard_ISO7816
 
     public bool HasZutrittsApp()
     {
-        var Files = ListApplications();
+        var Apps = ListApplications();
         // Known application names are checked first. Only if none match does the scan fall back to
         // each directory's AID.
-        foreach (Applications Ap in Files)
+        foreach (Applications Ap in Apps)
         {
             if (Ap.Name == "O-ZTRT V3.1")
                 return true;
@@ -103,8 +103,8 @@ public class SmartCard_QUANEVIO2 : SmartCard_ISO7816
             // The master file is selected again before each directory because the previous
             // selection moves the current directory.
             SelectMF();
-            FCP Ret = getFCPFromData(SelectApplicationbyFileID(sDir, eFileInfo.FCP).Response);
-            if (AppIDs.getAppNamebyAID(Ret.AIDAsString) == "Zutritt")
+            FCP fcp = getFCPFromData(SelectApplicationbyFileID(sDir, eFileInfo.FCP).Response);
+            if (AppIDs.getAppNamebyAID(fcp.AIDAsString) == "Zutritt")
                 return true;
         }
         return false;
@@ -351,12 +351,12 @@ public class SmartCard_QUANEVIO2 : SmartCard_ISO7816
                         byte[] bData = Resp.Response;
                         if (bData != null)
                         {
-                            var C8 = new TLVObject(bData);
-                            if (C8 != null)
+                            var tlv = new TLVObject(bData);
+                            if (tlv != null)
                             {
-                                string _Number = HelperClass.HexValuesToHexString(C8.Value);
-                                if (_Number.Length > 0)
-                                    sRet = _Number.Remove(_Number.Length - 1);
+                                string sNumber = HelperClass.HexValuesToHexString(tlv.Value);
+                                if (sNumber.Length > 0)
+                                    sRet = sNumber.Remove(sNumber.Length - 1);
                             }
                         }
                     }

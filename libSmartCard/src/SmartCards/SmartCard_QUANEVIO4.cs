@@ -228,13 +228,13 @@ namespace libSmartCard.SmartCards
             try
             {
                 Byte[] bAPDU = new Byte[] { AlgoID, 0x03, 0x84, 0x01, KeyID };
-                APDU aSelect = new APDU(0x00, 0x44, 0x21, 0x00, bAPDU);
+                APDU aActivateKey = new APDU(0x00, 0x44, 0x21, 0x00, bAPDU);
 
-                RAPDU rSelect = new RAPDU(pcscWrapper.Transmit(iCard, aSelect.COMMAND, dwProtocol));
-                if (rSelect.is9000)
-                    return new CardResponse(0x44, rSelect.StatusWord, rSelect.Response, "activateKey");
+                RAPDU rActivateKey = new RAPDU(pcscWrapper.Transmit(iCard, aActivateKey.COMMAND, dwProtocol));
+                if (rActivateKey.is9000)
+                    return new CardResponse(0x44, rActivateKey.StatusWord, rActivateKey.Response, "activateKey");
                 else
-                    return new CardResponse(0x44, rSelect.StatusWord, rSelect.Response, "Unknown Error !", "activateKey");
+                    return new CardResponse(0x44, rActivateKey.StatusWord, rActivateKey.Response, "Unknown Error !", "activateKey");
             }
             catch (pcscException ex)
             {
