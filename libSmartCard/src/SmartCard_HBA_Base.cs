@@ -1213,7 +1213,7 @@ namespace libSmartCard
                 buffer[0] = 0x02;
                 // The length goes into the low nibble of the first output byte, so it must stay
                 // below 16, which the length check above guarantees.
-                buffer[1] = (byte)(((byte)(pin.Length)));
+                buffer[1] = (byte)pin.Length;
                 for (int Loop = 0; Loop < pin.Length; Loop++)
                 {
                     char[] InVal = Encoding.ASCII.GetChars(pin, Loop, 1);
