@@ -70,7 +70,7 @@ namespace libSmartCard
 
             // File ID 2F01, sent with SELECT P1 0x02 and P2 0x0C, so the card returns no FCP.
             byte[] bData = new byte[2] { 0x2F, 0x01 };
-            APDU cApdu = new APDU(0x00, 0xA4, 0x02, 0x0C, bData, false);
+            APDU cApdu = new APDU(0x00, ClassByte.SELECT, 0x02, 0x0C, bData, false);
             // The MF select, the file select and the read must run inside one transaction so no
             // other reader client can change the current file in between.
             BeginTransaction();

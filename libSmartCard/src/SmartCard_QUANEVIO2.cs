@@ -159,13 +159,13 @@ public class SmartCard_QUANEVIO2 : SmartCard_ISO7816
         try
         {
             // GET CHALLENGE: iCount is sent as the expected response length.
-            var C = new APDU(0x00, 0x84, 0x00, 0x00, null, iCount);
+            var C = new APDU(0x00, ClassByte.GETCHALLENGE, 0x00, 0x00, null, iCount);
             var R = new RAPDU(pcscWrapper.Transmit(iCard, C.COMMAND, dwProtocol));
             if (R.is9000)
-                return new CardResponse(C, 0x84, R.StatusWord, R.Response, "getRandom");
+                return new CardResponse(C, ClassByte.GETCHALLENGE, R.StatusWord, R.Response, "getRandom");
             // A failed status word is returned inside the CardResponse rather than thrown. Only
             // PC/SC transport errors become exceptions.
-            return new CardResponse(C, 0x84, R.StatusWord, R.Response, "Unknown Error !", "getRandom");
+            return new CardResponse(C, ClassByte.GETCHALLENGE, R.StatusWord, R.Response, "Unknown Error !", "getRandom");
         }
         catch (pcscException e)
         {
