@@ -70,7 +70,7 @@ namespace libSmartCard
 
             // File ID 2F01, sent with SELECT P1 0x02 and P2 0x0C, so the card returns no FCP.
             byte[] bData = new byte[2] { 0x2F, 0x01 };
-            APDU cApdu = new APDU(0x00, 0xA4, 0x02, 0x0C, bData, false);
+            APDU cApdu = new APDU(0x00, ClassByte.SELECT, 0x02, 0x0C, bData, false);
             // The MF select, the file select and the read must run inside one transaction so no
             // other reader client can change the current file in between.
             BeginTransaction();
@@ -99,11 +99,11 @@ namespace libSmartCard
                         iPos = cr.ResponseHexString.IndexOf("D310", iPos + 1);
                     if (iPos < 0 || iPos / 2 + 18 > cr.Response.Length)
                         return false;
-                    byte[] bData1 = new byte[18];
+                    byte[] bMarker = new byte[18];
                     // 18 bytes are copied from the marker; the TLV value is read from that slice,
                     // so the tag, length and value must fit within those 18 bytes.
-                    Array.Copy(cr.Response, iPos / 2, bData1, 0, 18);
-                    TLVObject tlvData = new TLVObject(bData1);
+                    Array.Copy(cr.Response, iPos / 2, bMarker, 0, 18);
+                    TLVObject tlvData = new TLVObject(bMarker);
                     String strData = HelperClass.HexValuesToString(tlvData.Value);
                     // Only the start of the decoded value is compared, so trailing bytes after the
                     // text don't matter.
@@ -1213,7 +1213,7 @@ namespace libSmartCard
                 buffer[0] = 0x02;
                 // The length goes into the low nibble of the first output byte, so it must stay
                 // below 16, which the length check above guarantees.
-                buffer[1] = (byte)(((byte)(pin.Length)));
+                buffer[1] = (byte)pin.Length;
                 for (int Loop = 0; Loop < pin.Length; Loop++)
                 {
                     char[] InVal = Encoding.ASCII.GetChars(pin, Loop, 1);
