@@ -252,18 +252,18 @@ namespace libInterface
                                     // no [1] public key.
                                     byte[] priKey = File.ReadAllBytes(OpenSSLManager.TempPath + "private.key");
                                     //ecc_privKey structure https://datatracker.ietf.org/doc/html/rfc5915
-                                    TLVObject testTLVObject = new TLVObject(priKey);
+                                    TLVObject tlvPrivateKey = new TLVObject(priKey);
                                     // Tag 04 is the OCTET STRING inside ECPrivateKey and holds the
                                     // raw private scalar.
-                                    byte[] rawPrivateKeyValue = testTLVObject.getSubObject(0x04).Value;
+                                    byte[] rawPrivateKeyValue = tlvPrivateKey.getSubObject(0x04).Value;
 
                                     byte[] rawPublicKeyValue;
                                     // Tag A1 is the optional [1] publicKey field. When it is
                                     // absent, the public key comes from OpenSSL's separate -pubout
                                     // output.
-                                    if (testTLVObject.getSubObject(0xA1) != null)
+                                    if (tlvPrivateKey.getSubObject(0xA1) != null)
                                     {
-                                        byte[] ecc_pubKey = testTLVObject.getSubObject(0xA1).getSubObject(0x03).Value;
+                                        byte[] ecc_pubKey = tlvPrivateKey.getSubObject(0xA1).getSubObject(0x03).Value;
                                         // The first BIT STRING content byte is the unused-bits
                                         // count, not key data. Dropping it leaves the uncompressed
                                         // point, which starts with 04. Example for P-256: a
@@ -276,17 +276,17 @@ namespace libInterface
                                     } else
                                     {
                                         byte[] ecc_publikKey_only = File.ReadAllBytes(OpenSSLManager.TempPath + "publicKey.der");
-                                        TLVObject testTLVObject2 = new TLVObject(ecc_publikKey_only);
+                                        TLVObject tlvPublicKey = new TLVObject(ecc_publikKey_only);
                                         // The SubjectPublicKeyInfo's BIT STRING without its
                                         // unused-bits byte: the same point as above.
-                                        rawPublicKeyValue = testTLVObject2.getSubObject(0x03).Value.Skip(1).ToArray(); 
+                                        rawPublicKeyValue = tlvPublicKey.getSubObject(0x03).Value.Skip(1).ToArray(); 
                                        
                                     }
-                                    byte[] pubKey = File.ReadAllBytes(OpenSSLManager.TempPath + "publicCert.crt");
+                                    byte[] certificate = File.ReadAllBytes(OpenSSLManager.TempPath + "publicCert.crt");
                                     // The whole PKCS#12 file is kept in the bundle alongside the
                                     // DER certificate and the password.
-                                    byte[] FullpubKey = System.IO.File.ReadAllBytes(fileName);
-                                    eccBundle = new ECCBundle(rawPrivateKeyValue, rawPublicKeyValue, pubKey, FullpubKey, p12password);
+                                    byte[] p12File = System.IO.File.ReadAllBytes(fileName);
+                                    eccBundle = new ECCBundle(rawPrivateKeyValue, rawPublicKeyValue, certificate, p12File, p12password);
                                 }
                             }
                             else
@@ -657,20 +657,20 @@ namespace libInterface
             var tlvPRTagPublic = new TLVObject(bKeyData);
             if (tlvPRTagPublic == null)
                 return curve;
-            // Tags 81–85 and 87 are the curve parameters: prime, a, b, Gx, Gy and cofactor. The
+            // Tags 81–85 and 87 are the curve parameters: prime, a, b, G, order and cofactor. The
             // parameter at tag 86 is not part of the comparison.
             if (tlvPRTagPublic.hasSubObject(0x81) && tlvPRTagPublic.hasSubObject(0x82) && tlvPRTagPublic.hasSubObject(0x83) && tlvPRTagPublic.hasSubObject(0x84) && tlvPRTagPublic.hasSubObject(0x85) && tlvPRTagPublic.hasSubObject(0x87))
             {
-                var subLen = tlvPRTagPublic.getSubObject(0x81).Value;
+                var subPrime = tlvPRTagPublic.getSubObject(0x81).Value;
                 var subA = tlvPRTagPublic.getSubObject(0x82).Value;
                 var subB = tlvPRTagPublic.getSubObject(0x83).Value;
-                var subGx = tlvPRTagPublic.getSubObject(0x84).Value;
-                var subGy = tlvPRTagPublic.getSubObject(0x85).Value;
+                var subG = tlvPRTagPublic.getSubObject(0x84).Value;
+                var subOrder = tlvPRTagPublic.getSubObject(0x85).Value;
                 var subCof = tlvPRTagPublic.getSubObject(0x87).Value;
                 // look for known parameter set
-                if (ECParams.secp256r1.EqualCurve(subLen, subA, subB, subGx, subGy, subCof))
+                if (ECParams.secp256r1.EqualCurve(subPrime, subA, subB, subG, subOrder, subCof))
                     return ECCurve.NamedCurves.nistP256;
-                if (ECParams.brainpoolP256r1.EqualCurve(subLen, subA, subB, subGx, subGy, subCof))
+                if (ECParams.brainpoolP256r1.EqualCurve(subPrime, subA, subB, subG, subOrder, subCof))
                     return ECCurve.NamedCurves.brainpoolP256r1;
             }
             return curve;
@@ -982,13 +982,13 @@ namespace libInterface
                     return blnRet;
                 }
                 // no empty "holes" - add record
-                bool blnRet2 = myCard.appendRecord(bKeyRecord).Success;
+                bool blnAppended = myCard.appendRecord(bKeyRecord).Success;
                 myCard.EndTransaction();
-                return blnRet2;
+                return blnAppended;
             }
-            bool blnRet3 = myCard.updateRecord(crSearch.Response[0], bKeyRecord).Success;
+            bool blnUpdated = myCard.updateRecord(crSearch.Response[0], bKeyRecord).Success;
             myCard.EndTransaction();
-            return blnRet3;
+            return blnUpdated;
         }
         public bool setKeyDRecordECC(KeyInfo k, ECCurve ECCAlgo)
         {
@@ -1031,13 +1031,13 @@ namespace libInterface
             if (crSearch.Response == null)
             {
                 // no empty "holes" - add record
-                bool blnRet2 = myCard.appendRecord(bKeyRecord).Success;
+                bool blnAppended = myCard.appendRecord(bKeyRecord).Success;
                 myCard.EndTransaction();
-                return blnRet2;
+                return blnAppended;
             }
-            bool blnRet3 = myCard.updateRecord(crSearch.Response[0], bKeyRecord).Success;
+            bool blnUpdated = myCard.updateRecord(crSearch.Response[0], bKeyRecord).Success;
             myCard.EndTransaction();
-            return blnRet3;
+            return blnUpdated;
         }
         /// <param name="r">Key-Data</param>
         /// <param name="bPublicTransparent">True: schreibe Public-Key in transparente Datei. False: schreibe in strukturierte Datei</param>
@@ -1257,11 +1257,11 @@ namespace libInterface
         public static byte[] getQUANEVIO4PublicFromPublicKey(byte[] pubExpo, byte[] pubModulus)
         {
             List<byte> bPublicKEy = new List<byte>();
-            byte[] pubLength = TLVObject.generateTLVObject(0x02, pubExpo);
+            byte[] pubExp = TLVObject.generateTLVObject(0x02, pubExpo);
             byte[] pubMod = TLVObject.generateTLVObject(0x02, pubModulus);
             // The result is SEQUENCE { INTEGER modulus, INTEGER exponent }. The parameter names
             // are in the same order as the call in writeKeysStructuredFile.
-            byte[] CompleteKey = TLVObject.generateTLVObject(0x30, pubMod.Concat(pubLength).ToArray());
+            byte[] CompleteKey = TLVObject.generateTLVObject(0x30, pubMod.Concat(pubExp).ToArray());
             return CompleteKey;
         }
 
@@ -1350,15 +1350,15 @@ namespace libInterface
             // secp256r1 and brainpoolP256r1 are recognised; any other parameter set returns null.
             if (kInfo.canECC && TLV.hasSubObject(0x81) && TLV.hasSubObject(0x82) && TLV.hasSubObject(0x83) && TLV.hasSubObject(0x84) && TLV.hasSubObject(0x85) && TLV.hasSubObject(0x87))
             {
-                var subLen = TLV.getSubObject(0x81).Value;
+                var subPrime = TLV.getSubObject(0x81).Value;
                 var subA = TLV.getSubObject(0x82).Value;
                 var subB = TLV.getSubObject(0x83).Value;
-                var subGx = TLV.getSubObject(0x84).Value;
-                var subGy = TLV.getSubObject(0x85).Value;
+                var subG = TLV.getSubObject(0x84).Value;
+                var subOrder = TLV.getSubObject(0x85).Value;
                 var subCof = TLV.getSubObject(0x87).Value;
-                if (libSmartCard.Utility.ECParams.secp256r1.EqualCurve(subLen, subA, subB, subGx, subGy, subCof))
+                if (libSmartCard.Utility.ECParams.secp256r1.EqualCurve(subPrime, subA, subB, subG, subOrder, subCof))
                     return libSmartCard.Utility.ECParams.secp256r1.OID;
-                if (libSmartCard.Utility.ECParams.brainpoolP256r1.EqualCurve(subLen, subA, subB, subGx, subGy, subCof))
+                if (libSmartCard.Utility.ECParams.brainpoolP256r1.EqualCurve(subPrime, subA, subB, subG, subOrder, subCof))
                     return libSmartCard.Utility.ECParams.brainpoolP256r1.OID;
             }
             else
@@ -1495,10 +1495,10 @@ namespace libInterface
             if (bPublic == null)
                 throw new Exception("Fehler beim Lesen des Public Key");
             // The same one-byte 00 padding indicator is added as in getPublicFromQUANEVIOPublicKey.
-            byte[] temp2 = new byte[bPublic.Length + 1];
-            temp2[0] = 0;
-            bPublic.CopyTo(temp2, 1);
-            return temp2;
+            byte[] bPadded = new byte[bPublic.Length + 1];
+            bPadded[0] = 0;
+            bPublic.CopyTo(bPadded, 1);
+            return bPadded;
         }
         public static byte[] getCurveOID(SmartCard myCard, KeyInfo kInfo)
         {
