@@ -1967,7 +1967,7 @@ namespace libInterface
         /// This decodes a DER length field and reports how many bytes the field took. Examples: 81
         /// 80 gives 128 with 2 bytes; 82 01 00 gives 256 with 3 bytes; 7F gives 127 with 1 byte.
         /// </summary>
-        public static int EncodeLength(byte[] bValue, out int iLenLength)
+        public static int DecodeLength(byte[] bValue, out int iLenLength)
         {
             if (bValue[0] == 0x81)
             {
