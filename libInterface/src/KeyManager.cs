@@ -1136,7 +1136,7 @@ namespace libInterface
                 return crResponse;
             }
                 // create Private-Key File
-            FCP fcpPrivateKeys = myCard.createRecordFCP(1552, (ushort)SBConvert.HexStringToInt(k.PrivateKeyFile), 128, (byte)6, 0, FileDescriptor.StructuredVariableLength,
+            FCP fcpPrivateKeys = myCard.createRecordFCP(1552, (ushort)SBConvert.HexStringToInt(k.PrivateKeyFile), 128, 6, 0, FileDescriptor.StructuredVariableLength,
             LifeCycleStatus.Initialisation, InternalFileType.EFKeyDF, true, false, new ACL(0x84, 1, 0xE4, 0x90, 0));
             if (!(crRet=myCard.createFile(fcpPrivateKeys)).Success)
             {
@@ -1188,7 +1188,7 @@ namespace libInterface
                 return crRet;
             }
             // create Public-Key File
-            FCP fcpPublicKey = myCard.createRecordFCP(528, (ushort)SBConvert.HexStringToInt(k.PublicKeyFile), 0x0102, (byte)6, 0, FileDescriptor.StructuredVariableLength, LifeCycleStatus.Initialisation, InternalFileType.EFKeyDF, false, false,
+            FCP fcpPublicKey = myCard.createRecordFCP(528, (ushort)SBConvert.HexStringToInt(k.PublicKeyFile), 0x0102, 6, 0, FileDescriptor.StructuredVariableLength, LifeCycleStatus.Initialisation, InternalFileType.EFKeyDF, false, false,
                 new ACL(0x84, 1, 0xB2, 0x84, 1, 0xB3, 0x84, 1, 0xE4, 0x90, 0));
             if (!(crRet = myCard.createFile(fcpPublicKey)).Success)
             {

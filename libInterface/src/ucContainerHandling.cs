@@ -114,7 +114,7 @@ namespace libInterface {
 
             /* Set Container as default */
             if (!myInfo.Default) {
-                if (CSP.setDefaultContainer((int)myInfo.Id, myCard)) {
+                if (CSP.setDefaultContainer(myInfo.Id, myCard)) {
                     MessageBox.Show("Setting the default container succeeded", "Setting default container", MessageBoxButtons.OK, MessageBoxIcon.Information);
                     // The plugin reloads after success so the tree and this panel show the new
                     // default flag.
@@ -141,7 +141,7 @@ namespace libInterface {
             if (ret != 0) return;
             // Deleting marks the container invalid through CSP.invalidateContainer, and the plugin
             // reloads only when that call succeeds.
-            if (!CSP.invalidateContainer((int)myInfo.Id, myCard))
+            if (!CSP.invalidateContainer(myInfo.Id, myCard))
                 MessageBox.Show("Deleting container failed", "Deleting container", MessageBoxButtons.OK, MessageBoxIcon.Error);
             else {
                 MessageBox.Show("Deleting container succeeded", "Deleting container", MessageBoxButtons.OK, MessageBoxIcon.Information);
