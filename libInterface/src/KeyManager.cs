@@ -156,8 +156,7 @@ namespace libInterface
         }
         public static RSAKeyData getSecretfromCertificate(X509Certificate2 Cert)
         {
-            var rsaKey = (Cert.PrivateKey);
-            return getSecretfromPrivateKey(rsaKey);
+            return getSecretfromPrivateKey(Cert.PrivateKey);
         }
 
         public static RSAKeyData getSecretfromPrivateKey(AsymmetricAlgorithm PrivateKey)
