@@ -1923,7 +1923,7 @@ namespace libInterface
                     return null;
                 iLen = asn1Utilities.DerLengthDecode(bPublic, iPos);
                 iLenLen = asn1Utilities.DerLenLengthDecode(bPublic, iPos);
-                // Like 1291, but for the short form 7F49 {06, 86}, which has no explicit curve
+                // Like getPublicKeyData, but for the short form 7F49 {06, 86}, which has no explicit curve
                 // parameters.
                 iPos += iLenLen;
                 var temp = bPublic.Skip(iPos).ToArray();
