@@ -715,12 +715,12 @@ namespace libInterface
                 // the raw scalar, as importECC gets it from a PKCS#12 or a certificate; the
                 // SubjectPublicKeyInfo is built from the point.
                 ECParameters ecp = ecdsa.ExportParameters(true);
-                byte[] cspKeyPair = ecp.D;
+                byte[] PrivateKey = ecp.D;
 
                 byte[] PublicKey = TLVObject.generateTLVObject(0x30, SBConvert.Combine(TLVObject.generateTLVObject(0x30, SBConvert.Combine(CryptoConfig.EncodeOID("1.2.840.10045.2.1"), CryptoConfig.EncodeOID(ECCAlgo.Oid.Value))), TLVObject.generateTLVObject(0x03, SBConvert.Combine(new byte[] { 0x00, 0x04 }, ecp.Q.X, ecp.Q.Y))));
                 PublicKey = decodePublicKey(PublicKey, kTarget, ECCAlgo);
 
-                ECCBundle myKeyPair = new ECCBundle(cspKeyPair, PublicKey);
+                ECCBundle myKeyPair = new ECCBundle(PrivateKey, PublicKey);
                 // EncodeOID returns tag 06, a one-byte length and the content. Skip(2) leaves only
                 // the OID content bytes, which is the form importECC expects. Example: the P-256
                 // OID gives 06 08 plus 8 content bytes, and 8 bytes are kept.
@@ -1727,7 +1727,7 @@ namespace libInterface
         /// </summary>
         private CardResponse writeKeysStructuredFile(KeyInfo k, RSAKeyData r, ECCKeyData o, PublicKey KeyPublic)
         {
-            int iRecNr, iCertRec;
+            int iRecNr, iPublicRec;
             byte[] bPublic = null;
             byte[] bPrivate = null;
             try
@@ -1735,7 +1735,7 @@ namespace libInterface
                 // Record numbers come from string settings. If one does not parse, the method
                 // returns "Invalid parameters!".
                 iRecNr = Convert.ToInt32(k.PrivateKeyRecordOffset);
-                iCertRec = Convert.ToInt32(k.PublicKeyRecord);
+                iPublicRec = Convert.ToInt32(k.PublicKeyRecord);
                 if(k.isRSA)
                     bPublic = getQUANEVIO4PublicFromPublicKey(r.pubExponent, r.m);
                 else
@@ -1759,7 +1759,7 @@ namespace libInterface
                 if (!WriteToRecord(r.dQ, iRecNr++, k.PrivateKeyFile, k.Aid)) return new CardResponse(0, 0, null, "Konnte PrivateKey nicht schreiben!", "writeKeys");
                 if (!WriteToRecord(r.dP, iRecNr++, k.PrivateKeyFile, k.Aid)) return new CardResponse(0, 0, null, "Konnte PrivateKey nicht schreiben!", "writeKeys");
                 if (!WriteToRecord(HelperClass.LeftPad(r.pubExponent, 8, 0), iRecNr++, k.PrivateKeyFile, k.Aid)) return new CardResponse(0, 0, null, "Konnte PrivateKey nicht schreiben!", "writeKeys");
-                if (!WriteToRecord(bPublic, iCertRec, k.PublicKeyFile, k.Aid)) return new CardResponse(0, 0, null, "Konnte PublicKey nicht schreiben!", "writeKeys");
+                if (!WriteToRecord(bPublic, iPublicRec, k.PublicKeyFile, k.Aid)) return new CardResponse(0, 0, null, "Konnte PublicKey nicht schreiben!", "writeKeys");
                 if (!setKeyDRecord(k, Math.Max(r.pubExponent.Length, 8), r.keySizeInBits)) return new CardResponse(0, 0, null, "Konnte KeyD-Record nicht anlegen !", "writeKeys");
                 else return new CardResponse(0, 0x9000, null, "writeKeysStructured rsa");
             }
@@ -1775,7 +1775,7 @@ namespace libInterface
                     bPublic = o.publicKey;
                 // For ECC, the private key uses a single record at the offset.
                 if (!WriteToRecord(bPrivate, iRecNr, k.PrivateKeyFile, k.Aid)) return new CardResponse(0, 0, null, "Konnte PrivateKey nicht schreiben!", "writeKeys");
-                if (!WriteToRecord(bPublic, iCertRec, k.PublicKeyFile, k.Aid)) return new CardResponse(0, 0, null, "Konnte PublicKey nicht schreiben!", "writeKeys");
+                if (!WriteToRecord(bPublic, iPublicRec, k.PublicKeyFile, k.Aid)) return new CardResponse(0, 0, null, "Konnte PublicKey nicht schreiben!", "writeKeys");
                 if (!setKeyDRecordECC(k, curve)) return new CardResponse(0, 0, null, "Konnte KeyD-Record nicht anlegen !", "writeKeys");
                 else return new CardResponse(0, 0x9000, null, "writeKeysStructured ecc"); 
             }
@@ -1812,12 +1812,12 @@ namespace libInterface
         private CardResponse writeKeysStructuredFileNEW(KeyInfo k, RSAKeyData r)
         {
             CardResponse crRet;
-            int iRecNr, iCertRec;
+            int iRecNr, iPublicRec;
             byte[] bPublic = null;
             try
             {
                 iRecNr = Convert.ToInt32(k.PrivateKeyRecordOffset);
-                iCertRec = Convert.ToInt32(k.PublicKeyRecord);
+                iPublicRec = Convert.ToInt32(k.PublicKeyRecord);
                 bPublic = r.PublicTLVTCOS4;
             }
             catch (Exception)
@@ -1856,7 +1856,7 @@ namespace libInterface
             if (!setKeyDRecord(k, Math.Max(r.pubExponent.Length, 8), r.keySizeInBits)) return new CardResponse(0, 0, null, "Konnte KeyD-Record nicht anlegen !", "writeKeys");
             // The public key file is selected again because setKeyDRecord left DF.Key selected.
             if (!(crRet = myCard.SelectFilebyID(k.PublicKeyFile)).Success) return crRet;
-            return myCard.updateRecord(iCertRec, bPublic);
+            return myCard.updateRecord(iPublicRec, bPublic);
         }
         private CardResponse writeKeysStructuredFileECC(KeyInfo k, ECCKeyData r)
         {
