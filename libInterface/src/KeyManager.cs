@@ -156,8 +156,7 @@ namespace libInterface
         }
         public static RSAKeyData getSecretfromCertificate(X509Certificate2 Cert)
         {
-            var rsaKey = (Cert.PrivateKey);
-            return getSecretfromPrivateKey(rsaKey);
+            return getSecretfromPrivateKey(Cert.PrivateKey);
         }
 
         public static RSAKeyData getSecretfromPrivateKey(AsymmetricAlgorithm PrivateKey)
@@ -252,18 +251,18 @@ namespace libInterface
                                     // no [1] public key.
                                     byte[] priKey = File.ReadAllBytes(OpenSSLManager.TempPath + "private.key");
                                     //ecc_privKey structure https://datatracker.ietf.org/doc/html/rfc5915
-                                    TLVObject testTLVObject = new TLVObject(priKey);
+                                    TLVObject tlvPrivateKey = new TLVObject(priKey);
                                     // Tag 04 is the OCTET STRING inside ECPrivateKey and holds the
                                     // raw private scalar.
-                                    byte[] rawPrivateKeyValue = testTLVObject.getSubObject(0x04).Value;
+                                    byte[] rawPrivateKeyValue = tlvPrivateKey.getSubObject(0x04).Value;
 
                                     byte[] rawPublicKeyValue;
                                     // Tag A1 is the optional [1] publicKey field. When it is
                                     // absent, the public key comes from OpenSSL's separate -pubout
                                     // output.
-                                    if (testTLVObject.getSubObject(0xA1) != null)
+                                    if (tlvPrivateKey.getSubObject(0xA1) != null)
                                     {
-                                        byte[] ecc_pubKey = testTLVObject.getSubObject(0xA1).getSubObject(0x03).Value;
+                                        byte[] ecc_pubKey = tlvPrivateKey.getSubObject(0xA1).getSubObject(0x03).Value;
                                         // The first BIT STRING content byte is the unused-bits
                                         // count, not key data. Dropping it leaves the uncompressed
                                         // point, which starts with 04. Example for P-256: a
@@ -276,17 +275,17 @@ namespace libInterface
                                     } else
                                     {
                                         byte[] ecc_publikKey_only = File.ReadAllBytes(OpenSSLManager.TempPath + "publicKey.der");
-                                        TLVObject testTLVObject2 = new TLVObject(ecc_publikKey_only);
+                                        TLVObject tlvPublicKey = new TLVObject(ecc_publikKey_only);
                                         // The SubjectPublicKeyInfo's BIT STRING without its
                                         // unused-bits byte: the same point as above.
-                                        rawPublicKeyValue = testTLVObject2.getSubObject(0x03).Value.Skip(1).ToArray(); 
+                                        rawPublicKeyValue = tlvPublicKey.getSubObject(0x03).Value.Skip(1).ToArray(); 
                                        
                                     }
-                                    byte[] pubKey = File.ReadAllBytes(OpenSSLManager.TempPath + "publicCert.crt");
+                                    byte[] certificate = File.ReadAllBytes(OpenSSLManager.TempPath + "publicCert.crt");
                                     // The whole PKCS#12 file is kept in the bundle alongside the
                                     // DER certificate and the password.
-                                    byte[] FullpubKey = System.IO.File.ReadAllBytes(fileName);
-                                    eccBundle = new ECCBundle(rawPrivateKeyValue, rawPublicKeyValue, pubKey, FullpubKey, p12password);
+                                    byte[] p12File = System.IO.File.ReadAllBytes(fileName);
+                                    eccBundle = new ECCBundle(rawPrivateKeyValue, rawPublicKeyValue, certificate, p12File, p12password);
                                 }
                             }
                             else
@@ -657,20 +656,20 @@ namespace libInterface
             var tlvPRTagPublic = new TLVObject(bKeyData);
             if (tlvPRTagPublic == null)
                 return curve;
-            // Tags 81–85 and 87 are the curve parameters: prime, a, b, Gx, Gy and cofactor. The
+            // Tags 81–85 and 87 are the curve parameters: prime, a, b, G, order and cofactor. The
             // parameter at tag 86 is not part of the comparison.
             if (tlvPRTagPublic.hasSubObject(0x81) && tlvPRTagPublic.hasSubObject(0x82) && tlvPRTagPublic.hasSubObject(0x83) && tlvPRTagPublic.hasSubObject(0x84) && tlvPRTagPublic.hasSubObject(0x85) && tlvPRTagPublic.hasSubObject(0x87))
             {
-                var subLen = tlvPRTagPublic.getSubObject(0x81).Value;
+                var subPrime = tlvPRTagPublic.getSubObject(0x81).Value;
                 var subA = tlvPRTagPublic.getSubObject(0x82).Value;
                 var subB = tlvPRTagPublic.getSubObject(0x83).Value;
-                var subGx = tlvPRTagPublic.getSubObject(0x84).Value;
-                var subGy = tlvPRTagPublic.getSubObject(0x85).Value;
+                var subG = tlvPRTagPublic.getSubObject(0x84).Value;
+                var subOrder = tlvPRTagPublic.getSubObject(0x85).Value;
                 var subCof = tlvPRTagPublic.getSubObject(0x87).Value;
                 // look for known parameter set
-                if (ECParams.secp256r1.EqualCurve(subLen, subA, subB, subGx, subGy, subCof))
+                if (ECParams.secp256r1.EqualCurve(subPrime, subA, subB, subG, subOrder, subCof))
                     return ECCurve.NamedCurves.nistP256;
-                if (ECParams.brainpoolP256r1.EqualCurve(subLen, subA, subB, subGx, subGy, subCof))
+                if (ECParams.brainpoolP256r1.EqualCurve(subPrime, subA, subB, subG, subOrder, subCof))
                     return ECCurve.NamedCurves.brainpoolP256r1;
             }
             return curve;
@@ -716,12 +715,12 @@ namespace libInterface
                 // the raw scalar, as importECC gets it from a PKCS#12 or a certificate; the
                 // SubjectPublicKeyInfo is built from the point.
                 ECParameters ecp = ecdsa.ExportParameters(true);
-                byte[] cspKeyPair = ecp.D;
+                byte[] PrivateKey = ecp.D;
 
                 byte[] PublicKey = TLVObject.generateTLVObject(0x30, SBConvert.Combine(TLVObject.generateTLVObject(0x30, SBConvert.Combine(CryptoConfig.EncodeOID("1.2.840.10045.2.1"), CryptoConfig.EncodeOID(ECCAlgo.Oid.Value))), TLVObject.generateTLVObject(0x03, SBConvert.Combine(new byte[] { 0x00, 0x04 }, ecp.Q.X, ecp.Q.Y))));
                 PublicKey = decodePublicKey(PublicKey, kTarget, ECCAlgo);
 
-                ECCBundle myKeyPair = new ECCBundle(cspKeyPair, PublicKey);
+                ECCBundle myKeyPair = new ECCBundle(PrivateKey, PublicKey);
                 // EncodeOID returns tag 06, a one-byte length and the content. Skip(2) leaves only
                 // the OID content bytes, which is the form importECC expects. Example: the P-256
                 // OID gives 06 08 plus 8 content bytes, and 8 bytes are kept.
@@ -982,13 +981,13 @@ namespace libInterface
                     return blnRet;
                 }
                 // no empty "holes" - add record
-                bool blnRet2 = myCard.appendRecord(bKeyRecord).Success;
+                bool blnAppended = myCard.appendRecord(bKeyRecord).Success;
                 myCard.EndTransaction();
-                return blnRet2;
+                return blnAppended;
             }
-            bool blnRet3 = myCard.updateRecord(crSearch.Response[0], bKeyRecord).Success;
+            bool blnUpdated = myCard.updateRecord(crSearch.Response[0], bKeyRecord).Success;
             myCard.EndTransaction();
-            return blnRet3;
+            return blnUpdated;
         }
         public bool setKeyDRecordECC(KeyInfo k, ECCurve ECCAlgo)
         {
@@ -1031,13 +1030,13 @@ namespace libInterface
             if (crSearch.Response == null)
             {
                 // no empty "holes" - add record
-                bool blnRet2 = myCard.appendRecord(bKeyRecord).Success;
+                bool blnAppended = myCard.appendRecord(bKeyRecord).Success;
                 myCard.EndTransaction();
-                return blnRet2;
+                return blnAppended;
             }
-            bool blnRet3 = myCard.updateRecord(crSearch.Response[0], bKeyRecord).Success;
+            bool blnUpdated = myCard.updateRecord(crSearch.Response[0], bKeyRecord).Success;
             myCard.EndTransaction();
-            return blnRet3;
+            return blnUpdated;
         }
         /// <param name="r">Key-Data</param>
         /// <param name="bPublicTransparent">True: schreibe Public-Key in transparente Datei. False: schreibe in strukturierte Datei</param>
@@ -1136,7 +1135,7 @@ namespace libInterface
                 return crResponse;
             }
                 // create Private-Key File
-            FCP fcpPrivateKeys = myCard.createRecordFCP(1552, (ushort)SBConvert.HexStringToInt(k.PrivateKeyFile), 128, (byte)6, 0, FileDescriptor.StructuredVariableLength,
+            FCP fcpPrivateKeys = myCard.createRecordFCP(1552, (ushort)SBConvert.HexStringToInt(k.PrivateKeyFile), 128, 6, 0, FileDescriptor.StructuredVariableLength,
             LifeCycleStatus.Initialisation, InternalFileType.EFKeyDF, true, false, new ACL(0x84, 1, 0xE4, 0x90, 0));
             if (!(crRet=myCard.createFile(fcpPrivateKeys)).Success)
             {
@@ -1188,7 +1187,7 @@ namespace libInterface
                 return crRet;
             }
             // create Public-Key File
-            FCP fcpPublicKey = myCard.createRecordFCP(528, (ushort)SBConvert.HexStringToInt(k.PublicKeyFile), 0x0102, (byte)6, 0, FileDescriptor.StructuredVariableLength, LifeCycleStatus.Initialisation, InternalFileType.EFKeyDF, false, false,
+            FCP fcpPublicKey = myCard.createRecordFCP(528, (ushort)SBConvert.HexStringToInt(k.PublicKeyFile), 0x0102, 6, 0, FileDescriptor.StructuredVariableLength, LifeCycleStatus.Initialisation, InternalFileType.EFKeyDF, false, false,
                 new ACL(0x84, 1, 0xB2, 0x84, 1, 0xB3, 0x84, 1, 0xE4, 0x90, 0));
             if (!(crRet = myCard.createFile(fcpPublicKey)).Success)
             {
@@ -1257,11 +1256,11 @@ namespace libInterface
         public static byte[] getQUANEVIO4PublicFromPublicKey(byte[] pubExpo, byte[] pubModulus)
         {
             List<byte> bPublicKEy = new List<byte>();
-            byte[] pubLength = TLVObject.generateTLVObject(0x02, pubExpo);
+            byte[] pubExp = TLVObject.generateTLVObject(0x02, pubExpo);
             byte[] pubMod = TLVObject.generateTLVObject(0x02, pubModulus);
             // The result is SEQUENCE { INTEGER modulus, INTEGER exponent }. The parameter names
             // are in the same order as the call in writeKeysStructuredFile.
-            byte[] CompleteKey = TLVObject.generateTLVObject(0x30, pubMod.Concat(pubLength).ToArray());
+            byte[] CompleteKey = TLVObject.generateTLVObject(0x30, pubMod.Concat(pubExp).ToArray());
             return CompleteKey;
         }
 
@@ -1350,15 +1349,15 @@ namespace libInterface
             // secp256r1 and brainpoolP256r1 are recognised; any other parameter set returns null.
             if (kInfo.canECC && TLV.hasSubObject(0x81) && TLV.hasSubObject(0x82) && TLV.hasSubObject(0x83) && TLV.hasSubObject(0x84) && TLV.hasSubObject(0x85) && TLV.hasSubObject(0x87))
             {
-                var subLen = TLV.getSubObject(0x81).Value;
+                var subPrime = TLV.getSubObject(0x81).Value;
                 var subA = TLV.getSubObject(0x82).Value;
                 var subB = TLV.getSubObject(0x83).Value;
-                var subGx = TLV.getSubObject(0x84).Value;
-                var subGy = TLV.getSubObject(0x85).Value;
+                var subG = TLV.getSubObject(0x84).Value;
+                var subOrder = TLV.getSubObject(0x85).Value;
                 var subCof = TLV.getSubObject(0x87).Value;
-                if (libSmartCard.Utility.ECParams.secp256r1.EqualCurve(subLen, subA, subB, subGx, subGy, subCof))
+                if (libSmartCard.Utility.ECParams.secp256r1.EqualCurve(subPrime, subA, subB, subG, subOrder, subCof))
                     return libSmartCard.Utility.ECParams.secp256r1.OID;
-                if (libSmartCard.Utility.ECParams.brainpoolP256r1.EqualCurve(subLen, subA, subB, subGx, subGy, subCof))
+                if (libSmartCard.Utility.ECParams.brainpoolP256r1.EqualCurve(subPrime, subA, subB, subG, subOrder, subCof))
                     return libSmartCard.Utility.ECParams.brainpoolP256r1.OID;
             }
             else
@@ -1495,10 +1494,10 @@ namespace libInterface
             if (bPublic == null)
                 throw new Exception("Fehler beim Lesen des Public Key");
             // The same one-byte 00 padding indicator is added as in getPublicFromQUANEVIOPublicKey.
-            byte[] temp2 = new byte[bPublic.Length + 1];
-            temp2[0] = 0;
-            bPublic.CopyTo(temp2, 1);
-            return temp2;
+            byte[] bPadded = new byte[bPublic.Length + 1];
+            bPadded[0] = 0;
+            bPublic.CopyTo(bPadded, 1);
+            return bPadded;
         }
         public static byte[] getCurveOID(SmartCard myCard, KeyInfo kInfo)
         {
@@ -1728,7 +1727,7 @@ namespace libInterface
         /// </summary>
         private CardResponse writeKeysStructuredFile(KeyInfo k, RSAKeyData r, ECCKeyData o, PublicKey KeyPublic)
         {
-            int iRecNr, iCertRec;
+            int iRecNr, iPublicRec;
             byte[] bPublic = null;
             byte[] bPrivate = null;
             try
@@ -1736,7 +1735,7 @@ namespace libInterface
                 // Record numbers come from string settings. If one does not parse, the method
                 // returns "Invalid parameters!".
                 iRecNr = Convert.ToInt32(k.PrivateKeyRecordOffset);
-                iCertRec = Convert.ToInt32(k.PublicKeyRecord);
+                iPublicRec = Convert.ToInt32(k.PublicKeyRecord);
                 if(k.isRSA)
                     bPublic = getQUANEVIO4PublicFromPublicKey(r.pubExponent, r.m);
                 else
@@ -1760,7 +1759,7 @@ namespace libInterface
                 if (!WriteToRecord(r.dQ, iRecNr++, k.PrivateKeyFile, k.Aid)) return new CardResponse(0, 0, null, "Konnte PrivateKey nicht schreiben!", "writeKeys");
                 if (!WriteToRecord(r.dP, iRecNr++, k.PrivateKeyFile, k.Aid)) return new CardResponse(0, 0, null, "Konnte PrivateKey nicht schreiben!", "writeKeys");
                 if (!WriteToRecord(HelperClass.LeftPad(r.pubExponent, 8, 0), iRecNr++, k.PrivateKeyFile, k.Aid)) return new CardResponse(0, 0, null, "Konnte PrivateKey nicht schreiben!", "writeKeys");
-                if (!WriteToRecord(bPublic, iCertRec, k.PublicKeyFile, k.Aid)) return new CardResponse(0, 0, null, "Konnte PublicKey nicht schreiben!", "writeKeys");
+                if (!WriteToRecord(bPublic, iPublicRec, k.PublicKeyFile, k.Aid)) return new CardResponse(0, 0, null, "Konnte PublicKey nicht schreiben!", "writeKeys");
                 if (!setKeyDRecord(k, Math.Max(r.pubExponent.Length, 8), r.keySizeInBits)) return new CardResponse(0, 0, null, "Konnte KeyD-Record nicht anlegen !", "writeKeys");
                 else return new CardResponse(0, 0x9000, null, "writeKeysStructured rsa");
             }
@@ -1776,7 +1775,7 @@ namespace libInterface
                     bPublic = o.publicKey;
                 // For ECC, the private key uses a single record at the offset.
                 if (!WriteToRecord(bPrivate, iRecNr, k.PrivateKeyFile, k.Aid)) return new CardResponse(0, 0, null, "Konnte PrivateKey nicht schreiben!", "writeKeys");
-                if (!WriteToRecord(bPublic, iCertRec, k.PublicKeyFile, k.Aid)) return new CardResponse(0, 0, null, "Konnte PublicKey nicht schreiben!", "writeKeys");
+                if (!WriteToRecord(bPublic, iPublicRec, k.PublicKeyFile, k.Aid)) return new CardResponse(0, 0, null, "Konnte PublicKey nicht schreiben!", "writeKeys");
                 if (!setKeyDRecordECC(k, curve)) return new CardResponse(0, 0, null, "Konnte KeyD-Record nicht anlegen !", "writeKeys");
                 else return new CardResponse(0, 0x9000, null, "writeKeysStructured ecc"); 
             }
@@ -1813,12 +1812,12 @@ namespace libInterface
         private CardResponse writeKeysStructuredFileNEW(KeyInfo k, RSAKeyData r)
         {
             CardResponse crRet;
-            int iRecNr, iCertRec;
+            int iRecNr, iPublicRec;
             byte[] bPublic = null;
             try
             {
                 iRecNr = Convert.ToInt32(k.PrivateKeyRecordOffset);
-                iCertRec = Convert.ToInt32(k.PublicKeyRecord);
+                iPublicRec = Convert.ToInt32(k.PublicKeyRecord);
                 bPublic = r.PublicTLVTCOS4;
             }
             catch (Exception)
@@ -1857,7 +1856,7 @@ namespace libInterface
             if (!setKeyDRecord(k, Math.Max(r.pubExponent.Length, 8), r.keySizeInBits)) return new CardResponse(0, 0, null, "Konnte KeyD-Record nicht anlegen !", "writeKeys");
             // The public key file is selected again because setKeyDRecord left DF.Key selected.
             if (!(crRet = myCard.SelectFilebyID(k.PublicKeyFile)).Success) return crRet;
-            return myCard.updateRecord(iCertRec, bPublic);
+            return myCard.updateRecord(iPublicRec, bPublic);
         }
         private CardResponse writeKeysStructuredFileECC(KeyInfo k, ECCKeyData r)
         {
@@ -1924,7 +1923,7 @@ namespace libInterface
                     return null;
                 iLen = asn1Utilities.DerLengthDecode(bPublic, iPos);
                 iLenLen = asn1Utilities.DerLenLengthDecode(bPublic, iPos);
-                // Like 1291, but for the short form 7F49 {06, 86}, which has no explicit curve
+                // Like getPublicKeyData, but for the short form 7F49 {06, 86}, which has no explicit curve
                 // parameters.
                 iPos += iLenLen;
                 var temp = bPublic.Skip(iPos).ToArray();
@@ -1967,7 +1966,7 @@ namespace libInterface
         /// This decodes a DER length field and reports how many bytes the field took. Examples: 81
         /// 80 gives 128 with 2 bytes; 82 01 00 gives 256 with 3 bytes; 7F gives 127 with 1 byte.
         /// </summary>
-        public static int EncodeLength(byte[] bValue, out int iLenLength)
+        public static int DecodeLength(byte[] bValue, out int iLenLength)
         {
             if (bValue[0] == 0x81)
             {
