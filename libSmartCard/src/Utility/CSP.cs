@@ -671,21 +671,21 @@ namespace libSmartCard.Utility
                     // CMAP must be a 5-byte header plus whole 86-byte entries. The flags of entry
                     // i are at 5 + i * 86 + 80, so entry 2 is at 257.
                     if ((cmap.Length - 5) % CMAP_SIZES != 0) { return false; }
-                    int index2 = 0;
-                    int index3 = 5;
+                    int iEntry = 0;
+                    int iEntryOffset = 5;
                     // Even with bDeleteAll, only the CMAP entry at iIndex gets flags 0. A negative
                     // iIndex clears no entry but the file is still rewritten.
                     do
                     {
-                        if (index2 == iIndex)
+                        if (iEntry == iIndex)
                         {
-                            cmap[index3 + CMAP_FLAGS] = 0;
+                            cmap[iEntryOffset + CMAP_FLAGS] = 0;
                             break;
                         }
-                        index3 += CMAP_SIZES;
-                        index2++;
+                        iEntryOffset += CMAP_SIZES;
+                        iEntry++;
                     }
-                    while (index3 < cmap.Length);
+                    while (iEntryOffset < cmap.Length);
 
                     return myCard.writeBinaryFile(cmap).Success;
                 }
@@ -733,19 +733,19 @@ namespace libSmartCard.Utility
                     byte[] cmap = cr.Response;
                     if (cmap == null) { return false; }
                     if ((cmap.Length - 5) % CMAP_SIZES != 0) { return false; }
-                    int index2 = 0;
-                    int index3 = 5;
+                    int iEntry = 0;
+                    int iEntryOffset = 5;
                     do
                     {
-                        if (index2 == iIndex)
+                        if (iEntry == iIndex)
                         {
-                            cmap[index3 + CMAP_FLAGS] = 0;
+                            cmap[iEntryOffset + CMAP_FLAGS] = 0;
                             break;
                         }
-                        index3 += CMAP_SIZES;
-                        index2++;
+                        iEntryOffset += CMAP_SIZES;
+                        iEntry++;
                     }
-                    while (index3 < cmap.Length);
+                    while (iEntryOffset < cmap.Length);
 
                     return myCard.writeBinaryFile(cmap).Success;
                 }
@@ -963,26 +963,26 @@ namespace libSmartCard.Utility
 
                 // All Containers are there!?
                 if ((cmap.Length - 5) % CMAP_SIZES != 0) { return false; }
-                int i1 = 0;
-                int i2 = 5;
+                int iEntry = 0;
+                int iEntryOffset = 5;
                 do
                 {
                     // Bit 0x2 is cleared from every entry and set again only on iIndex. A negative
                     // or out-of-range index leaves no default container.
-                    if ((cmap[i2 + CMAP_FLAGS] & 0x2) != 0)
+                    if ((cmap[iEntryOffset + CMAP_FLAGS] & 0x2) != 0)
                     {
-                        cmap[i2 + CMAP_FLAGS] -= 0x2;
+                        cmap[iEntryOffset + CMAP_FLAGS] -= 0x2;
                     }
-                    if (i1 == iIndex)
+                    if (iEntry == iIndex)
                     {
                         // Adding 0x2 after clearing it sets the bit once, even if it was set
                         // before.
-                        cmap[i2 + CMAP_FLAGS] += 0x2;
+                        cmap[iEntryOffset + CMAP_FLAGS] += 0x2;
                     }
-                    i2 += CMAP_SIZES;
-                    i1++;
+                    iEntryOffset += CMAP_SIZES;
+                    iEntry++;
                 }
-                while (i2 < cmap.Length);
+                while (iEntryOffset < cmap.Length);
 
                 return myCard.writeBinaryFile(cmap).Success;
             }
