@@ -4,7 +4,7 @@ namespace libSmartCard.Utility
 
     public class CRKeyInfo
     {
-        string pinid;
+        string keyid;
         string name;
         string aid;
         string keylen;
@@ -32,7 +32,7 @@ namespace libSmartCard.Utility
         public string KeyFile { get => keyFile; set => keyFile = value; }
         public bool GlobalKey { get => globalKey; set => globalKey = value; }
         public string Keylen { get => keylen; set => keylen = value; }
-        public string ID { get => this.pinid; set => this.pinid = value; }
+        public string ID { get => this.keyid; set => this.keyid = value; }
 
         /// <summary>
         /// Returns the first byte of the hex ID, or 0xFF when the ID is absent.
@@ -41,7 +41,7 @@ namespace libSmartCard.Utility
         {
             get
             {
-                Byte[] b = SBConvert.HexStringToByte(this.pinid);
+                Byte[] b = SBConvert.HexStringToByte(this.keyid);
 
                 if (b != null && b.Length > 0)
                     return b[0];

@@ -154,32 +154,32 @@ namespace libSmartCard.Utility
             return null;
 
         }
-        public PinInfo getPinInfoByPinName(string PinId)
+        public PinInfo getPinInfoByPinName(string PinName)
         {
             foreach (PinInfo pi in Pins)
             {
-                if (pi.Name == PinId)
+                if (pi.Name == PinName)
                     return pi;
             }
             return null;
 
         }
-        public CRKeyInfo getCRKeyInfoByKeyId(string PinId)
+        public CRKeyInfo getCRKeyInfoByKeyId(string KeyId)
         {
-            foreach (CRKeyInfo pi in GlobalCRKeys)
+            foreach (CRKeyInfo cr in GlobalCRKeys)
             {
-                if (pi.ID == PinId)
-                    return pi;
+                if (cr.ID == KeyId)
+                    return cr;
             }
             return null;
 
         }
-        public CRKeyInfo getCRKeyInfoByKeyName(string PinId)
+        public CRKeyInfo getCRKeyInfoByKeyName(string KeyName)
         {
-            foreach (CRKeyInfo pi in GlobalCRKeys)
+            foreach (CRKeyInfo cr in GlobalCRKeys)
             {
-                if (pi.Name == PinId)
-                    return pi;
+                if (cr.Name == KeyName)
+                    return cr;
             }
             return null;
 
