@@ -290,10 +290,10 @@ namespace libSmartCard.Utility
 						else
 						{
 							//Output Responsecode without comparing
-							string ret2 = SBConvert.HexValuesToHexString(retdata);
+							string sResponse = SBConvert.HexValuesToHexString(retdata);
 							// A response shorter than two bytes would make Substring throw here,
 							// as it is not caught.
-							this.addOutput(this, new SmartAPDUEventArgs("Response SW ok: " + ret2.Substring(ret2.Length-4), OutputType.Resonse));
+							this.addOutput(this, new SmartAPDUEventArgs("Response SW ok: " + sResponse.Substring(sResponse.Length-4), OutputType.Resonse));
 						}
 						
 					}
