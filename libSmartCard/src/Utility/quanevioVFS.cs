@@ -67,7 +67,7 @@ namespace libSmartCard.Utility
 
                         // Byte 0 of the table header is left unread here. deleteEntry writes 1
                         // into it when it rebuilds the table.
-                        Byte[] headerBlock = myCard.readBinaryFile((int)2).Response;
+                        Byte[] headerBlock = myCard.readBinaryFile(2).Response;
 
                         if (headerBlock != null)
                         {
@@ -173,7 +173,7 @@ namespace libSmartCard.Utility
                                     pos += 2;
 
                                     //reserved
-                                    fRet.Reserved = (int)(bList[pos++] << 6) + (bList[pos++] << 4) + (bList[pos++] << 2) + bList[pos++];
+                                    fRet.Reserved = (bList[pos++] << 6) + (bList[pos++] << 4) + (bList[pos++] << 2) + bList[pos++];
 
 
                                     //filename
@@ -374,7 +374,7 @@ namespace libSmartCard.Utility
                                     pos += 2;
 
                                     //reserved
-                                    fRet.Reserved = (int)(bList[pos++] << 6) + (bList[pos++] << 4) + (bList[pos++] << 2) + bList[pos++];
+                                    fRet.Reserved = (bList[pos++] << 6) + (bList[pos++] << 4) + (bList[pos++] << 2) + bList[pos++];
 
 
                                     //filename
@@ -570,7 +570,7 @@ namespace libSmartCard.Utility
                                     pos += 2;
 
                                     //reserved
-                                    fRet.Reserved = (int)(bList[pos++] << 6) + (bList[pos++] << 4) + (bList[pos++] << 2) + bList[pos++];
+                                    fRet.Reserved = (bList[pos++] << 6) + (bList[pos++] << 4) + (bList[pos++] << 2) + bList[pos++];
 
 
                                     //filename
@@ -962,7 +962,7 @@ namespace libSmartCard.Utility
 
                     if (cInfo != null)
                     {
-                        file.AppID = (byte)quanevioVFSAppIDs.getAppIDfromAID(cInfo.AID);
+                        file.AppID = quanevioVFSAppIDs.getAppIDfromAID(cInfo.AID);
                         file.ContainerIndex = (byte)cInfo.iIndex;
                         file.SecretID = (short)(cInfo.myInfo.wQuanevioSecretID);
                         // FileSize is set only when container info is given. Otherwise it stays at

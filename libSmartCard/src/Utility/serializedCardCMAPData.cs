@@ -241,7 +241,7 @@ namespace libSmartCard.Utility
         {
             get
             {
-                return ((int)CMAPData[82] + (int)(CMAPData[83] << 8));
+                return (CMAPData[82] + (CMAPData[83] << 8));
             }
         }
 
@@ -249,7 +249,7 @@ namespace libSmartCard.Utility
         {
             get
             {
-                return ((int)CMAPData[84] + (int)(CMAPData[85] << 8));
+                return (CMAPData[84] + (CMAPData[85] << 8));
             }
         }
 
