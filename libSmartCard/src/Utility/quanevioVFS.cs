@@ -687,8 +687,7 @@ namespace libSmartCard.Utility
 
                             // ifound now equals the number of entries scanned, so the append
                             // offset is 2 + ifound*34. With 5 entries that is offset 172.
-                            Byte[] tmpBytes = fFile.getBytes();
-                            if (myCard.updateBinaryFile(tmpBytes, (2 + (ifound * 34))).Success)
+                            if (myCard.updateBinaryFile(fFile.getBytes(), (2 + (ifound * 34))).Success)
                             {
                                 // The count byte goes to offset 1 only after the entry write
                                 // succeeds. The result of this write is not checked. The byte cast

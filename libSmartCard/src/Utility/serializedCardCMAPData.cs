@@ -788,8 +788,7 @@ namespace libSmartCard.Utility
                                     QUANEVIO_Secret ts = QUANEVIO_Secret.getSecret(info.myInfo.wQuanevioSecretID);
                                     if (ts != null)
                                     {
-                                        ContainerInfo _ci = new ContainerInfo(info, ts);
-                                        cis[index] = _ci;
+                                        cis[index] = new ContainerInfo(info, ts);
                                     }
                                     index++;
                                 }
@@ -841,8 +840,7 @@ namespace libSmartCard.Utility
                                     byte[] bTSEC = new byte[CSP.TSEC_SIZES];
                                     for (int b = 0; b < CSP.TSEC_SIZES; b++)
                                         bTSEC[b] = TSECMap[TSECOFFSET + b];
-                                    ContainerInfo ci = new ContainerInfo(bTSEC, iIndex);
-                                    cis[iIndex] = ci;
+                                    cis[iIndex] = new ContainerInfo(bTSEC, iIndex);
                                     TSECOFFSET += CSP.TSEC_SIZES;
                                     iIndex++;
                                 }
@@ -877,8 +875,7 @@ namespace libSmartCard.Utility
                                     QUANEVIO_Secret ts = QUANEVIO_Secret.getSecret(info.myInfo.wQuanevioSecretID);
                                     if (ts != null)
                                     {
-                                        ContainerInfo _ci = new ContainerInfo(info, ts);
-                                        cis[index] = _ci;
+                                        cis[index] = new ContainerInfo(info, ts);
                                     }
                                     index++;
                                 }
@@ -960,8 +957,7 @@ namespace libSmartCard.Utility
                     {
                         if (myCard.SelectFilebyID(quanevioVFS.TSEC_System).Success)
                         {
-                            byte[] file = myCard.readBinaryFile().Response;
-                            return file;
+                            return myCard.readBinaryFile().Response;
                         }
                         else
                             return null;
@@ -985,8 +981,7 @@ namespace libSmartCard.Utility
                     myCard.BeginTransaction();
                     if (myCard.SelectApplicationbyAppID(CSP.AIDCSP).Success && myCard.SelectFilebyID(CSP.TSECMAPFILETCOS3).Success)
                     {
-                        byte[] file = myCard.readBinaryFile().Response;
-                        return file;
+                        return myCard.readBinaryFile().Response;
                     }
                     else
                         return null;
@@ -1040,8 +1035,7 @@ namespace libSmartCard.Utility
                         {
                             if (!myCard.SelectFilebyID(CSP.CMAPFILE).Success)
                                 return null;
-                            byte[] file = myCard.readBinaryFile().Response;
-                            return file;
+                            return myCard.readBinaryFile().Response;
                         }
                         else
                             return null;
