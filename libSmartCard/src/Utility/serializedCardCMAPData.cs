@@ -28,7 +28,7 @@ namespace libSmartCard.Utility
             byte[] lData;
             // A length that is not a multiple of 86 is taken to carry a 5-byte header, which is
             // stripped. For example, 5 + 2*86 = 177 bytes gives 2 entries.
-            if (Data.Length % 86 != 0)
+            if (Data.Length % CSP.CMAP_SIZES != 0)
             {
                 lData = new byte[Data.Length - 5];
                 Array.Copy(Data, 5, lData, 0, Data.Length - 5);
@@ -38,20 +38,20 @@ namespace libSmartCard.Utility
             int iOffset = 0;
 
             // With less than one full entry, all slots keep their default values.
-            if (lData.Length < 86)
+            if (lData.Length < CSP.CMAP_SIZES)
                 return;
 
             // Extra entries beyond 46 are dropped, and any trailing partial entry is ignored.
-            int iMax = lData.Length / 86;
+            int iMax = lData.Length / CSP.CMAP_SIZES;
             if(iMax > 46)
                 iMax = 46;
             lCMAPData = new CMAPEntry[46];
             for (int i = 0; i < iMax; i++)
             {
                 CMAPEntry entry = new CMAPEntry();
-                Array.Copy(lData, iOffset, entry.CMAPData, 0, 86);
+                Array.Copy(lData, iOffset, entry.CMAPData, 0, CSP.CMAP_SIZES);
                 lCMAPData[i] = entry;
-                iOffset += 86;
+                iOffset += CSP.CMAP_SIZES;
             }
         }
 
@@ -79,7 +79,7 @@ namespace libSmartCard.Utility
                     iEntryCount = maxentry;
             }
             maxentry = 0;
-            List<byte> newdata = new List<byte>(86 * iEntryCount);
+            List<byte> newdata = new List<byte>(CSP.CMAP_SIZES * iEntryCount);
             foreach (CMAPEntry entry in lCMAPData)
             {
                 maxentry++;
@@ -88,7 +88,7 @@ namespace libSmartCard.Utility
                 if(entry.Flags != 0)
                     newdata.AddRange(entry.CMAPData);
                 else
-                    newdata.AddRange(new byte[86]);
+                    newdata.AddRange(new byte[CSP.CMAP_SIZES]);
             }
             return newdata.ToArray();
         }
@@ -173,7 +173,7 @@ namespace libSmartCard.Utility
         /// </summary>
         public CMAPEntry()
         {
-            CMAPData = new byte[86];
+            CMAPData = new byte[CSP.CMAP_SIZES];
         }
         /// <summary>
         /// the cmap file stored on card.
@@ -202,7 +202,7 @@ namespace libSmartCard.Utility
             get
             {
                 if (CMAPData != null)
-                    return CMAPData[80];
+                    return CMAPData[CSP.CMAP_FLAGS];
                 else
                     return 0;
             }
@@ -1066,7 +1066,7 @@ namespace libSmartCard.Utility
 
             for (int i = 0; i < 80; i++)
                 guid[i] = bData[i + iOffset];
-            flags = bData[iOffset + 80];
+            flags = bData[iOffset + CSP.CMAP_FLAGS];
             sigKeySize = MakeWord(bData[iOffset + 83], bData[iOffset + 82]);
             keyExchangeKeySize = MakeWord(bData[iOffset + 85], bData[iOffset + 84]);
         }
@@ -1081,9 +1081,9 @@ namespace libSmartCard.Utility
                 return null;
             guid.CopyTo(result, 0);
             if (Enabled)
-                result[80]++;
+                result[CSP.CMAP_FLAGS]++;
             if (Default)
-                result[80] += 0x02;
+                result[CSP.CMAP_FLAGS] += 0x02;
             result[82] = (byte)(sigKeySize & 0x00ff);
             result[83] = (byte)((sigKeySize >> 8) & 0x00ff);
             result[84] = (byte)(KeyexchangeKeySize & 0x00ff);
