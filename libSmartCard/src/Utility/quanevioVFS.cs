@@ -67,7 +67,7 @@ namespace libSmartCard.Utility
 
                         // Byte 0 of the table header is left unread here. deleteEntry writes 1
                         // into it when it rebuilds the table.
-                        Byte[] headerBlock = myCard.readBinaryFile((int)2).Response;
+                        Byte[] headerBlock = myCard.readBinaryFile(2).Response;
 
                         if (headerBlock != null)
                         {
@@ -173,7 +173,7 @@ namespace libSmartCard.Utility
                                     pos += 2;
 
                                     //reserved
-                                    fRet.Reserved = (int)(bList[pos++] << 6) + (bList[pos++] << 4) + (bList[pos++] << 2) + bList[pos++];
+                                    fRet.Reserved = (bList[pos++] << 6) + (bList[pos++] << 4) + (bList[pos++] << 2) + bList[pos++];
 
 
                                     //filename
@@ -374,7 +374,7 @@ namespace libSmartCard.Utility
                                     pos += 2;
 
                                     //reserved
-                                    fRet.Reserved = (int)(bList[pos++] << 6) + (bList[pos++] << 4) + (bList[pos++] << 2) + bList[pos++];
+                                    fRet.Reserved = (bList[pos++] << 6) + (bList[pos++] << 4) + (bList[pos++] << 2) + bList[pos++];
 
 
                                     //filename
@@ -570,7 +570,7 @@ namespace libSmartCard.Utility
                                     pos += 2;
 
                                     //reserved
-                                    fRet.Reserved = (int)(bList[pos++] << 6) + (bList[pos++] << 4) + (bList[pos++] << 2) + bList[pos++];
+                                    fRet.Reserved = (bList[pos++] << 6) + (bList[pos++] << 4) + (bList[pos++] << 2) + bList[pos++];
 
 
                                     //filename
@@ -687,8 +687,7 @@ namespace libSmartCard.Utility
 
                             // ifound now equals the number of entries scanned, so the append
                             // offset is 2 + ifound*34. With 5 entries that is offset 172.
-                            Byte[] tmpBytes = fFile.getBytes();
-                            if (myCard.updateBinaryFile(tmpBytes, (2 + (ifound * 34))).Success)
+                            if (myCard.updateBinaryFile(fFile.getBytes(), (2 + (ifound * 34))).Success)
                             {
                                 // The count byte goes to offset 1 only after the entry write
                                 // succeeds. The result of this write is not checked. The byte cast
@@ -962,7 +961,7 @@ namespace libSmartCard.Utility
 
                     if (cInfo != null)
                     {
-                        file.AppID = (byte)quanevioVFSAppIDs.getAppIDfromAID(cInfo.AID);
+                        file.AppID = quanevioVFSAppIDs.getAppIDfromAID(cInfo.AID);
                         file.ContainerIndex = (byte)cInfo.iIndex;
                         file.SecretID = (short)(cInfo.myInfo.wQuanevioSecretID);
                         // FileSize is set only when container info is given. Otherwise it stays at
